@@ -1,0 +1,78 @@
+using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace PrileRex.Controllers
+{
+    [IgnoreAntiforgeryToken]
+    [Route("api/[controller]")]
+    [ApiController]
+    public class DeployProxyController : ControllerBase
+    {
+        private readonly HttpClient _http;
+
+        public DeployProxyController(IHttpClientFactory f)
+        {
+            _http = f.CreateClient("DeployClient");
+        }
+
+        [HttpPost("Deploy")]
+        public async Task<IActionResult> Deploy()
+        {
+            var token = DB.fun.get_web_conf3("Token");  
+            using var req = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:5055/deploy");
+            req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
+
+            using var resp = await _http.SendAsync(req);
+            var body = await resp.Content.ReadAsStringAsync();
+            return StatusCode((int)resp.StatusCode, body);
+        }
+
+        [HttpPost("Start")]
+        public IActionResult Start()
+        {
+            var token = DB.fun.get_web_conf3("Token"); 
+
+            // شغّل في الخلفية بلا انتظار
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    using var req = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:5055/deploy");
+                    req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
+
+                    using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) }; // طلب قصير
+                    _ = await http.SendAsync(req);
+                }
+                catch
+                {
+                    // تجاهل: خدمة الديبلوي تعمل في الخلفية الآن
+                }
+            });
+
+            return Ok(new ay<bool>(true));
+        }
+
+        [HttpGet("Status")]
+        public async Task<IActionResult> Status()
+        {
+            var token = DB.fun.get_web_conf3("Token"); 
+            using var req = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1:5055/status");
+            req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
+
+            using var resp = await _http.SendAsync(req);
+            var j = await resp.Content.ReadAsStringAsync();
+            return StatusCode((int)resp.StatusCode, j);
+        }
+
+        // اختيارية: فحص حالة الخدمة نفسها
+        [HttpGet("Ping")]
+        public async Task<IActionResult> Ping()
+        {
+            using var resp = await _http.GetAsync("http://127.0.0.1:5055/health");
+            var j = await resp.Content.ReadAsStringAsync();
+            return StatusCode((int)resp.StatusCode, j);
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using DB;
+using DevExtreme.AspNet.Mvc;
+using DevExtreme.AspNet.Mvc.Helpers;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ApplicationModels;
+using Microsoft.AspNetCore.Mvc.Formatters;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.Routing.Patterns;
+using Microsoft.EntityFrameworkCore;
+using Mohaseb_API.Controllers;
+using PrileRex.Models;
+using PrileRex.Services;
+using Org.BouncyCastle.Crypto;
+using System.Runtime;
+using ZATCA.EInvoice.SDK;
+
+namespace PrileRex.Controllers
+{
+    public partial class DocsController:mohaseb.ControlBase
+    {
+        void update_daily_total(dynamic model_)
+        {
+            fun db = define_db();
+            UserInfoDto inf = ExternalService.get_user_info();
+            String del_query = String.Format("update tr_p_temps set "
+                + "curr_price=0,"
+                + "p_date=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + "'),"
+                + "date_=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + "'),"
+                + "p_curr_id='" + Convert.ToString(model_.p_curr_id).Replace("'", "''") + "'"
+                + ",p_curr_price=0,curr_mod=0"
+                + "   where p_id=" + (int)model_.p_id + " and session_id='{0}' and user_id={1}"
+                ,
+                SessionHelper.GetSessionId(),
+                inf.user_id);
+            int res = db.excute_query_update_del(del_query);
+        }
+        [HttpPost]
+        public IActionResult refresh_doc_grid([FromBody]dynamic request)
+        {
+            if (reset_sessions_info())
+            {
+                return redirect_login();
+            }
+            int bill_id = (int)request.bill_id;
+            if (!new int[2] { -2, -3 }.Contains(bill_id))
+            {
+                return NotFound();
+            }
+            int tr_type= bill_id == -2 ? -2 : (int)request.tr_type;
+            int p_id = (int)request.p_id;
+            ExternalService.update_tr_type_permission(_permissionService, tr_type,true);
+            if (!_permissionService.GetResult().CanEdit && p_id > 0)
+            {
+                return redirect_forbid();
+            }
+            if (!_permissionService.GetResult().CanAdd && p_id == 0)
+            {
+                return redirect_forbid();
+            }
+            int final_answer = p_id;
+            if (bill_id == -2)
+            {
+                update_daily_total(request);
+            }else if (bill_id == -3)
+            {
+                final_answer = update_doc_total(request);
+            }
+            return Json(new bb<int>(final_answer));
+        }
+    }
+}

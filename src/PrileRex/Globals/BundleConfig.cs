@@ -1,0 +1,6 @@
+namespace PrileRex.Globals
+{
+    public class BundleConfig
+    {
+    }
+}

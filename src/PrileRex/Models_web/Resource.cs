@@ -1,0 +1,6 @@
+namespace PrileRex.Models_web
+{
+    public class Resource
+    {
+    }
+}
