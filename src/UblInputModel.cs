@@ -6,8 +6,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Razor;
 using System.Xml;
-using static PrileRex.Services.ClassHelpers;
-using DevExtreme.AspNet.Core;
 using System.Xml.XPath;
 using Microsoft.Extensions.Primitives;
 using mohaseb;

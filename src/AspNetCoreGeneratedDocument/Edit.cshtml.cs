@@ -15,7 +15,6 @@ namespace AspNetCoreGeneratedDocument
     using PrileRex.Models;
     using PrileRex.Models_db;
     using PrileRex.Controllers;
-    using PrileRex.Helpers;
     using PrileRex.Services;
     using Microsoft.AspNetCore.Mvc.Razor;
     using Microsoft.AspNetCore.Razor.Runtime.TagHelpers;

@@ -19,7 +19,6 @@ using Microsoft.AspNetCore.Localization;
     #nullable disable
     #nullable restore
     #line (1,2)-(6,1) "C:\Users\PC2\Mohasb_Evnenix_work\Evnenix_Suppx_5_new_publish\PrileRex\Views\Currency\Index.cshtml"
-using DevExtreme.AspNet.UI;
 
 #line default
 #line hidden

@@ -96,7 +96,6 @@ using PrileRex.Controllers;
 #nullable disable
 #nullable restore
 #line 13 "C:\_Works\_dotnet10\_OBMETIA_APP-main\_OBMETIA_APP_src\_DevextremeDepo\PrileRex\Views\_ViewImports.cshtml"
-using PrileRex.ViewModels;
 
 #line default
 #line hidden

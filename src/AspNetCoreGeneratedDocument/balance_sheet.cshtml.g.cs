@@ -34,7 +34,6 @@ using Microsoft.AspNetCore.Http.Features;
 #nullable disable
 #nullable restore
 #line (4,2)-(4,21) "../../Views/Reports/balance_sheet.cshtml"
-using static Dortenor;
 
 #line default
 #line hidden

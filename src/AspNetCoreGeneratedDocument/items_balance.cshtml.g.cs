@@ -19,7 +19,6 @@ namespace AspNetCoreGeneratedDocument
     #nullable disable
     #nullable restore
     #line 2 "Views\_ViewImports.cshtml"
-    using Mohaseb.Models;
 
     #line default
     #line hidden

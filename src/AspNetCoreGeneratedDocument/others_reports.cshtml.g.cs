@@ -2,7 +2,6 @@
 
 namespace AspNetCoreGeneratedDocument
 {
-    using Mohaseb.Resources;
     using System;
     using System.Linq;
     using Microsoft.AspNetCore.Html;
@@ -11,7 +10,6 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Mvc.ModelBinding;
     using Microsoft.AspNetCore.Mvc.Rendering;
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
-    using DevExtreme.AspNet.UI;
     using DevExtreme.AspNet.Data;
 
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemMetadataAttribute("Identifier", "/Views/Reports/others_reports.cshtml")]

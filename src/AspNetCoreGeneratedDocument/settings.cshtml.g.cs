@@ -22,7 +22,6 @@ using PrileRex;
     using DevExtreme.AspNet.Mvc;
     using global::PrileRex.Models_db;
     using DevExtreme.AspNet.Mvc.Builders;
-    using DevExtreme.AspNet.Mvc.Factories;
     using PrileRex;
     #nullable restore
     #line 1 "C:\mohaseb\PrileRex\Views\_ViewImports.cshtml"

@@ -3,15 +3,12 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
-using PrileRex.Migrations;
 using PrileRex.Models_db;
-using PrileRex.Models_View;
 using PrileRex.Services;
 using Npgsql;
 using QRCoder;
 using System.IO.Compression;
 using System.Text.Json;
-using static PrileRex.Controllers.streamController;
 
 namespace PrileRex.Controllers
 {

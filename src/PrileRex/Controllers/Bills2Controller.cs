@@ -1,7 +1,6 @@
 using DB;
 using PrileRex.Services;
 using Microsoft.AspNetCore.Mvc;
-using static PrileRex.Models.date_sys;
 using PrileRex.Models_db;
 using Microsoft.EntityFrameworkCore;
 using DevExtreme.AspNet.Data;

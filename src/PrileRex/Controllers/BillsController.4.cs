@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.WebSockets;
 using System.Threading.Tasks;
-using Core.Models;
 using DB;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -19,8 +18,6 @@ using mohaseb;
 using PrileRex.Models;
 using PrileRex.Models_db;
 using PrileRex.Services;
-using PrileRex.Utils;
-using mohaseb_reps.Utils.account;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

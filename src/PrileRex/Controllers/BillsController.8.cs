@@ -10,7 +10,6 @@ using DB;
 using mohaseb;
 using System.Data.Common;
 using PrileRex.Models;
-using UoM;
 using PrileRex.Services;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.EntityFrameworkCore;

@@ -9,7 +9,6 @@ using Microsoft.Extensions.Primitives;
 using PrileRex.Models;
 using PrileRex.Models_db;
 using PrileRex.Services;
-using PrileRex.ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;

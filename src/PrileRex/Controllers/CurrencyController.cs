@@ -14,7 +14,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.EntityFrameworkCore;
-using X.PagedList;
 using Microsoft.Extensions.Caching.Memory;
 using mohaseb;
 namespace PrileRex.Controllers;

@@ -6,13 +6,10 @@ using DevExtreme.AspNet.Mvc;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using PrileRex.Models;
-using PrileRex.Models.Config;
 using PrileRex.Models_db;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
-using WhatsAppAPIGateway;
-using X.PagedList;
 namespace PrileRex.Controllers;
 
 /// <summary>

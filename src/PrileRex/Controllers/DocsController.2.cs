@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using LinqToDB;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;
@@ -18,9 +17,7 @@ using mohaseb;
 using PrileRex.Models;
 using PrileRex.Models_db;
 using PrileRex.Services;
-using PrileRex.ViewModels;
 using Newtonsoft.Json;
-using ZATCA.EInvoice.SDK.Contracts.Models;
 using Document = iTextSharp.text.Document;
 
 

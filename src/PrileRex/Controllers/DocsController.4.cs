@@ -8,10 +8,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
 using static PrileRex.Services.ExternalService;
-using static PrileRex.Services.TaxProcessingService;
 using static PrileRex.Services.ZatcaService;
 using Rectangle = System.Drawing.Rectangle;
-using static PrileRex.Services.export_files_class;
 namespace PrileRex.Controllers
 {
   public partial class DocsController : mohaseb.ControlBase

@@ -1,18 +1,15 @@
 using DB;
 using DevExtreme.AspNet.Mvc;
-using DevExtreme.AspNet.Mvc.Helpers;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ApplicationModels;
 using Microsoft.AspNetCore.Mvc.Formatters;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.AspNetCore.Routing.Patterns;
 using Microsoft.EntityFrameworkCore;
-using Mohaseb_API.Controllers;
 using PrileRex.Models;
 using PrileRex.Services;
 using Org.BouncyCastle.Crypto;
 using System.Runtime;
-using ZATCA.EInvoice.SDK;
 
 namespace PrileRex.Controllers
 {

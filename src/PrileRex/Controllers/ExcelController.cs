@@ -7,7 +7,6 @@ using Microsoft.Extensions.Caching.Memory;
 using DB;
 using PrileRex.Models;
 using PrileRex.Models_db;
-using PrileRex.Models_rep;
 using PrileRex.Services;
 
 using Npgsql;
@@ -461,7 +460,7 @@ namespace PrileRex.Controllers
             f.ExecuteTransaction(new[]
                                        {
                                q,d
-                                    }, null);
+                                    });
             // Adds f9 and f10 without IF NOT EXISTS, so once the columns exist this statement
             // fails on every later upload; the item import depends on both columns.
             string q1 = "alter table excel_log add f9 text,add f10 text";

@@ -1,7 +1,6 @@
 using DB;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using LinqToDB;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;

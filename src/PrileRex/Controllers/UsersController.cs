@@ -236,7 +236,7 @@ namespace PrileRex.Controllers
                 else
                     queries[1] = queries[0];
                 DB.fun f = define_db();
-                mod = f.ExecuteTransaction(queries,null);
+                mod = f.ExecuteTransaction(queries);
             }
 
             return Ok();

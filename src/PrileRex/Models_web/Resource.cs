@@ -1,6 +1,3 @@
-namespace PrileRex.Models_web
+public class Resource
 {
-    public class Resource
-    {
-    }
 }

@@ -23,7 +23,6 @@ using System.Xml;
 using System.Xml.Linq; // For LINQ to XML
 using System.Xml.Serialization;
 using Microsoft.AspNetCore.Html;
-using ZATCA.EInvoice.SDK.Contracts;
 
 namespace PrileRex.Services
 {

@@ -20,7 +20,6 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
-using static PrileRex.Models.ZatcaService;
 
 namespace PrileRex.Services
 {

@@ -27,7 +27,7 @@ namespace PrileRex.App_Code.Auth
             _cfg = cfg; _db = db;
         }
 
-        public async Task<JwtPair> CreateTokensAsync(user user, string userAgent, string ip)
+        public async Task<JwtPair> CreateTokensAsync(user user, string UserAgent, string IpAddress)
         {
             // The signing key is the UTF-8 bytes of the key_jwt string itself, not its
             // Base64-decoded bytes, so changing the text changes every signature.

@@ -9,8 +9,8 @@ namespace PrileRex.App_Code.zacat
     /// </summary>
     public interface IZatcaSequenceStore
     {
-        /// <returns>(icv, pih)</returns>
-        Task<(long icv, string pih)> ReserveNextAsync(string deviceId);
+        /// <returns>(NextIcv, PreviousHashBase64)</returns>
+        Task<(long NextIcv, string PreviousHashBase64)> ReserveNextAsync(string deviceId);
         /// <summary>
         /// Must be called with the ICV returned by ReserveNextAsync for the same device, after
         /// signing, so the next invoice gets this hash as PIH.

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using DB;
-using PrileRex.Models.management;
 using PrileRex.Models_db;
 using Npgsql;
 using System.Security.Cryptography;

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
-using PrileRex.Models.management;
 using System.Text;
 using static System.Net.Mime.MediaTypeNames;
 using Npgsql;

@@ -1,0 +1,49 @@
+using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Identity;
+using MohasebWA.OLD_App_Code;
+using Newtonsoft.Json.Serialization;
+using PrileRex.App_Code.Auth;
+using PrileRex.Models;
+using PrileRex.Models_db;
+using PrileRex.Services;
+
+AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+
+var builder = WebApplication.CreateBuilder(args);
+ConfigAccessor.Configuration = builder.Configuration;
+
+builder.Services.AddControllersWithViews()
+    .AddNewtonsoftJson(o => o.SerializerSettings.ContractResolver = new DefaultContractResolver());
+builder.Services.AddLocalization();
+builder.Services.AddDbContext<dbcontext>();
+builder.Services.AddMemoryCache();
+builder.Services.AddDistributedMemoryCache();
+builder.Services.AddSession();
+builder.Services.AddHttpContextAccessor();
+builder.Services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme)
+    .AddCookie(o => { o.LoginPath = "/Account/Login"; o.AccessDeniedPath = "/Account/AccessDenied"; });
+builder.Services.AddSingleton<IBackgroundTaskQueue, BackgroundTaskQueue>();
+builder.Services.AddHostedService<QueuedHostedService>();
+builder.Services.AddScoped<IPermissionService, PermissionService>();
+builder.Services.AddSingleton<SessionStateService>();
+builder.Services.AddScoped<IPasswordHasher<user>, PasswordHasher<user>>();
+builder.Services.AddScoped<UserAuthService>();
+builder.Services.AddScoped<TokenService>();
+builder.Services.AddSingleton<SiteMapService>();
+builder.Services.AddHttpClient("DeployClient");
+
+var app = builder.Build();
+SessionHelper.Configure(app.Services.GetRequiredService<IHttpContextAccessor>());
+EnvironmentHelper.Configure(app.Environment);
+
+app.UseExceptionHandler("/Home/Error");
+app.UseStaticFiles();
+app.UseRouting();
+app.UseSession();
+app.UseAuthentication();
+app.UseAuthorization();
+app.MapControllerRoute("default", "{controller=Home}/{action=Index}/{id?}");
+
+app.Run();
+
+public partial class Program { }
