@@ -6,7 +6,7 @@ namespace PrileRex.Tests;
 // ("5080", created by scripts/pg.sh), as ControlBase.get_db_name and SessionHelper.GetRequestPort both see it.
 public class AppFixture : IDisposable
 {
-    public const int Port = 5080;
+    public static readonly int Port = int.TryParse(Environment.GetEnvironmentVariable("TEST_PORT"), out var p) ? p : 5080;
     public WebApplicationFactory<Program> Factory { get; } = new();
 
     public AppFixture()
@@ -15,8 +15,9 @@ public class AppFixture : IDisposable
         Factory.StartServer();
     }
 
-    public HttpClient Client(bool followRedirects = false) =>
-        Factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = followRedirects, HandleCookies = true });
+    // A client of its own (its own cookies, so its own session) that does not follow redirects.
+    public HttpClient Client() =>
+        new(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri($"http://127.0.0.1:{Port}") };
 
     public void Dispose() => Factory.Dispose();
 }
