@@ -79,10 +79,11 @@ public class HomeController : ControlBase
 
         List<HeaderItem> headers = GetHeaders();
 
-        string partialViewName = (string)HttpContext.Request.Query["p"];
+        // The controllers send the page under several names (p, page, load, f, note …): take the first that is a path.
+        string partialViewName = HttpContext.Request.Query.Select(q => q.Value.ToString()).FirstOrDefault(v => v.StartsWith("/"));
         if (!string.IsNullOrEmpty(partialViewName))
         {
-            ViewBag.InitialPartial = Uri.UnescapeDataString(Request.QueryString.ToString().Substring(3));
+            ViewBag.InitialPartial = partialViewName;
             return View("Default", headers);
         }
 

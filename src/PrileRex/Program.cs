@@ -10,6 +10,8 @@ using PrileRex.Services;
 AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
 
 var builder = WebApplication.CreateBuilder(args);
+// The code reads App_Data/, conf/ and its other files relative to the working directory.
+Directory.SetCurrentDirectory(builder.Environment.ContentRootPath);
 ConfigAccessor.Configuration = builder.Configuration;
 
 builder.Services.AddControllersWithViews()
@@ -38,6 +40,11 @@ EnvironmentHelper.Configure(app.Environment);
 
 app.UseExceptionHandler("/Home/Error");
 app.UseStaticFiles();
+app.UseStaticFiles(new StaticFileOptions
+{
+    FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(Path.Combine(app.Environment.ContentRootPath, "node_modules")),
+    RequestPath = "/lib"
+});
 app.UseRouting();
 app.UseSession();
 app.UseAuthentication();
