@@ -10,6 +10,7 @@
                 if (typeof data === "string" && data.indexOf('id="login-form"') >= 0) { window.location = "/Account/Login"; return; }
                 target.html(data);
                 if (push !== false && !container) history.pushState({ url: url }, "", "/Home/Default?p=" + encodeURIComponent(url));
+                if (!container) localStorage.setItem("last_spa", "/Home/Default?p=" + encodeURIComponent(url));
             })
             .fail(function (xhr) { display_error(xhr.responseText || xhr.statusText); });
     };
