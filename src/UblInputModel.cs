@@ -96,6 +96,17 @@ public class UblInputModel
 
     }
     public XmlDocument xml_ext { get; set; } = new XmlDocument();
+
+    // Copies the XML files of one folder into another (the archive), leaving the folder alone when both are the same.
+    public static void CopyXmlFiles(string srcDir, string dstDir)
+    {
+        srcDir = Path.GetFullPath(srcDir.Replace('\\', Path.DirectorySeparatorChar));
+        dstDir = Path.GetFullPath(dstDir.Replace('\\', Path.DirectorySeparatorChar));
+        if (!Directory.Exists(srcDir) || srcDir.TrimEnd(Path.DirectorySeparatorChar) == dstDir.TrimEnd(Path.DirectorySeparatorChar)) return;
+        Directory.CreateDirectory(dstDir);
+        foreach (var file in Directory.GetFiles(srcDir, "*.xml"))
+            File.Copy(file, Path.Combine(dstDir, Path.GetFileName(file)), true);
+    }
     public string path_folder { get; set; }
     public DB.fun f { get; set; }
 }

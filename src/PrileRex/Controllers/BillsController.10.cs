@@ -29,6 +29,7 @@ namespace PrileRex.Controllers{
 public partial class BillsController : mohaseb.ControlBase
     {
     
+#if UNUSED // unused: the bill's XML is written by save_xml in BillsController.9.cs
   public async Task save_xml2(bill billEntity, DB.fun f)
     {
         try
@@ -181,6 +182,7 @@ public partial class BillsController : mohaseb.ControlBase
             Console.WriteLine("xml_error:" + $"{ex.Message}:{ex.InnerException}:{ex.StackTrace}");
         }
     }
+#endif
       /// <summary>
       /// This checks a return bill's fees (cost2) and discount against the original bill's values,
       /// scaled by the share being returned. The tuple holds errors, the mismatch flag, expected

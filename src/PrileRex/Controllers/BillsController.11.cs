@@ -1,5 +1,3 @@
-using CoreProject.Services;
-using ManageMyJobs.DAL;
 using Microsoft.AspNetCore.Mvc;
 using mohaseb;
 using PrileRex;
@@ -100,6 +98,7 @@ namespace PrileRex.Controllers
             }
             return Json(DataSourceLoader.Load(data, loadOptions));
         }
+#if OTHER_PRODUCT // SQL Server code of another product; Bills/UpdateCurrPrice is CurrPriceShow in BillsController.12.cs
         [HttpPost]
         public async Task<IActionResult> UpdateCurrPrice([FromBody] Payload_curr_price request)
         {
@@ -203,6 +202,7 @@ namespace PrileRex.Controllers
 
 
         }
+#endif
 
         public  IActionResult TopButtonPartial(int bill_id, int p_id, int tr_type, int curr_id, string date_, int user_id, int comp_id, decimal curr_price)
         {
@@ -247,6 +247,7 @@ namespace PrileRex.Controllers
             }
             return null;
         }
+#if OTHER_PRODUCT // SQL Server code of another product; LoadCustomersByType is cust_select in BillsController.12.cs
         [HttpGet]
         public async Task<object> LoadCustomersByType(DataSourceLoadOptions loadOptions ,int tr_type)
         {
@@ -273,6 +274,7 @@ namespace PrileRex.Controllers
             }
             
         }
+#endif
 
         [HttpPost]
         public IActionResult UpdateFormAndSummary([FromBody] dynamic req)

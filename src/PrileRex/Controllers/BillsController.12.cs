@@ -15,7 +15,8 @@ namespace PrileRex.Controllers
     public partial class BillsController : mohaseb.ControlBase
     { 
 
-        public async Task<IActionResult> CurrPriceShow(Payload_curr_price request)
+        [HttpPost, ActionName("UpdateCurrPrice")]
+        public async Task<IActionResult> CurrPriceShow([FromBody] Payload_curr_price request)
         {
             if (reset_sessions_info()) return redirect_login();
             int tr_type = request.values?.tr_type ?? 0;
@@ -100,6 +101,7 @@ namespace PrileRex.Controllers
             return Ok();
         }
 
+        [HttpGet, ActionName("LoadCustomersByType")]
         public async Task<object> cust_select(DataSourceLoadOptions loadOptions, int tr_type)
         {
             if (reset_sessions_info()) return redirect_login();

@@ -14,7 +14,7 @@ namespace PrileRex.Controllers
             if (Interlocked.Exchange(ref _calcQueuedOrRunning, 1) == 1)
                 return;
 
-            update_items_calc_thread();
+            update_items_calc_thread(define_db());
         }
 
         public async Task<IActionResult> DownloadById(int? id)

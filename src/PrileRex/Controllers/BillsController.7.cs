@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 
 namespace PrileRex.Controllers
 {
-    public class BillsController : mohaseb.ControlBase
+    public partial class BillsController : mohaseb.ControlBase
     {
 
         [HttpPost]

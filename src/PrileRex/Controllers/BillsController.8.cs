@@ -17,11 +17,8 @@ using Microsoft.EntityFrameworkCore;
 
 namespace PrileRex.Controllers
 {
-    public class BillsController : ControlBase
+    public partial class BillsController : ControlBase
     {
-        private readonly dbcontext _context;
-        private readonly IBackgroundTaskQueue _taskQueue;
-        private readonly IPermissionService _permissionService;
 
         [HttpPost]
         public IActionResult get_item_id([FromBody] dynamic request)

@@ -36,6 +36,8 @@ namespace PrileRex.Models
 
     public class ZatcaConnectionConfigVm
     {
+        public string Device_id { get; set; }
+        public string Email { get; set; }
         
         [Required]
         public int? BranchId { get; set; }
@@ -99,6 +101,8 @@ namespace PrileRex.Models
 
     public class ZatcaRenewConnectionConfigVm
     {
+        public string Device_id { get; set; }
+        public string Email { get; set; }
 
         public long? BranchId { get; set; }
         public long? TaxerId { get; set; }

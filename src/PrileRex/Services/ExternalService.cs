@@ -538,7 +538,7 @@ namespace PrileRex.Services
             }
         }
 
-        public static void VerifyPermission(IPermissionService _permissionService, int tr_type, int page_id)
+        public static void VerifyPermission(IPermissionService _permissionService, int tr_type, int page_id = 0)
         {
 
             if (page_id != 0)

@@ -18,6 +18,7 @@ namespace PrileRex.Services
         public string certId { get; set; } = "";
         public string otp { get; set; } = "";
         public string deviceId { get; set; } = "";
+        public string email { get; set; } = "";
     }
 
     public class AuthResponse

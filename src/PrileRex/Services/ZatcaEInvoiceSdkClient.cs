@@ -194,6 +194,8 @@ namespace PrileRex.Services
         public decimal taxPercent { get; set; }
 
         public string taxCategoryId { get; set; } // e.g "S"
+        public string TaxExemptionReasonCode { get; set; }
+        public string TaxExemptionReason { get; set; }
 
         public decimal lineExtensionAmount { get; set; }
         public decimal taxAmount { get; set; }
