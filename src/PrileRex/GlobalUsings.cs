@@ -1,1 +1,2 @@
 global using PrileRex.Models_web;
+global using PermissionResult = PrileRex.Services.PagePermissionResult;

@@ -1,3 +1,4 @@
+using PrileRex;
 using PrileRex.Services;
 using System;
 using System.Data;

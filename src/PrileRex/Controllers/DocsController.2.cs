@@ -23,9 +23,8 @@ using Document = iTextSharp.text.Document;
 
 namespace PrileRex.Controllers
 {
-    public class DocsController : ControlBase
+    public partial class DocsController : ControlBase
     {
-        private readonly dbcontext _context;
 
 
 

@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 
 namespace PrileRex.Controllers
 {
-    public class DocsController : ControlBase
+    public partial class DocsController : ControlBase
     {
         private readonly dbcontext _context;
         private readonly IMemoryCache _cache;

@@ -304,7 +304,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
 
             var db = define_db();
 
-            int comp_id = _context.items.Where(c => c.id == key).FirstOrDefault().comp_id;
+            int comp_id = _context.items.Where(c => c.id == key).FirstOrDefault()?.comp_id ?? 0;
             string q1 = $"delete from item_price_history where item_id={key}  " + get_cascade_item_query("item_price_history", "item_id");
             string q2 = $"delete from item_price where item_id={key}  " + get_cascade_item_query("item_price", "item_id");
             string q3 = $"update items set unit_id=null where id={key}" + get_cascade_item_query("items", "id");

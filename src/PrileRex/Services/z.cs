@@ -18,3 +18,31 @@ namespace PrileRex.Services
         public ar(T1 id, T2 name, T3 p_id) : base(id, name) { this.p_id = p_id; }
     }
 }
+
+namespace PrileRex.Services
+{
+    // One and three plain values as JSON answers (the voucher number check, the voucher grid refresh).
+    public class bb<T1>
+    {
+        public T1 v1 { get; set; }
+
+        public bb(T1 v1) { this.v1 = v1; }
+    }
+
+    public class ba<T1, T2, T3> : bb<T1>
+    {
+        public T2 v2 { get; set; }
+        public T3 v3 { get; set; }
+
+        public ba(T1 v1, T2 v2, T3 v3) : base(v1) { this.v2 = v2; this.v3 = v3; }
+    }
+}
+
+namespace PrileRex.Services
+{
+    // The id of the thermal print row (PdfController.GenerateInvoice) as a JSON answer.
+    public class bg<T1> : bb<T1>
+    {
+        public bg(T1 v1) : base(v1) { }
+    }
+}
