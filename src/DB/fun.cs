@@ -1947,7 +1947,7 @@ and a.id ={0} ";
                 {
                     return;
                 }
-                var client = new RestClient("http://203.0.113.10");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("svc3/v1/imei/{_ID_}/check", Method.Get);
                 request.AddParameter("code", code);
                 request.AddUrlSegment("_ID_", mac);
@@ -1980,7 +1980,7 @@ and a.id ={0} ";
             try
             {
                 Ping myPing = new Ping();
-                String host = "8.8.8.8";
+                String host = get_web_conf3("ping_host");
                 byte[] buffer = new byte[32];
                 int timeout = 1000;
                 PingOptions pingOptions = new PingOptions();
@@ -2008,7 +2008,7 @@ and a.id ={0} ";
                 {
                     return;
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/black_list/{_ID_}/{_AID_}/check", Method.Get);
                 request.AddUrlSegment("_ID_", mac);
                 request.AddUrlSegment("_AID_", mac);
@@ -2053,7 +2053,7 @@ and a.id ={0} ";
                 {
                     return;
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/imei/notify/{_ID_}", Method.Get);
                 request.AddUrlSegment("_ID_", "3");
                 request.RequestFormat = DataFormat.Json;
@@ -2106,7 +2106,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
                 {
                     return false;
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/imei/request", Method.Post);
                 request.AddParameter("name", cus_name);
                 request.AddParameter("phone", cus_gsm);
@@ -2153,7 +2153,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
                 {
                     return "-1";
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/imei/{_ID_}/check2", Method.Get);
                 request.AddUrlSegment("_ID_", mac);
                 request.AddParameter("imei", mac);

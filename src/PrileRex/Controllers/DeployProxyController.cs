@@ -21,7 +21,7 @@ namespace PrileRex.Controllers
         public async Task<IActionResult> Deploy()
         {
             var token = DB.fun.get_web_conf3("Token");  
-            using var req = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:5055/deploy");
+            using var req = new HttpRequestMessage(HttpMethod.Post, DB.fun.get_web_conf3("deploy_url") + "/deploy");
             req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
 
             using var resp = await _http.SendAsync(req);
@@ -39,7 +39,7 @@ namespace PrileRex.Controllers
             {
                 try
                 {
-                    using var req = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:5055/deploy");
+                    using var req = new HttpRequestMessage(HttpMethod.Post, DB.fun.get_web_conf3("deploy_url") + "/deploy");
                     req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
 
                     using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) }; // طلب قصير
@@ -58,7 +58,7 @@ namespace PrileRex.Controllers
         public async Task<IActionResult> Status()
         {
             var token = DB.fun.get_web_conf3("Token"); 
-            using var req = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1:5055/status");
+            using var req = new HttpRequestMessage(HttpMethod.Get, DB.fun.get_web_conf3("deploy_url") + "/status");
             req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
 
             using var resp = await _http.SendAsync(req);
@@ -70,7 +70,7 @@ namespace PrileRex.Controllers
         [HttpGet("Ping")]
         public async Task<IActionResult> Ping()
         {
-            using var resp = await _http.GetAsync("http://127.0.0.1:5055/health");
+            using var resp = await _http.GetAsync(DB.fun.get_web_conf3("deploy_url") + "/health");
             var j = await resp.Content.ReadAsStringAsync();
             return StatusCode((int)resp.StatusCode, j);
         }

@@ -40,7 +40,7 @@ namespace PrileRex.Controllers
         public async Task<IActionResult> CheckForUpdates()
         {
             var currentVersion = ReadJson<UpdateInfo>();
-            var updateUrl = "https://updates.example:100/TST/updates/Mohaseb/version.json";
+            var updateUrl = DB.fun.get_web_conf3("update_url");
 
             try
             {

@@ -29,8 +29,8 @@ namespace PrileRex.Services
     /// </summary>
     public class ZatcaService
     {
-        public static string base_url= "https://zatca-gateway.example:5002";
-        public static string xml_path = @"C:\dbm\backup\\Zatca_xml\\";
+        public static string base_url= DB.fun.get_web_conf3("zatca_url");
+        public static string xml_path = DB.fun.get_web_conf3("zatca_xml_path");
 
         private readonly HttpClient _http;
         private readonly dbcontext _db;
