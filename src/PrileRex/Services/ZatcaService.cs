@@ -300,9 +300,8 @@ namespace PrileRex.Services
                     };
                 }
                 response.Dispose();
-                // The retry calls _http directly, so a second 401 is not refreshed or retried
-                // again. It is returned as an error below.
-                response = await _http.PostAsJsonAsync(url, payload, ct);// result_login == true
+                // The retry goes through the wrapper, so it carries the token of the new login.
+                response = await PostAsJsonAsync(url, payload, ct);// result_login == true
             }
              var json = await response.Content.ReadAsStringAsync(ct);
             Console.WriteLine($"st={response.IsSuccessStatusCode}:{response.StatusCode}");
