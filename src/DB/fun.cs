@@ -921,7 +921,7 @@ and a.comp_id = '" + comp_id + "' and a.b_id = '" + cus_id + "' and d_id = '" + 
                 return;
             }
             ArrayList arr_imei = new ArrayList();
-            ManagementObjectSearcher mSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive");
+            ManagementObjectSearcher mSearcher = OperatingSystem.IsWindows() ? new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive") : null; // no disk query off Windows: no machine id, so no licence
             DataTable dt_exclude = Get_Data("select * from hd_exclude");
             string def_imei = excute_query("select f1 from hd_valid");
             string str_name = db_.Replace("Dsn=", "") + "-";
@@ -929,7 +929,7 @@ and a.comp_id = '" + comp_id + "' and a.b_id = '" + cus_id + "' and d_id = '" + 
             {
                 def_imei = def_imei.Replace(str_name, "");
             }
-            foreach (ManagementObject item in mSearcher.Get())
+            foreach (ManagementObject item in mSearcher?.Get().Cast<ManagementObject>() ?? Enumerable.Empty<ManagementObject>())
             {
                 bool exist_flag = false;
                 if (dt_exclude != null)
@@ -1339,20 +1339,20 @@ private static bool upgrade_flag = false;
             int cnt_ = int.Parse(excute_query(@"select count(*) from bills a where tr_type=1 and amount>0 
 and 0=(select count(*) from transactions b 
 			   where ((cus_id=-19 and t_cus_id is not null) or t_cus_id=-19)
-)"));
+)") ?? "0");
             cnt_ = cnt_ + int.Parse(excute_query(@"SELECT count(*)
-FROM items where o_qty*o_cost!=0 and 0=(select count(*) from transactions where item_id!=0 and bill_id=-4)"));
+FROM items where o_qty*o_cost!=0 and 0=(select count(*) from transactions where item_id!=0 and bill_id=-4)") ?? "0");
             if (cnt_ > 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
                 recreate_items_calc();
             }
-            cnt_ = int.Parse(excute_query("select count(*) from customers a where acc_no is null"));
+            cnt_ = int.Parse(excute_query("select count(*) from customers a where acc_no is null") ?? "0");
             if (cnt_ > 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
             }
-            cnt_ = int.Parse(excute_query("select count(*) from customers a where br_id is not null"));
+            cnt_ = int.Parse(excute_query("select count(*) from customers a where br_id is not null") ?? "0");
             if (cnt_ == 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
@@ -1364,7 +1364,7 @@ JOIN pg_namespace ON pg_class.relnamespace = pg_namespace.oid
 WHERE tgname = 'items_op_insert'
 AND relname = 'items'
   AND nspname = 'public'
-  AND NOT tgisinternal"));
+  AND NOT tgisinternal") ?? "0");
             if (cnt_ == 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
@@ -1373,7 +1373,7 @@ AND relname = 'items'
 FROM information_schema.columns
 WHERE table_name = 'account_tree'
   AND column_name = 'comp_id'
-  AND table_schema = 'public'"));
+  AND table_schema = 'public'") ?? "0");
             if (cnt_ == 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
