@@ -63,6 +63,7 @@ public partial class dbcontext
             {
                 if (p.Name == "_in") e.Property(p.Name).HasColumnName("in");
                 if (p.Name == "_out") e.Property(p.Name).HasColumnName("out");
+                if (p.PropertyType == typeof(string)) e.Property(p.Name).IsRequired(false); // every text column may be null
                 var coll = p.PropertyType != typeof(string) && typeof(IEnumerable).IsAssignableFrom(p.PropertyType);
                 var target = coll ? p.PropertyType.GetGenericArguments().FirstOrDefault() : p.PropertyType;
                 if (target == null || !target.IsClass || target == typeof(string) || target.Namespace?.StartsWith("PrileRex") != true) continue;
