@@ -18,13 +18,12 @@
     window.spa_back = function () { history.back(); };
     window.addEventListener("popstate", function (e) {
         if (e.state && e.state.url) loadPartial(e.state.url, false);
-        else window.location = "/Home/Default";
+        else loadPartial("/Home/Default", false);
     });
     $(document).on("click", "a[data-spa-link]", function (e) {
         var url = $(this).attr("href") || $(this).data("url");
         if (!url || url === "#") return;
         e.preventDefault();
-        if (url === "/Home/Default") { window.location = url; return; }
         loadPartial(url);
     });
 
