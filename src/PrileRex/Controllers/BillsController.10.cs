@@ -3,10 +3,7 @@ using System.Net.Http.Headers;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using System.Xml.Linq;
-using ClosedXML.Excel;
 using DevExtreme.AspNet.Data;
-using Json;
-using Json.Pointer;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Mvc;
@@ -14,20 +11,16 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Internal;
 using PrileRex;
 using PrileRex.App_Code.zacat;
-using PrileRex.Attributes;
 using PrileRex.Controllers;
-using PrileRex.Infrastructure;
 using PrileRex.Models;
 using PrileRex.Models_db;
 using PrileRex.Services;
-using PrileRex.Services.Barcode;
 using Newtonsoft.Json;
 using QRCoder;
 using Rectangle = iTextSharp.text.Rectangle;
 using System;
 using DB;
 using System.IO;
-using PrileRex.Mapping;
 using System.Xml.Serialization;
 using System.Text;
 using System.Xml.Schema;
@@ -36,6 +29,7 @@ namespace PrileRex.Controllers{
 public partial class BillsController : mohaseb.ControlBase
     {
     
+#if UNUSED // unused: the bill's XML is written by save_xml in BillsController.9.cs
   public async Task save_xml2(bill billEntity, DB.fun f)
     {
         try
@@ -188,6 +182,7 @@ public partial class BillsController : mohaseb.ControlBase
             Console.WriteLine("xml_error:" + $"{ex.Message}:{ex.InnerException}:{ex.StackTrace}");
         }
     }
+#endif
       /// <summary>
       /// This checks a return bill's fees (cost2) and discount against the original bill's values,
       /// scaled by the share being returned. The tuple holds errors, the mismatch flag, expected

@@ -10,7 +10,6 @@ using DB;
 using mohaseb;
 using System.Data.Common;
 using PrileRex.Models;
-using UoM;
 using PrileRex.Services;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.EntityFrameworkCore;
@@ -18,11 +17,8 @@ using Microsoft.EntityFrameworkCore;
 
 namespace PrileRex.Controllers
 {
-    public class BillsController : ControlBase
+    public partial class BillsController : ControlBase
     {
-        private readonly dbcontext _context;
-        private readonly IBackgroundTaskQueue _taskQueue;
-        private readonly IPermissionService _permissionService;
 
         [HttpPost]
         public IActionResult get_item_id([FromBody] dynamic request)

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Extensions.Options;
 using mohaseb;
-using mohLib;
-using DXDEMO;
-using mohaseb.Models;
 using Npgsql;
 using System.Data;
 using DevExtreme.AspNet.Data;
@@ -54,7 +51,7 @@ namespace PrileRex.Controllers
  user_.comp_id.ToString()),
  model_.p_remarks!=null? model_.p_remarks.Replace("'", "''") : "",
                 model_.p_ref_no?.ToString().Replace("'", "''"),
-                ExternalService.convert_date_format((DateTime)(model_.p_date)),
+                ExternalService.convert_date_format((DateOnly)model_.p_date),
                 "-3",
                 model_.tr_type,
                 cash_name?.Replace("'", "''"),
@@ -174,7 +171,7 @@ namespace PrileRex.Controllers
     {model_.p_id==0? p_tr_id : (object)model_.p_id, model_.p_amount,
                     model_.p_remarks!=null? model_.p_remarks.Replace("'", "''") : "",
                     model_.p_ref_no?.ToString().Replace("'", "''"),
-                    ExternalService.convert_date_format((DateTime)(model_.p_date)),
+                    ExternalService.convert_date_format((DateOnly)model_.p_date),
                     "-2",
                     null,
                     null,
