@@ -921,7 +921,7 @@ and a.comp_id = '" + comp_id + "' and a.b_id = '" + cus_id + "' and d_id = '" + 
                 return;
             }
             ArrayList arr_imei = new ArrayList();
-            ManagementObjectSearcher mSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive");
+            ManagementObjectSearcher mSearcher = OperatingSystem.IsWindows() ? new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive") : null; // no disk query off Windows: no machine id, so no licence
             DataTable dt_exclude = Get_Data("select * from hd_exclude");
             string def_imei = excute_query("select f1 from hd_valid");
             string str_name = db_.Replace("Dsn=", "") + "-";
@@ -929,7 +929,7 @@ and a.comp_id = '" + comp_id + "' and a.b_id = '" + cus_id + "' and d_id = '" + 
             {
                 def_imei = def_imei.Replace(str_name, "");
             }
-            foreach (ManagementObject item in mSearcher.Get())
+            foreach (ManagementObject item in mSearcher?.Get().Cast<ManagementObject>() ?? Enumerable.Empty<ManagementObject>())
             {
                 bool exist_flag = false;
                 if (dt_exclude != null)
@@ -1339,20 +1339,20 @@ private static bool upgrade_flag = false;
             int cnt_ = int.Parse(excute_query(@"select count(*) from bills a where tr_type=1 and amount>0 
 and 0=(select count(*) from transactions b 
 			   where ((cus_id=-19 and t_cus_id is not null) or t_cus_id=-19)
-)"));
+)") ?? "0");
             cnt_ = cnt_ + int.Parse(excute_query(@"SELECT count(*)
-FROM items where o_qty*o_cost!=0 and 0=(select count(*) from transactions where item_id!=0 and bill_id=-4)"));
+FROM items where o_qty*o_cost!=0 and 0=(select count(*) from transactions where item_id!=0 and bill_id=-4)") ?? "0");
             if (cnt_ > 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
                 recreate_items_calc();
             }
-            cnt_ = int.Parse(excute_query("select count(*) from customers a where acc_no is null"));
+            cnt_ = int.Parse(excute_query("select count(*) from customers a where acc_no is null") ?? "0");
             if (cnt_ > 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
             }
-            cnt_ = int.Parse(excute_query("select count(*) from customers a where br_id is not null"));
+            cnt_ = int.Parse(excute_query("select count(*) from customers a where br_id is not null") ?? "0");
             if (cnt_ == 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
@@ -1364,7 +1364,7 @@ JOIN pg_namespace ON pg_class.relnamespace = pg_namespace.oid
 WHERE tgname = 'items_op_insert'
 AND relname = 'items'
   AND nspname = 'public'
-  AND NOT tgisinternal"));
+  AND NOT tgisinternal") ?? "0");
             if (cnt_ == 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
@@ -1373,7 +1373,7 @@ AND relname = 'items'
 FROM information_schema.columns
 WHERE table_name = 'account_tree'
   AND column_name = 'comp_id'
-  AND table_schema = 'public'"));
+  AND table_schema = 'public'") ?? "0");
             if (cnt_ == 0)
             {
                 read_xml_resource("MohasebWA.sql.all.xml");
@@ -1947,7 +1947,7 @@ and a.id ={0} ";
                 {
                     return;
                 }
-                var client = new RestClient("http://203.0.113.10");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("svc3/v1/imei/{_ID_}/check", Method.Get);
                 request.AddParameter("code", code);
                 request.AddUrlSegment("_ID_", mac);
@@ -1980,7 +1980,7 @@ and a.id ={0} ";
             try
             {
                 Ping myPing = new Ping();
-                String host = "8.8.8.8";
+                String host = get_web_conf3("ping_host");
                 byte[] buffer = new byte[32];
                 int timeout = 1000;
                 PingOptions pingOptions = new PingOptions();
@@ -2008,7 +2008,7 @@ and a.id ={0} ";
                 {
                     return;
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/black_list/{_ID_}/{_AID_}/check", Method.Get);
                 request.AddUrlSegment("_ID_", mac);
                 request.AddUrlSegment("_AID_", mac);
@@ -2053,7 +2053,7 @@ and a.id ={0} ";
                 {
                     return;
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/imei/notify/{_ID_}", Method.Get);
                 request.AddUrlSegment("_ID_", "3");
                 request.RequestFormat = DataFormat.Json;
@@ -2106,7 +2106,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
                 {
                     return false;
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/imei/request", Method.Post);
                 request.AddParameter("name", cus_name);
                 request.AddParameter("phone", cus_gsm);
@@ -2153,7 +2153,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
                 {
                     return "-1";
                 }
-                var client = new RestClient("http://licensing.example");
+                var client = new RestClient(get_web_conf3("lic_url"));
                 var request = new RestRequest("inv/v1/imei/{_ID_}/check2", Method.Get);
                 request.AddUrlSegment("_ID_", mac);
                 request.AddParameter("imei", mac);
