@@ -11,7 +11,6 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.Extensions.Localization;
     using global::DevExtreme.AspNet.Mvc;
     using global::PrileRex;
-    using global::PrileRex.App_Code.Permissions;
     using global::PrileRex.Controllers;
     using global::PrileRex.Models;
 

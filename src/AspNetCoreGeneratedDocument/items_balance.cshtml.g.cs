@@ -12,7 +12,6 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Razor;
     #nullable restore
     #line 1 "Views\_ViewImports.cshtml"
-    using Mohaseb;
 
     #line default
     #line hidden

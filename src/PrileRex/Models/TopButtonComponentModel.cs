@@ -39,4 +39,9 @@ public class TopButtonComponentModel
     public int? user_id { get; set; }
     public int? p_id { get; set; }
     public decimal? curr_price { get; set; }
+    /// <summary>
+    /// The bill's e-invoice state (z_status) and its name, shown beside the buttons.
+    /// </summary>
+    public int? z_status { get; set; }
+    public string? bill_z_status { get; set; }
 }

@@ -609,6 +609,10 @@ namespace PrileRex.Services
             }
 
         }
+        // The permission of a screen named by its menu (its tr_type); the action is read from GetResult().
+        public static void VerifyPermission(IPermissionService _permissionService, PermissionMenues menu, PermissionTypes type) =>
+            VerifyPermission(_permissionService, (int)menu);
+
         public static bool allow_edit_bill(int tr_type_, int adj_id_, int status, int tr_id = 0, dbcontext? _dbcontext = null, BillViewModel? bill = null)//tr_id db only
         {
             try
@@ -932,7 +936,9 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
                 curr_id = bill.curr_id,
                 Visible_curr_price = show_curr_price(bill),
                 p_id= bill.id,
-                curr_price = bill.curr_price
+                curr_price = bill.curr_price,
+                z_status = bill.z_status,
+                bill_z_status = bill.z_status_name
                 
             };
             if (bill.tr_type != 1 || bill.id == 0)
