@@ -23,8 +23,8 @@ namespace PrileRex
 
 	/// <summary>
 	/// Builds the PDFs for bills, vouchers, journal entries, account statements and generic report
-	/// tables. Every table runs right-to-left and the fonts are loaded from the Windows fonts
-	/// folder, so the code depends on SystemRoot holding Arial.ttf and arialbd.ttf.
+	/// tables. Every table runs right-to-left; the fonts are the files named by the settings
+	/// pdf_font and pdf_font_bold.
 	/// </summary>
 	public class Print_pdf
 	{
@@ -347,9 +347,7 @@ namespace PrileRex
 			float defBorder = 0.1f;
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			// Both the font path and the Windows-style separator are fixed, so this only works on
-			// a Windows host that has Arial installed.
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 			Chunk el = new Chunk();
 			iTextSharp.text.Font arabicFont = new iTextSharp.text.Font(baseFont, 10, el.Font.Style, el.Font.Color);
@@ -413,17 +411,17 @@ namespace PrileRex
 			{
 				// Fall back to a blank placeholder image
 				Image imgLogo = null;
-				using (System.Drawing.Bitmap placeholderBitmap = new System.Drawing.Bitmap(1, 1))
+				using (SkiaSharp.SKBitmap placeholderBitmap = new SkiaSharp.SKBitmap(1, 1))
 				{
 					// Set the background color to white
-					placeholderBitmap.SetPixel(0, 0, System.Drawing.Color.White);
+					placeholderBitmap.SetPixel(0, 0, SkiaSharp.SKColors.White);
 
 					var middleImageCell_1 = new iTextSharp.text.pdf.PdfPCell();
 
 					// Convert the Bitmap to a System.IO.Stream
 					using (MemoryStream ms = new MemoryStream())
 					{
-						placeholderBitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+						placeholderBitmap.Encode(ms, SkiaSharp.SKEncodedImageFormat.Png, 100);
 						byte[] imageBytes = ms.ToArray();
 						imgLogo = iTextSharp.text.Image.GetInstance(imageBytes);
 						imgLogo.ScaleToFit(90, 45); // Image size
@@ -756,9 +754,9 @@ and br_id={{1}}";
 			// Every dt.Rows[0] below assumes at least one row. An empty result (wrong id, or
 			// check_user rejecting the user) throws IndexOutOfRange, not null.
 			if (dt == null) return null;
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
 
@@ -1251,10 +1249,10 @@ and a.item_id=b.id and a.unit_id=c.id
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -1574,10 +1572,10 @@ and a.item_id=b.id and a.unit_id=c.id
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(238, 238, 238);
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -2147,10 +2145,10 @@ desc,a.p_id desc ", sql_id(comp_id), sql_id(user_id), sql_id(p_tr_id), sql_id(bi
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -2334,10 +2332,10 @@ and a.p_id={2}
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -2463,10 +2461,10 @@ and a.p_id={2}
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -2763,10 +2761,10 @@ get_cc_account_det({0}, {1}, '{2}', '{3}') a " + ((curr_id != null && curr_id.Le
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -3102,10 +3100,10 @@ and a.p_id={2}
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -3238,10 +3236,10 @@ and a.p_id={2}
 			iTextSharp.text.BaseColor TableHeaderBackGroundColor = new iTextSharp.text.BaseColor(System.Drawing.ColorTranslator.FromHtml("#EEEEEE"));
 
 			iTextSharp.text.BaseColor HeaderBorderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Gray);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -3452,7 +3450,7 @@ and a.p_id={2}
 
 
 			iTextSharp.text.pdf.PdfContentByte cb = new iTextSharp.text.pdf.PdfContentByte(writer);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 			Chunk el = new Chunk();
 			iTextSharp.text.Font arabicFont = new iTextSharp.text.Font(baseFont, 8, el.Font.Style, el.Font.Color);
@@ -3588,7 +3586,7 @@ and a.p_id={2}
 
 
 			iTextSharp.text.pdf.PdfContentByte cb = new iTextSharp.text.pdf.PdfContentByte(writer);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 			Chunk el = new Chunk();
 			iTextSharp.text.Font arabicFont = new iTextSharp.text.Font(baseFont, 10, el.Font.Style, el.Font.Color);
@@ -3647,7 +3645,7 @@ and a.p_id={2}
 		}
 		public iTextSharp.text.pdf.PdfPCell header_cell(string title_)
 		{
-			string fontpath1 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\arialbd.ttf";
+			string fontpath1 = DB.fun.get_web_conf3("pdf_font_bold");
 			BaseFont baseFont1 = BaseFont.CreateFont(fontpath1, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
 
 			Chunk el = new Chunk();
@@ -3765,7 +3763,7 @@ and a.p_id={2}
 
 
 			iTextSharp.text.pdf.PdfContentByte cb = new iTextSharp.text.pdf.PdfContentByte(writer);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 			Chunk el = new Chunk();
 			iTextSharp.text.Font arabicFont = new iTextSharp.text.Font(baseFont, 10, el.Font.Style, el.Font.Color);
@@ -3843,7 +3841,7 @@ and a.p_id={2}
 
 
 			iTextSharp.text.pdf.PdfContentByte cb = new iTextSharp.text.pdf.PdfContentByte(writer);
-			string fontpath = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\fonts\\Arial.ttf";
+			string fontpath = DB.fun.get_web_conf3("pdf_font");
 			BaseFont baseFont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.NOT_EMBEDDED);
 			Chunk el = new Chunk();
 			iTextSharp.text.Font arabicFont = new iTextSharp.text.Font(baseFont, 8, el.Font.Style, el.Font.Color);

@@ -64,7 +64,7 @@ namespace PrileRex.Controllers
             UserInfoDto user_ = ExternalService.get_user_info();
             if (tr_type == 1)
             {
-                bill b = await _context.bills.FirstAsync(x => x.id == int.Parse(p_tr_id));
+                bill b = await Microsoft.EntityFrameworkCore.EntityFrameworkQueryableExtensions.FirstAsync(_context.bills, x => x.id == int.Parse(p_tr_id));
 
                 int z_unit_id = ExternalService.get_z_unit_id(_context, b.br_id);
                 if (z_unit_id != -1)
@@ -424,7 +424,7 @@ full outer JOIN
             barcode.Font = null;
 
             float padding = float.Parse(fun.get_web_conf3("a4_cell_padding"));
-            Image barcodeImage = barcode.CreateImageWithBarcode(cb, BaseColor.BLACK, BaseColor.BLACK);
+            Image barcodeImage = barcode.CreateImageWithBarcode(cb, BaseColor.Black, BaseColor.Black);
 
             barcodeImage.ScaleToFit(PageSize.A4.Width / (item_cnt) - padding, PageSize.A4.Height / (2 * (cells_cnt / item_cnt)) - padding * 2);
 
@@ -435,9 +435,9 @@ full outer JOIN
 
             // Load the font with Arabic support
 
-            string fontPath_ = Path.Combine(_env.WebRootPath, "Content", "times.ttf");
+            string fontPath_ = fun.get_web_conf3("pdf_font");
             var baseFont = BaseFont.CreateFont(fontPath_, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
-            iTextSharp.text.Font font = new iTextSharp.text.Font(baseFont, float.Parse(fun.get_web_conf3("a4_font_size")), iTextSharp.text.Font.NORMAL, BaseColor.BLACK);
+            iTextSharp.text.Font font = new iTextSharp.text.Font(baseFont, float.Parse(fun.get_web_conf3("a4_font_size")), iTextSharp.text.Font.NORMAL, BaseColor.Black);
 
 
 
@@ -553,7 +553,7 @@ full outer JOIN
                     canvas.DrawBitmap(barcodeBitmap, new SKRect(0, 0, cellWidth, barcodeHeight));
 
                     // Load custom font for item name (keep typeface for manual shaping)
-                    using (var typeface = SKTypeface.FromFile(System.IO.Path.Combine(_env.WebRootPath, @"fonts/NotoNaskhArabic/NotoNaskhArabic-Regular.ttf")))
+                    using (var typeface = SKTypeface.FromFile(fun.get_web_conf3("pdf_font")))
                     {
                         // --- Get printer DPI from settings and compute dot size ---
                         float dpi = float.Parse(fun.get_web_conf3("thr_dpi"));
@@ -571,21 +571,16 @@ full outer JOIN
                         var paint = new SKPaint
                         {
                             Color = SKColors.Black,
-                            TextSize = 8f,            // Default: equivalent to 8pt
                             IsAntialias = false,      // Disable antialiasing for sharper thermal print
-                            TextAlign = SKTextAlign.Center,
-
-                            Typeface = typeface,      // Set properly for LTR/RTL shaping
                             IsStroke = false,
-                            SubpixelText = false,
-                            LcdRenderText = false
                         };
+                        var font = new SKFont(typeface, 8f) { Subpixel = false, Edging = SKFontEdging.Alias }; // Default: equivalent to 8pt
 
                         // Split into 3 lines
                         string[] lines = in_val.Split('\n');
 
                         // Compute vertical layout
-                        float lineHeight = paint.TextSize + 4;
+                        float lineHeight = font.Size + 4;
                         float totalTextHeight = lines.Length * lineHeight;
 
                         // Center text vertically in the remaining canvas space
@@ -605,7 +600,7 @@ full outer JOIN
                                     lines[i],                    // Original Arabic text (no manual ReverseString)
                                     cellWidth / 2,               // Center horizontally
                                     textStartY + (i * lineHeight),// Vertical spacing for each line
-                                    paint
+                                    SKTextAlign.Center, font, paint
                                 );
                             }
                         }
@@ -620,6 +615,7 @@ full outer JOIN
                                         $"{dt.Rows[0]["id"]}_item.png"
                                     );
 
+                                Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                                 using (var outputFile = System.IO.File.OpenWrite(fileName))
                                 {
                                     data.SaveTo(outputFile);
