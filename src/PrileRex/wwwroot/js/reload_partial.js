@@ -33,3 +33,45 @@
     };
     window.clear_error = function () { $(".dx-toast-wrapper").remove(); };
 })();
+
+// The grids' export buttons: PDF through the server (Pdf/ExportRawDataPdf, or Pdf/ExportGroupedPdf when grouped), Excel in the browser.
+(function () {
+    function openPdf(url, body) {
+        fetch(url, { method: "POST", headers: { "Content-Type": "application/json" }, body: JSON.stringify(body) })
+            .then(function (r) { if (!r.ok) throw new Error(r.statusText); return r.blob(); })
+            .then(function (b) { window.open(URL.createObjectURL(b), "_blank"); })
+            .catch(function (e) { display_error(e.message); });
+    }
+    window.exportDataGridToPdf = function (grid, title, report_id) {
+        var cols = grid.getVisibleColumns().filter(function (c) { return c.dataField && !c.command; });
+        var headers = cols.map(function (c) { return { DataField: c.dataField, Caption: c.caption || c.dataField, Visible: true }; });
+        var text = function (c, v) { return v == null ? "" : (c.dataType === "date" ? DevExpress.localization.formatDate(new Date(v), "dd/MM/yyyy") : String(v)); };
+        var row = function (d) { var o = {}; cols.forEach(function (c) { o[c.dataField] = text(c, d[c.dataField]); }); return o; };
+        var footer = cols.map(function (c) {
+            var t = (grid.option("summary.totalItems") || []).filter(function (s) { return (s.column || s.showInColumn) === c.dataField; })[0];
+            var v = t ? grid.getTotalSummaryValue(t.name || t.column) : null;
+            return v == null ? "" : String(v);
+        });
+        var grouped = grid.getVisibleColumns().some(function (c) { return c.groupIndex >= 0; });
+        if (grouped) {
+            var rows = grid.getVisibleRows().map(function (r) {
+                return r.rowType === "group" ? { __rowType: "group", __level: r.groupIndex, __text: String(r.key[r.key.length - 1]) }
+                    : r.rowType === "data" ? Object.assign({ __rowType: "data" }, row(r.data)) : null;
+            }).filter(Boolean);
+            openPdf("/Pdf/ExportGroupedPdf", { GridTable: title, Headers: headers, Rows: rows, Footer: footer });
+        } else {
+            var items = grid.getDataSource().items();
+            openPdf("/Pdf/ExportRawDataPdf", { GridTable: title, Headers: headers, Data: items.map(function (d) { return row(d); }), Footer: footer });
+        }
+    };
+    window.exportGridToExcelAndOpen = function (grid, title) {
+        var workbook = new ExcelJS.Workbook();
+        var sheet = workbook.addWorksheet((title || "Sheet").substring(0, 31).replace(/[\\\/?*\[\]:]/g, " "));
+        sheet.views = [{ rightToLeft: true }];
+        DevExpress.excelExporter.exportDataGrid({ component: grid, worksheet: sheet }).then(function () {
+            return workbook.xlsx.writeBuffer();
+        }).then(function (buffer) {
+            saveAs(new Blob([buffer], { type: "application/octet-stream" }), (title || "export") + ".xlsx");
+        });
+    };
+})();
