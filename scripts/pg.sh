@@ -14,11 +14,7 @@ mkdir -p .pg && [ "$(id -u)" = 0 ] && chown postgres .pg
 if [ ! -f "$PGDATA/PG_VERSION" ]; then
   "${RUNAS[@]}" "$BIN/initdb" -D "$PGDATA" -U postgres --auth=trust -E UTF8 --locale=C.UTF-8 >/dev/null
 fi
-<<<<<<< HEAD
 if ! "$BIN/pg_isready" -q -h 127.0.0.1 -p 5432 && ! "${RUNAS[@]}" "$BIN/pg_ctl" -D "$PGDATA" status >/dev/null 2>&1; then
-=======
-if ! "${RUNAS[@]}" "$BIN/pg_ctl" -D "$PGDATA" status >/dev/null 2>&1; then
->>>>>>> engine
   "${RUNAS[@]}" "$BIN/pg_ctl" -D "$PGDATA" -l "$PGDATA/server.log" -w \
     -o "-h 127.0.0.1 -p 5432 -k /tmp" start >/dev/null
 fi
