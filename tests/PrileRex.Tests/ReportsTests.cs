@@ -33,10 +33,10 @@ public class ReportsTests(AppFixture app)
 
     static int Bill(int tr, int cus, string date, decimal qty, decimal price)
     {
-        var id = Convert.ToInt32(Session.Sql(@"insert into bills(date_,tr_type,is_back,br_id,cus_id,cash_id,bill_type,comp_id,user_id,r_user_id,curr_id,curr_price,bill_no2,amount)
-            values(@p0::date,@p1,0,1,@p2,1,2,1,1,1,0,1,(select coalesce(max(bill_no2),0)+1 from bills where tr_type=@p1),@p3) returning id", date, tr, cus, qty * price));
-        Session.Sql(@"insert into bill_transactions(bill_id,item_id,unit_id,qty,qty_pr,qty_t,u_val,sls_u_price,cost_price,tax_id,tax_type_id)
-            values(@p0,@p1,1,@p2,@p2,@p2,1,@p3,@p4,2,0)", id, item, qty, tr == 1 ? price : 0m, tr == 1 ? 0m : price);
+        var id = Convert.ToInt32(Session.Sql(@"insert into bills(date_,tr_type,is_back,br_id,cus_id,cash_id,bill_type,comp_id,user_id,r_user_id,curr_id,curr_price,bill_no2,amount,d_amount,tax_amount,cost2,paid_amount)
+            values(@p0::date,@p1,0,1,@p2,1,2,1,1,1,0,1,(select coalesce(max(bill_no2),0)+1 from bills where tr_type=@p1),@p3,0,0,0,0) returning id", date, tr, cus, qty * price));
+        Session.Sql(@"insert into bill_transactions(bill_id,item_id,unit_id,qty,qty_pr,qty_t,u_val,sls_u_price,cost_price,tax_id,tax_type_id,t_val,d_val,u_cost2,tax_per)
+            values(@p0,@p1,1,@p2,@p2,@p2,1,@p3,@p4,2,0,0,0,0,0)", id, item, qty, tr == 1 ? price : 0m, tr == 1 ? 0m : price);
         Session.Sql("update bills set id=id where id=@p0", id);
         return id;
     }
@@ -71,7 +71,7 @@ public class ReportsTests(AppFixture app)
     async Task<string> Pdf(string url)
     {
         var r = await (await Ready()).GetAsync(url);
-        Assert.Equal("application/pdf", r.Content.Headers.ContentType?.MediaType);
+        Assert.True("application/pdf" == r.Content.Headers.ContentType?.MediaType, url + ": " + await r.Content.ReadAsStringAsync());
         return PdfText(await r.Content.ReadAsByteArrayAsync());
     }
 
