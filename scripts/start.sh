@@ -4,6 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 PORT="${PORT:-5000}"
+bash scripts/deps.sh
 bash scripts/pg.sh "$PORT"
 bash scripts/standins.sh
 cd src/PrileRex
