@@ -9,8 +9,14 @@ public class AppFixture : IDisposable
     public static readonly int Port = int.TryParse(Environment.GetEnvironmentVariable("TEST_PORT"), out var p) ? p : 5080;
     public WebApplicationFactory<Program> Factory { get; } = new();
 
+    // Each run begins on an empty database, which the program builds on first use (fun.upgrade_db).
     public AppFixture()
     {
+        using (var c = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Database=postgres;Pooling=false"))
+        {
+            c.Open();
+            new Npgsql.NpgsqlCommand($"drop database if exists \"{Port}\" with (force); create database \"{Port}\"", c).ExecuteNonQuery();
+        }
         Factory.UseKestrel(Port);
         Factory.StartServer();
     }

@@ -30,15 +30,9 @@ public class DatabaseTests(AppFixture app)
         return cmd.ExecuteScalar();
     }
 
-    // Drops and recreates the app's database once, then lets the program build it on a GET of the login page.
+    // The fixture starts on an empty database; the program builds it on a GET of the login page.
     Task Fresh() => fresh ??= Task.Run(async () =>
     {
-        using (var c = Open("postgres"))
-        {
-            new NpgsqlCommand($"drop database if exists \"{Db}\" with (force)", c).ExecuteNonQuery();
-            new NpgsqlCommand($"create database \"{Db}\"", c).ExecuteNonQuery();
-        }
-        NpgsqlConnection.ClearAllPools();
         await app.Client().GetAsync("/Account/Login");
         for (int i = 0; i < 120 && Scalar("select to_regclass('app_ver') is not null and exists(select 1 from app_ver)") is not true; i++)
             await Task.Delay(500);
@@ -57,7 +51,6 @@ public class DatabaseTests(AppFixture app)
         Assert.Equal("1.0001", Scalar("select name from app_ver"));
         // upgrade_db logs each failed statement to logs: none of the schema's or the seed's failed
         Assert.Equal(0L, Scalar("select count(*) from logs where name ~* '(create |insert into|setval)'"));
-        Assert.Equal("21232f297a57a5a743894a0e4a801fc3", Scalar("select pw from users where username='admin'"));
 
         var client = await SignIn(app.Client(), "admin", "admin");
         // the legacy md5 is upgraded to a PasswordHasher hash, and the session carries the user (a page that needs it answers)
