@@ -1,0 +1,1 @@
+// The shell's client script for the Excel import and backup screens.
