@@ -388,7 +388,7 @@ Write(await Component.InvokeAsync("Breadcrumb"));
                  .DataSource(ds => ds.Mvc()
                      .Controller("Currency")
                      .LoadAction("GetDetails")
-                     .LoadParams(new { id = new DevExtreme.AspNet.Mvc.JS("data.id") })
+                     .LoadParams(new { curr_id = new DevExtreme.AspNet.Mvc.JS("data.id") })
                      .InsertAction("InsertDetails")
                      .UpdateAction("UpdateDetails")
                      .DeleteAction("DeleteDetails")

@@ -106,7 +106,7 @@ Write(Html.DevExtreme().DataGrid<unit_item>()
                     .Width("100%")
                     .DataSource(ds => ds.Mvc().Controller("Units")
                     .LoadAction("GetDetails").LoadParams(new {
-                        id = new JS("data.id")
+                        unit_id = new JS("data.id")
                     }).Key("id"))
                     .ShowBorders(true)
                     .ShowColumnLines(true)

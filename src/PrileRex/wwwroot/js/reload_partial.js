@@ -4,10 +4,12 @@
     window.loadPartial = function (url, push, container) {
         if (!url) return;
         var target = $(container || "#spa-content");
-        return $.ajax({ url: url, type: "GET", cache: false, headers: { "X-Requested-With": "XMLHttpRequest" } })
+        // No cache-busting parameter: the Breadcrumb component matches the request URL against the sitemap.
+        return $.ajax({ url: url, type: "GET", headers: { "X-Requested-With": "XMLHttpRequest", "Cache-Control": "no-cache" } })
             .done(function (data, status, xhr) {
                 if (data && data.IsAjaxCall && data.Code === 403) { display_error(data.Message || "غير مصرح"); return; }
                 if (typeof data === "string" && data.indexOf('id="login-form"') >= 0) { window.location = "/Account/Login"; return; }
+                if (!container) clear_error();
                 target.html(data);
                 if (push !== false && !container) history.pushState({ url: url }, "", "/Home/Default?p=" + encodeURIComponent(url));
                 if (!container) localStorage.setItem("last_spa", "/Home/Default?p=" + encodeURIComponent(url));
@@ -16,21 +18,31 @@
     };
     window.spa_link = function (url) { loadPartial(url); return false; };
     window.spa_back = function () { history.back(); };
-    window.addEventListener("popstate", function (e) {
-        if (e.state && e.state.url) loadPartial(e.state.url, false);
-        else loadPartial("/Home/Default", false);
-    });
-    $(document).on("click", "a[data-spa-link]", function (e) {
-        var url = $(this).attr("href") || $(this).data("url");
-        if (!url || url === "#") return;
-        e.preventDefault();
-        loadPartial(url);
-    });
+    // Every partial includes this script again: bind the page's handlers once.
+    if (!window.spa_bound) {
+        window.spa_bound = true;
+        window.addEventListener("popstate", function (e) {
+            if (e.state && e.state.url) loadPartial(e.state.url, false);
+            else loadPartial("/Home/Default", false);
+        });
+        $(document).on("click", "a[data-spa-link]", function (e) {
+            var url = $(this).attr("href") || $(this).data("url");
+            if (!url || url === "#") return;
+            e.preventDefault();
+            loadPartial(url);
+        });
+    }
 
+    // Messages go to the shell's #errorContainer (where the report screens also put their checks), or a toast.
     window.display_error = function (message) {
-        DevExpress.ui.notify({ message: String(message).substring(0, 500), type: "error", displayTime: 4000 });
+        var text = String(message == null ? "" : message);
+        if (/^\s*</.test(text)) { var doc = new DOMParser().parseFromString(text, "text/html"); text = doc.title || doc.body.textContent.trim(); }
+        text = text.substring(0, 500);
+        var box = $("#errorContainer");
+        if (box.length) box.empty().append($("<div class='alert alert-danger py-1 px-2 m-1'>").text(text));
+        else DevExpress.ui.notify({ message: text, type: "error", displayTime: 4000 });
     };
-    window.clear_error = function () { $(".dx-toast-wrapper").remove(); };
+    window.clear_error = function () { $("#errorContainer").empty(); };
 })();
 
 // The grids' export buttons: PDF through the server (Pdf/ExportRawDataPdf, or Pdf/ExportGroupedPdf when grouped), Excel in the browser.
