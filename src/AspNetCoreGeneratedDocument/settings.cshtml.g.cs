@@ -149,7 +149,7 @@ using PrileRex;
         dataType: ""json""
         });
 
-        if (!check_res || check_res.updateAvailable === false) {
+        if (!check_res || check_res.isNewAvailable === false) {
         toast(check_res?.message ?? ""لا يوجد تحديث"", ""warning"", 2000);
         return;
         }

@@ -15,7 +15,7 @@ namespace PrileRex.Controllers
     public class BackupController : mohaseb.ControlBase
     {
         
-        public static string path = @"c:\dbm\backup\";
+        public static string path = DB.fun.get_web_conf3("backup_path");
         private readonly dbcontext _context;
         private readonly IMemoryCache _cache;
         private readonly IBackgroundTaskQueue _taskQueue;
