@@ -1855,7 +1855,7 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 
         public int get_bill_tr_id()
         {
-            int ret_ = int.Parse(excute_query(@"select COALESCE(max(a.id),0)+1   as _id from bills a  "));
+            int ret_ = int.Parse(excute_query(@"select nextval(pg_get_serial_sequence('bills','id'))"));
             return ret_;
         }
 

@@ -33,6 +33,8 @@ builder.Services.AddScoped<UserAuthService>();
 builder.Services.AddScoped<TokenService>();
 builder.Services.AddSingleton<SiteMapService>();
 builder.Services.AddHttpClient("DeployClient");
+builder.Services.AddHttpClient<AuthClientService>();
+builder.Services.AddHttpClient<ZatcaService>();
 
 var app = builder.Build();
 SessionHelper.Configure(app.Services.GetRequiredService<IHttpContextAccessor>());

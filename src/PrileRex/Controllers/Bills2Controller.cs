@@ -564,8 +564,8 @@ namespace PrileRex.Controllers
 
 
 
-                if (model.tr_type == 7 || model.tr_type == 71) { return RedirectToAction("load", new { tr_type = model.tr_type }); }
-                string redirectUrl = Url.Action("edit", new { id = 0, tr_type = model.tr_type });
+                if (model.tr_type == 7 || model.tr_type == 71) { return RedirectToAction("load", new { t = model.tr_type }); }
+                string redirectUrl = Url.Action("edit", new { id = 0, t = model.tr_type });
                 string _restore_bill = get_sys_conf("19");
 
                 return Json(new { redirectUrl, id = model.id == 0 ? billEntity.id : model.id, comp_id = model.comp_id, user_id = model.user_id, tr_type = model.tr_type, bill_no2 = model.bill_no2, _restore_bill });
@@ -845,7 +845,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
             f.excute_query("update bills2 set tran_status=1 where tr_type=71 and id=" + tr_id);
             
            if (out__==true)
-            { return Json(new{ redirectUrl= Url.Action("load", _permissionService.GetResult().CanView==true?"bills":"bills2", new { tr_type=_permissionService.GetResult().CanView==true? 4:71})}); }
+            { return Json(new{ redirectUrl= Url.Action("load", _permissionService.GetResult().CanView==true?"bills":"bills2", new { t=_permissionService.GetResult().CanView==true? 4:71})}); }
 
             return StatusCode(500, " 1-2*** فشلت العملية");
 

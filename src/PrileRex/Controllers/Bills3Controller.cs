@@ -74,6 +74,22 @@ namespace PrileRex.Controllers
             return PartialView("Index");
         } //this  end of Load
 
+        // GET: Bills3/Get — the rows of the list screen (Views/Bills3/Index) for one type, as Bills2/Get does.
+        [HttpGet]
+        public IActionResult Get(DevExtreme.AspNet.Mvc.DataSourceLoadOptions loadOptions, int tr_type)
+        {
+            if (reset_sessions_info()) { return redirect_login(); }
+            if (!(new[] { 41, 42 }).Contains(tr_type)) { return NotFound(); }
+            ExternalService.VerifyPermission(_permissionService, tr_type);
+            if (!_permissionService.GetResult().CanView) { return redirect_forbid(); }
+            var user_ = ExternalService.get_user_info();
+            var query = _context.bills3s.AsNoTracking()
+                .Where(b => b.tr_type == tr_type && PgFuncs.check_user(b.r_user_id ?? user_.user_id, user_.user_id) && b.comp_id == user_.comp_id)
+                .OrderByDescending(b => b.id)
+                .Select(b => new { b.id, b.bill_no2, b.date_, b.tr_type, item_name = b.item.name, unit_name = b.unit.name, b.qty, b.amount, b.order_id, status_name = b.statusNavigation.name, br_name = b.br.name, b.remarks });
+            return Json(DevExtreme.AspNet.Data.DataSourceLoader.Load(query, loadOptions));
+        }
+
 
 
 

@@ -313,7 +313,7 @@ namespace PrileRex.Controllers
             {
                 return NotFound();
             }
-            var url = Url.Action("Edit", "Bills", new { id = order.id,tr_type = tr_type});
+            var url = Url.Action("Edit", "Bills", new { id = order.id,t = tr_type});
             return Json(new
             {
                 state = url

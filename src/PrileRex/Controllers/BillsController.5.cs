@@ -216,7 +216,7 @@ namespace PrileRex.Controllers
 
             await _context.SaveChangesAsync();
 
-            return Json(new { redirectUrl = Url.Action(nameof(Edit), "Bills", new { tr_type = tr_type_, id = 0 }) });
+            return Json(new { redirectUrl = Url.Action(nameof(Edit), "Bills", new { t = tr_type_, id = 0 }) });
         }
 
         [Microsoft.AspNetCore.Mvc.HttpGet]

@@ -262,12 +262,12 @@ namespace PrileRex.Controllers
                 {
                     if (billEntity.z_status == 0)
                     {
-                        return Json(new { url = Url.Action("Edit", "Bills", new { id = billEntity.id, billEntity.tr_type }) });
+                        return Json(new { url = Url.Action("Edit", "Bills", new { id = billEntity.id, t = billEntity.tr_type }) });
                     }
                 }
                 return Json(new
                 {
-                    url = Url.Action("edit", str_qry, new { id = unit_id_int, tr_type = z_status_ }),
+                    url = Url.Action("edit", str_qry, new { id = unit_id_int, t = z_status_ }),
                     bill_id = model.id == 0 ? billEntity.id : model.id,
                     comp_id = model.comp_id, user_id = model.user_id,
                     tr_type=model.tr_type,
@@ -424,7 +424,7 @@ namespace PrileRex.Controllers
                 return Json(new
                 {
                     success = true,
-                    url = Url.Action("Edit", "Bills", new { id = id, billEntity.tr_type })
+                    url = Url.Action("Edit", "Bills", new { id = id, t = billEntity.tr_type })
                 });
             } catch (System.Exception ex)
             {
