@@ -1,0 +1,153 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+
+namespace PrileRex.Tests;
+
+// Bills, Bills2 and Bills3 (issue 8), signed in, through the program's routes: the lists, the line entry in items_temp
+// with the totals and tax the actions compute, the lines the actions refuse, a lookup with a search, and the save that
+// the licence gate stops.
+[Collection("app")]
+public class BillsTests(AppFixture app)
+{
+    static int itemA, itemB;
+    static Task<HttpClient>? ready;
+
+    Task<HttpClient> Ready() => ready ??= Task.Run(async () =>
+    {
+        var c = await Session.SignIn(app);
+        Session.Sql("delete from items where name in ('قلم الفواتير','دفتر الفواتير')");
+        itemA = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active) values('قلم الفواتير',1,1,1,1) returning id"));
+        itemB = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active) values('دفتر الفواتير',1,1,1,1) returning id"));
+        Session.Sql("insert into unit_item(item_id,unit_id,u_val) select @p0,1,1 where not exists(select 1 from unit_item where item_id=@p0)", itemA);
+        Session.Sql("insert into unit_item(item_id,unit_id,u_val) select @p0,1,1 where not exists(select 1 from unit_item where item_id=@p0)", itemB);
+        return c;
+    });
+
+    static HttpRequestMessage Xhr(HttpMethod m, string url, HttpContent? body = null)
+    {
+        var r = new HttpRequestMessage(m, url) { Content = body };
+        r.Headers.Add("X-Requested-With", "XMLHttpRequest");
+        return r;
+    }
+
+    // A line as the editor's script sends it (bills.js bill_dto).
+    static object Line(int tr, int? item, decimal qty, decimal price, int? no = null) => new
+    {
+        no_ = no, item_id = item, unit_id = 1, qty, item_price = price, item_total = qty * price, tax_id = 1,
+        tr_type = tr, bill_tr_type = tr, bill_date = DateTime.Today.ToString("yyyy-MM-dd"), bill_curr_id = "0", bill_br_id = "1",
+        bill_is_back = 0, bill_b_tr_id = 0, bill_curr_price = 0m, bill_id = 0, bill_adj_id = 0
+    };
+
+    static async Task<JsonElement[]> Lines(HttpClient c, int tr)
+    {
+        var j = await c.GetFromJsonAsync<JsonElement>($"/Bills/GetItems?tr_type={tr}&curr_price=0&bill_id=0&b_tr_id=0");
+        return j.GetProperty("data").EnumerateArray().ToArray();
+    }
+
+    [Fact]
+    public async Task Each_document_type_lists_its_documents_and_opens_its_editor()
+    {
+        var c = await Ready();
+        foreach (var (ctrl, t) in new[] { ("Bills", 1), ("Bills", 2), ("Bills2", 7), ("Bills3", 41), ("Bills3", 42) })
+        {
+            var page = await c.SendAsync(Xhr(HttpMethod.Get, $"/{ctrl}/Load?t={t}"));
+            var html = await page.Content.ReadAsStringAsync();
+            Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+            Assert.Contains("bills_list", html);
+            Assert.Contains($"/{ctrl}/Edit/0?t={t}", html);
+            var data = await c.GetFromJsonAsync<JsonElement>($"/{ctrl}/Get?tr_type={t}");
+            Assert.True(data.TryGetProperty("data", out _));
+            var edit = await c.SendAsync(Xhr(HttpMethod.Get, $"/{ctrl}/Edit/0?t={t}"));
+            Assert.Equal(HttpStatusCode.OK, edit.StatusCode);
+            Assert.Contains("billForm", await edit.Content.ReadAsStringAsync());
+        }
+        // a saved purchase shows in its list
+        var id = Convert.ToInt32(Session.Sql(@"insert into bills(date_,tr_type,is_back,br_id,cash_id,bill_type,comp_id,user_id,r_user_id,curr_id,curr_price,bill_no2,amount)
+            values(current_date,2,0,1,1,1,1,1,1,0,1,9901,55) returning id"));
+        var list = await c.GetFromJsonAsync<JsonElement>("/Bills/Get?tr_type=2");
+        Assert.Contains(list.GetProperty("data").EnumerateArray(), b => b.GetProperty("id").GetInt32() == id && b.GetProperty("amount").GetDecimal() == 55);
+        Session.Sql("delete from bills where id=@p0", id);
+    }
+
+    [Fact]
+    public async Task Lines_are_added_changed_and_removed_with_their_totals_and_tax()
+    {
+        var c = await Ready();
+        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=2"));
+        Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/InsertItem", Line(2, itemA, 3, 10))).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/InsertItem", Line(2, itemB, 2, 5))).StatusCode);
+        var rows = await Lines(c, 2);
+        Assert.Equal(2, rows.Length);
+        var a = rows.Single(r => r.GetProperty("item_id").GetInt32() == itemA);
+        Assert.Equal(30m, a.GetProperty("item_total").GetDecimal());
+        Assert.Equal(4.5m, a.GetProperty("t_val").GetDecimal());       // tax 1: 15 %
+        Assert.Equal(1.5m, rows.Single(r => r.GetProperty("item_id").GetInt32() == itemB).GetProperty("t_val").GetDecimal());
+
+        var noA = a.GetProperty("no_").GetInt32();
+        Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/UpdateItem", Line(2, itemA, 4, 10, noA))).StatusCode);
+        var noB = rows.Single(r => r.GetProperty("item_id").GetInt32() == itemB).GetProperty("no_").GetInt32();
+        Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/DeleteItem", new { id = noB, tr_type = 2, p_id = 0 })).StatusCode);
+        rows = await Lines(c, 2);
+        var only = Assert.Single(rows);
+        Assert.Equal(40m, only.GetProperty("item_total").GetDecimal());
+        Assert.Equal(6m, only.GetProperty("t_val").GetDecimal());
+
+        // the header's discount (type 1: an amount) is spread over the lines
+        var r2 = await c.PostAsync("/Bills/UpdateBillTotal", new FormUrlEncodedContent(new Dictionary<string, string>
+            { ["d_val_"] = "4", ["cost2_"] = "0", ["curr_id_"] = "0", ["discount_id_"] = "1", ["bill_no_"] = "0" }));
+        Assert.Equal(HttpStatusCode.OK, r2.StatusCode);
+        Assert.Equal(4m, (await Lines(c, 2)).Single().GetProperty("d_val").GetDecimal());
+    }
+
+    [Fact]
+    public async Task The_actions_refuse_a_line_without_item_or_quantity_or_beyond_the_stock()
+    {
+        var c = await Ready();
+        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=1"));
+        async Task<string> Refused(object line)
+        {
+            var r = await c.PostAsJsonAsync("/Bills/InsertItem", line);
+            Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
+            return (await r.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("error_mess").GetString()!;
+        }
+        Assert.Equal("Invalid Item.", await Refused(Line(1, null, 1, 10)));
+        Assert.Equal("Quantity must be greater than 0.", await Refused(Line(1, itemA, 0, 10)));
+        Assert.Contains("الكمية المتاحة", await Refused(Line(1, itemA, 3, 10)));   // a sale of an item with no stock
+        Assert.Empty(await Lines(c, 1));
+    }
+
+    [Fact]
+    public async Task A_lookup_answers_a_search()
+    {
+        var c = await Ready();
+        var search = Uri.EscapeDataString("[\"name\",\"contains\",\"دفتر الفواتير\"]");   // as a select box's search sends it
+        var j = await c.GetFromJsonAsync<JsonElement>("/Bills/LoadItems?filter=" + search);
+        var found = j.GetProperty("data").EnumerateArray().ToArray();
+        Assert.Contains(found, i => i.GetProperty("id").GetInt32() == itemB);
+        Assert.DoesNotContain(found, i => i.GetProperty("id").GetInt32() == itemA);
+        var units = await c.GetFromJsonAsync<JsonElement>($"/Bills/LoadUnitsByItem?itemId={itemA}");
+        Assert.Equal(1, units.EnumerateArray().Single().GetProperty("id").GetInt32());
+    }
+
+    [Fact]
+    public async Task A_save_ends_on_the_activation_screen()
+    {
+        var c = await Ready();
+        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=2"));
+        var form = new Dictionary<string, string>
+        {
+            ["id"] = "0", ["tr_type"] = "2", ["comp_id"] = "1", ["user_id"] = "1", ["bill_no2"] = "1", ["date_"] = DateTime.Today.ToString("yyyy-MM-dd"),
+            ["br_id"] = "1", ["curr_id"] = "0", ["bill_type"] = "1", ["cash_id"] = "1", ["is_back"] = "0", ["BillTransactionsJson"] = "[]"
+        };
+        var before = Convert.ToInt64(Session.Sql("select count(*) from bills"));
+        foreach (var ctrl in new[] { "Bills", "Bills2", "Bills3" })
+        {
+            form["tr_type"] = ctrl == "Bills" ? "2" : ctrl == "Bills2" ? "7" : "41";
+            var r = await c.SendAsync(Xhr(HttpMethod.Post, $"/{ctrl}/Edit", new FormUrlEncodedContent(form)));
+            Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
+            Assert.Equal("/Users/activation", r.Headers.Location!.OriginalString);
+        }
+        Assert.Equal(before, Convert.ToInt64(Session.Sql("select count(*) from bills")));
+    }
+}
