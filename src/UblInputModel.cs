@@ -86,7 +86,7 @@ public class UblInputModel
             tax_amount = decimal.Parse(dt.Rows[0]["tax_amount"].ToString());
             tax_per = decimal.Parse(dt.Rows[0]["tax_per"].ToString());
             bill_amount = decimal.Parse(dt.Rows[0]["tot_amount"].ToString()) - decimal.Parse(dt.Rows[0]["tax_amount"].ToString()) + decimal.Parse(dt.Rows[0]["d_amount"].ToString());
-            path_folder = Path.Combine(EnvironmentHelper._env.ContentRootPath, $"UploadFiles\\");
+            path_folder = Path.Combine(EnvironmentHelper._env.ContentRootPath, $"UploadFiles/");
         }
         catch (Exception ex)
         {

@@ -23,7 +23,16 @@ builder.Services.AddDistributedMemoryCache();
 builder.Services.AddSession();
 builder.Services.AddHttpContextAccessor();
 builder.Services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme)
-    .AddCookie(o => { o.LoginPath = "/Account/Login"; o.AccessDeniedPath = "/Account/AccessDenied"; });
+    .AddCookie(o => { o.LoginPath = "/Account/Login"; o.AccessDeniedPath = "/Account/AccessDenied"; })
+    // The e-invoicing settings page learns the user's e-mail through Google sign-in (ZatcaSettings/GoogleLogin);
+    // its client and endpoints are settings (here the sign-in stand-in).
+    .AddGoogle(o =>
+    {
+        var g = builder.Configuration.GetSection("AppSettings:Google");
+        o.ClientId = g["ClientId"]!; o.ClientSecret = g["ClientSecret"]!;
+        o.AuthorizationEndpoint = g["AuthorizationEndpoint"]!; o.TokenEndpoint = g["TokenEndpoint"]!; o.UserInformationEndpoint = g["UserInformationEndpoint"]!;
+        o.CorrelationCookie.SameSite = SameSiteMode.Lax; o.CorrelationCookie.SecurePolicy = CookieSecurePolicy.SameAsRequest;
+    });
 builder.Services.AddSingleton<IBackgroundTaskQueue, BackgroundTaskQueue>();
 builder.Services.AddHostedService<QueuedHostedService>();
 builder.Services.AddScoped<IPermissionService, PermissionService>();
@@ -33,6 +42,8 @@ builder.Services.AddScoped<UserAuthService>();
 builder.Services.AddScoped<TokenService>();
 builder.Services.AddSingleton<SiteMapService>();
 builder.Services.AddHttpClient("DeployClient");
+builder.Services.AddHttpClient<AuthClientService>();
+builder.Services.AddHttpClient<ZatcaService>();
 
 var app = builder.Build();
 SessionHelper.Configure(app.Services.GetRequiredService<IHttpContextAccessor>());

@@ -12,6 +12,8 @@ public class AppFixture : IDisposable
     // Each run begins on an empty database, which the program builds on first use (fun.upgrade_db).
     public AppFixture()
     {
+        // as Program.cs does, before this process's first Npgsql use (which fixes the timestamp behaviour for the process)
+        AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
         using (var c = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Database=postgres;Pooling=false"))
         {
             c.Open();

@@ -424,7 +424,7 @@ namespace PrileRex.Controllers
                 return Json(new
                 {
                     success = true,
-                    url = Url.Action("Edit", "Bills", new { id = id, billEntity.tr_type })
+                    url = Url.Action("Edit", "Bills", new { id = id, t = billEntity.tr_type })
                 });
             } catch (System.Exception ex)
             {

@@ -138,7 +138,7 @@ namespace PrileRex.Controllers
                 var user_ = ExternalService.get_user_info();
 
                 var c = await _db.companies
-                    .FirstAsync(x => x.id == user_.user_id, ct);
+                    .FirstAsync(x => x.id == user_.comp_id, ct);
 
                 c.org_name = model.OrganizationName;
                 c.taxer_id = onboardingResponse.taxpayerId;
@@ -458,7 +458,9 @@ namespace PrileRex.Controllers
             return Json(new
             {
                 success = deviceInfo != null,
-                data = deviceInfo
+                data = deviceInfo,
+                exists = deviceInfo != null,
+                device = deviceInfo
             });
         }
 

@@ -36,8 +36,9 @@ namespace PrileRex.Models
 
     public class ZatcaConnectionConfigVm
     {
-        public string Device_id { get; set; }
-        public string Email { get; set; }
+        // Filled by ZatcaService from the request's device, not posted by the form.
+        public string? Device_id { get; set; }
+        public string? Email { get; set; }
         
         [Required]
         public int? BranchId { get; set; }

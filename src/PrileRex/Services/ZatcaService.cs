@@ -416,7 +416,7 @@ namespace PrileRex.Services
                 {
                     try
                     {
-                        UblInputModel.CopyXmlFiles(@Path.Combine(this._env.ContentRootPath, "UploadFiles\\"), path_folder);
+                        UblInputModel.CopyXmlFiles(@Path.Combine(this._env.ContentRootPath, "UploadFiles/"), path_folder);
 
                     }
                     catch (Exception ex)

@@ -10,12 +10,14 @@ namespace PrileRex.App_Code.Auth
 
         public static string GetOrCreateDeviceId(HttpContext context)
         {
-            var id = context.Request.Cookies[DeviceCookie];
+            // a cookie made earlier in this request (not yet sent back) counts too
+            var id = context.Request.Cookies[DeviceCookie] ?? context.Items[DeviceCookie] as string;
             if (string.IsNullOrEmpty(id))
             {
                 id = Guid.NewGuid().ToString();
                 context.Response.Cookies.Append(DeviceCookie, id, new CookieOptions { Expires = DateTimeOffset.UtcNow.AddYears(10), HttpOnly = true, IsEssential = true });
             }
+            context.Items[DeviceCookie] = id;
             context.Session.SetString("device_id", id);
             return id;
         }
