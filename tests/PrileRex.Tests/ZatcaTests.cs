@@ -32,7 +32,6 @@ public class ZatcaTests(AppFixture app)
         {
             if (item == 0)
             {
-                Session.Sql("update sys_conf set value_='1' where id=18");
                 Session.Sql("insert into branches(id,name,comp_id,is_active,param1) values(2,'فرع الربط',1,1,'0'),(3,'فرع الإرسال',1,1,'0') on conflict do nothing");
                 Session.Sql("insert into customers(id,comp_id,name,acc_p_id,is_active) values(@p0,1,'عميل نقدي',123,1) on conflict do nothing", Cus);
                 Session.Sql("insert into items(name,comp_id,unit_id,is_active,barcode) values('صنف الفوترة',1,1,1,'930100')");
@@ -160,7 +159,11 @@ public class ZatcaTests(AppFixture app)
     {
         var c = await Ready();
         var bill = Bill(1);
-        var pdf = await c.GetAsync($"/Pdf/GenerateInvoice?p_tr_id={bill}&comp_id=1&user_id=1&tr_type=1&bill_no2=1");
+        // with e-invoicing on (system setting 18), as a Saudi company has it
+        Session.Sql("update sys_conf set value_='1' where id=18");
+        HttpResponseMessage pdf;
+        try { pdf = await c.GetAsync($"/Pdf/GenerateInvoice?p_tr_id={bill}&comp_id=1&user_id=1&tr_type=1&bill_no2=1"); }
+        finally { Session.Sql("update sys_conf set value_='0' where id=18"); }
         Assert.Equal(HttpStatusCode.OK, pdf.StatusCode);
         Assert.Equal("application/pdf", pdf.Content.Headers.ContentType?.MediaType);
 
