@@ -89,6 +89,11 @@ public class ReportsTests(AppFixture app)
         // other reports 16: totals per account
         var tot = await Post("/Reports/GetGridData", new { id = 16, f_date = "%", t_date = "%" });
         Assert.Equal(50m, N(tot.Single(r => r.GetProperty("id").GetInt32() == Cus), "net_bal"));
+        // as the screens send them: no currency chosen (null), empty item, branch … ("")
+        rows = await Post("/Reports/GetAccountDetails", new { searchValue = (string?)null, cus_details_id = Cus, curr_id = (int?)null, f_date = "%", t_date = "%", report_id = 1, cus_name = "" });
+        Assert.Equal(50m, N(rows.Last(), "bal_r"));
+        tot = await Post("/Reports/GetGridData", new { f_date = "%", t_date = "%", id = 16, t = "0", item_id = "", br_id = "", cus_id = "", curr_id = "", unit_id = "", end_date = "", cus_name = "" });
+        Assert.Equal(50m, N(tot.Single(r => r.GetProperty("id").GetInt32() == Cus), "net_bal"));
     }
 
     [Fact]
@@ -104,8 +109,8 @@ public class ReportsTests(AppFixture app)
         Assert.Contains(inc, r => r.GetProperty("id").GetInt32() == -26 && N(r, "cr_l") >= 32m);
         var sheet = JsonDocument.Parse(await c.GetStringAsync("/Reports/GetBalanceSheet?f_date=%25&t_date=%25")).RootElement[0];
         decimal Sum(string side) => sheet.GetProperty(side).EnumerateArray().Where(r => r.GetProperty("f3").GetInt32() == 1).Sum(r => N(r, "f2"));
-        Assert.Equal(Sum("Assets"), Sum("Liabilities"));
-        Assert.Contains(sheet.GetProperty("Liabilities").EnumerateArray(), r => r.GetProperty("id").GetString() == "21999");
+        Assert.Equal(Sum("assets"), Sum("liabilities"));
+        Assert.Contains(sheet.GetProperty("liabilities").EnumerateArray(), r => r.GetProperty("id").GetString() == "21999");
     }
 
     [Fact]
@@ -149,11 +154,13 @@ public class ReportsTests(AppFixture app)
         var st = await Pdf($"/Pdf/GenerateAccount?report_id=1&cus_details_id={Cus}&f_date=%25&t_date=%25&curr_id=-1");
         Assert.Contains("50", st);
         Assert.Contains("77", st);
+        // the balance sheet's print button, on the screen that has just rebuilt the cost ledger (as a bill's save does)
+        await c.GetStringAsync("/Reports/GetBalanceSheet?f_date=%25&t_date=%25");
         Assert.Contains("88", await Pdf("/Pdf/GenerateDataTable?report_id=1&f_date=%25&t_date=%25"));
         Assert.Contains("900100", await Pdf($"/Pdf/GenerateBarcodeA4?item_id={item}"));
         Assert.True((await c.GetAsync($"/Pdf/GenerateBarcodeThermal?item_id={item}")).IsSuccessStatusCode);
         var grid = await c.PostAsJsonAsync("/Pdf/ExportRawDataPdf", new { GridTable = "تصدير", Headers = new[] { new { DataField = "a", Caption = "الحساب", Visible = true } },
             Data = new[] { new Dictionary<string, object> { ["a"] = "12345" } }, Footer = new[] { "12345" } });
-        Assert.Contains("12345", PdfText(await grid.Content.ReadAsByteArrayAsync()));
+        Assert.Contains("12,345", PdfText(await grid.Content.ReadAsByteArrayAsync()));   // numbers print with thousands separators
     }
 }

@@ -218,11 +218,11 @@ else (select b.name from account_tree b where b.id = _id::bigint  and b.comp_id=
         {
             new
                 {
-                    Id = 1,
+                    id = 1,
                     Name = "الأصول",
                     Name2 = "الإلتزامات",
-                    Assets = Records.ToList(),
-                    Liabilities = Records2.ToList()
+                    assets = Records.ToList(),
+                    liabilities = Records2.ToList()
                 }
             };
 

@@ -4,6 +4,8 @@ using System.Text.Json.Serialization;
 using DevExtreme.AspNet.Data;
 namespace PrileRex.Models
 {
+    // The statement screen sends null for a currency not chosen: curr_id keeps its default.
+    [Newtonsoft.Json.JsonObject(ItemNullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
     public class AccountReportRequest
     {
         public int cus_details_id { get; set; }

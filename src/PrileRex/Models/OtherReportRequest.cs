@@ -4,6 +4,8 @@ using System.Text.Json.Serialization;
 
 namespace PrileRex.Models;
 
+// The report screens send an empty string or null for a value not chosen (item, branch, currency …): those keep their defaults.
+[Newtonsoft.Json.JsonObject(ItemNullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
 public class OtherReportRequest
 {
     public int id {get;set;}

@@ -1,1 +1,129 @@
 // The shell's client script for the report screens.
+(function () {
+    function toNumber(v) {
+        if (v && typeof v === "object") v = v.value;
+        var n = typeof v === "number" ? v : parseFloat(String(v == null ? "" : v).replace(/,/g, ""));
+        return isNaN(n) ? null : n;
+    }
+    function format(v, fixed) {
+        var n = toNumber(v);
+        if (n === null) return "";
+        return n.toLocaleString("en-US", { minimumFractionDigits: fixed ? 2 : 0, maximumFractionDigits: 2 });
+    }
+
+    // Summaries: a total with two decimals (trial balance, balance sheet) and a grid's sum (customizeText of a total item).
+    window.num_format_fix_2 = function (v) { return format(v, true); };
+    window.num_format_sum = function (e) { return format(e, false); };
+
+    // A report's title with its date range, as the server's get_header writes it.
+    window.get_header = function (name, f_date, t_date) {
+        var s = name || "";
+        if (f_date && f_date !== "%") s += " من تاريخ " + f_date;
+        if (t_date && t_date !== "%") s += " إلى تاريخ " + t_date;
+        return s;
+    };
+
+    // Item balances: the quantity in red when it is below zero.
+    window.balanceCellTemplate = function (container, options) {
+        var n = toNumber(options.value);
+        $("<span>").text(options.text != null ? options.text : format(n)).css("color", n !== null && n < 0 ? "red" : "")
+            .appendTo(container);
+    };
+
+    // The dashboard checks under a report: items whose stock went below zero, and a stock account that differs from the
+    // item balances (Reports/get_br_account_diff), with a link that repairs the branch accounts (add_click_confirm).
+    window.checkAccounts = function (container) {
+        if (!container) return;
+        $.post("/Reports/Negative_items_balance_cnt").done(function (cnt) {
+            if (parseInt(cnt, 10) > 0)
+                $(container).append($("<div class='text-danger'>").text("أصناف رصيدها سالب في بعض الحركات : " + cnt));
+        });
+        $.post("/Reports/get_br_account_diff").done(function (diff) {
+            var n = toNumber(diff);
+            if (n !== null && Math.abs(n) >= 1)
+                $(container).append($("<div class='text-danger'>").text("فرق بين حساب المخزون وأرصدة الأصناف : " + format(n, true) + " ")
+                    .append($("<a href='javascript:void(0)' class='fix-br-accounts'>").text("إصلاح")));
+        });
+    };
+    window.add_click_confirm = function (container, e) {
+        if (!container) return;
+        $(container).off("click.fix").on("click.fix", "a.fix-br-accounts", function () {
+            DevExpress.ui.dialog.confirm("إصلاح حسابات المخزون للفروع؟", "تأكيد").done(function (ok) {
+                if (!ok) return;
+                $.get("/Reports/fix_br_accounts").done(function () {
+                    $(container).empty();
+                    if (e && e.component) e.component.refresh();
+                }).fail(function (xhr) { display_error(xhr.responseText || xhr.statusText); });
+            });
+        });
+    };
+
+    // Moves a grid's search box to the front of its toolbar.
+    window.change_search_location = function (e) {
+        var items = e.toolbarOptions.items;
+        var i = items.findIndex(function (x) { return x.name === "searchPanel"; });
+        if (i >= 0) { var s = items.splice(i, 1)[0]; s.location = "before"; items.unshift(s); }
+    };
+
+    // The custom summaries of the other reports: the sums of the selected rows (report 9); diffSummary* are filled by onContentReady.
+    if (typeof window.bill_summary_combined !== "function") {
+        window.bill_summary_combined = function (options) {
+            var field = { SelectedRowsSummary: "amount", SelectedRowsSummary_net: "net_total" }[options.name];
+            if (!field) return;
+            if (options.summaryProcess === "start") options.totalValue = 0;
+            else if (options.summaryProcess === "calculate") {
+                var grid = options.component, sel = grid.getSelectedRowKeys();
+                if (!sel.length || grid.isRowSelected(options.value)) options.totalValue += toNumber(options.value[field]) || 0;
+            } else if (options.summaryProcess === "finalize") options.totalValue = format(options.totalValue, true);
+        };
+    }
+
+    // Keeps a report's toolbar values (dates, account …) per screen for the session, so a report reopens as it was left.
+    window.GridToolbarState = {
+        key: function (gridId) { return "toolbar_" + gridId + "_" + (history.state && history.state.url || location.search); },
+        save: function (gridId, items) {
+            var values = {};
+            items.forEach(function (it) {
+                var el = $("#" + it.id);
+                var w = el.length && el[it.type] ? el[it.type]("instance") : null;
+                if (w) values[it.id] = w.option("value");
+            });
+            sessionStorage.setItem(this.key(gridId), JSON.stringify(values));
+        },
+        restore: function (gridId, items) {
+            var s = sessionStorage.getItem(this.key(gridId));
+            if (!s) return false;
+            var values = JSON.parse(s);
+            items.forEach(function (it) {
+                var el = $("#" + it.id);
+                var w = el.length && el[it.type] ? el[it.type]("instance") : null;
+                if (w && values[it.id] != null) w.option("value", it.type === "dxDateBox" ? new Date(values[it.id]) : values[it.id]);
+            });
+            return true;
+        }
+    };
+
+    // Shared helpers that the shell's shared.js is to hold; defined here only until it does.
+    if (typeof window.num_format !== "function") window.num_format = function (e) { return format(e, false); };
+    if (typeof window.num_format2 !== "function") window.num_format2 = function (v) { return format(v, false); };
+    if (typeof window.getDateBoxValueAsLocalString !== "function") {
+        window.getDateBoxValueAsLocalString = function (id) {
+            var el = $("#" + id), w = el.length && el.dxDateBox ? el.dxDateBox("instance") : null;
+            var d = w ? w.option("value") : null;
+            if (!d) return "%";
+            d = new Date(d);
+            return d.getFullYear() + "-" + String(d.getMonth() + 1).padStart(2, "0") + "-" + String(d.getDate()).padStart(2, "0");
+        };
+    }
+    if (typeof window.validateDates !== "function") {
+        window.validateDates = function () {
+            var f = getDateBoxValueAsLocalString("f_date"), t = getDateBoxValueAsLocalString("t_date");
+            if (f !== "%" && t !== "%" && f > t) { display_error("تاريخ البداية بعد تاريخ النهاية"); return false; }
+            return true;
+        };
+    }
+    if (typeof window.billNoTemplate !== "function") {
+        window.billNoTemplate = function (container, options) { $(container).text(options.value == null ? "" : options.value); };
+    }
+    if (typeof window.onSelectBoxInit !== "function") window.onSelectBoxInit = function () { };
+})();
