@@ -536,17 +536,6 @@
             .fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
     };
 
-    // E-invoice: 0 downloads the bill's XML, 1 and 2 submit it (Bills/zatca_submit).
-    window.zatca_action = function (kind) {
-        var d = bill_data();
-        if (!d.id) return;
-        if (kind === 0) { window.open("/Bills/DownloadById/" + d.id + "?t=" + bill_tr_type(), "_blank"); return; }
-        bill_post("/Bills/zatca_submit", d.id).done(function (r) {
-            DevExpress.ui.notify({ message: (r && (r.message || r.status)) || "تم الإرسال", type: "info", displayTime: 3000 });
-            if (r && r.url) loadPartial(r.url, false);
-        }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
-    };
-
     // The bill's postings (Bills/GetTransactions) in a popup.
     window.showBillTransactionsPopup = function () {
         var d = bill_data();

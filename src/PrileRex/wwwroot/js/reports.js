@@ -11,18 +11,6 @@
         return n.toLocaleString("en-US", { minimumFractionDigits: fixed ? 2 : 0, maximumFractionDigits: 2 });
     }
 
-    // Summaries: a total with two decimals (trial balance, balance sheet) and a grid's sum (customizeText of a total item).
-    window.num_format_fix_2 = function (v) { return format(v, true); };
-    window.num_format_sum = function (e) { return format(e, false); };
-
-    // A report's title with its date range, as the server's get_header writes it.
-    window.get_header = function (name, f_date, t_date) {
-        var s = name || "";
-        if (f_date && f_date !== "%") s += " من تاريخ " + f_date;
-        if (t_date && t_date !== "%") s += " إلى تاريخ " + t_date;
-        return s;
-    };
-
     // Item balances: the quantity in red when it is below zero.
     window.balanceCellTemplate = function (container, options) {
         var n = toNumber(options.value);
@@ -78,52 +66,4 @@
         };
     }
 
-    // Keeps a report's toolbar values (dates, account …) per screen for the session, so a report reopens as it was left.
-    window.GridToolbarState = {
-        key: function (gridId) { return "toolbar_" + gridId + "_" + (history.state && history.state.url || location.search); },
-        save: function (gridId, items) {
-            var values = {};
-            items.forEach(function (it) {
-                var el = $("#" + it.id);
-                var w = el.length && el[it.type] ? el[it.type]("instance") : null;
-                if (w) values[it.id] = w.option("value");
-            });
-            sessionStorage.setItem(this.key(gridId), JSON.stringify(values));
-        },
-        restore: function (gridId, items) {
-            var s = sessionStorage.getItem(this.key(gridId));
-            if (!s) return false;
-            var values = JSON.parse(s);
-            items.forEach(function (it) {
-                var el = $("#" + it.id);
-                var w = el.length && el[it.type] ? el[it.type]("instance") : null;
-                if (w && values[it.id] != null) w.option("value", it.type === "dxDateBox" ? new Date(values[it.id]) : values[it.id]);
-            });
-            return true;
-        }
-    };
-
-    // Shared helpers that the shell's shared.js is to hold; defined here only until it does.
-    if (typeof window.num_format !== "function") window.num_format = function (e) { return format(e, false); };
-    if (typeof window.num_format2 !== "function") window.num_format2 = function (v) { return format(v, false); };
-    if (typeof window.getDateBoxValueAsLocalString !== "function") {
-        window.getDateBoxValueAsLocalString = function (id) {
-            var el = $("#" + id), w = el.length && el.dxDateBox ? el.dxDateBox("instance") : null;
-            var d = w ? w.option("value") : null;
-            if (!d) return "%";
-            d = new Date(d);
-            return d.getFullYear() + "-" + String(d.getMonth() + 1).padStart(2, "0") + "-" + String(d.getDate()).padStart(2, "0");
-        };
-    }
-    if (typeof window.validateDates !== "function") {
-        window.validateDates = function () {
-            var f = getDateBoxValueAsLocalString("f_date"), t = getDateBoxValueAsLocalString("t_date");
-            if (f !== "%" && t !== "%" && f > t) { display_error("تاريخ البداية بعد تاريخ النهاية"); return false; }
-            return true;
-        };
-    }
-    if (typeof window.billNoTemplate !== "function") {
-        window.billNoTemplate = function (container, options) { $(container).text(options.value == null ? "" : options.value); };
-    }
-    if (typeof window.onSelectBoxInit !== "function") window.onSelectBoxInit = function () { };
 })();
