@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
 using Npgsql;
 
 namespace PrileRex.Tests;
@@ -6,7 +9,7 @@ namespace PrileRex.Tests;
 // writes them, and the tests read what the triggers and functions make of them. The database "engine_<port>" is
 // built through the program's own fun.upgrade_db.
 [Collection("app")]
-public class EngineTests
+public class EngineTests(AppFixture app)
 {
     static readonly string Db = "engine_" + AppFixture.Port;
     static readonly Lazy<bool> ready = new(() =>
@@ -144,5 +147,117 @@ public class EngineTests
         Q("delete from bills where id=@p0", sale);
         Assert.Equal(0m, Debits(sale));
         Assert.Equal(20m, Qty(0, "2025-05-03"));
+    }
+
+    // A design (41) or production order (42) as Bills3Controller.Edit saves it: the header (unit 1, bill_no "0"), then
+    // its lines (qty, qty_t and qty_pr alike, cost per base unit). sql runs on the database at hand.
+    static int Bills3(Func<string, object[], object?> sql, int tr, int br, int br1, int item, decimal qty, decimal c1, decimal c2, decimal c3,
+        int order, params (int item, decimal qty, decimal cost)[] lines)
+    {
+        var id = Convert.ToInt32(sql(@"insert into bills3(bill_no2,tr_type,comp_id,user_id,r_user_id,date_,bill_no,is_back,br_id,bill_type,curr_id,cash_id,
+            discount_id,d_val,adj_id,cost1,cost2,cost3,cost_t,br_id1,br_id2,br_id3,cost1_id,cost2_id,cost3_id,qty,qty_p,qty_t,item_id,unit_id,base_unit,u_val,
+            order_id,status,remarks)
+            values((select coalesce(max(bill_no2),0)+1 from bills3 where tr_type=@p0),@p0,1,1,1,current_date,'0',0,@p1,1,0,1,1,0,0,@p2,@p3,@p4,@p2+@p3+@p4,
+            @p5,-2,0,-21,-22,-23,@p6,0,0,@p7,1,1,1,@p8,0,'') returning id",
+            new object[] { tr, br, c1, c2, c3, br1, qty, item, order }));
+        foreach (var l in lines)
+            sql(@"insert into bill_transactions3(bill_id,item_id,unit_id,qty,qty_t,qty_pr,u_val,base_unit,cost_price,sls_u_price)
+                values(@p0,@p1,1,@p2,@p2,@p2,1,1,@p3,0)", new object[] { id, l.item, l.qty, l.cost });
+        return id;
+    }
+
+    // Bills3/AddItemType's own update: qty made now in qty_t, added to qty_p; the order is done (3) when all is made.
+    static void Produce(int order, decimal q)
+    {
+        Q("update bills3 set qty_t=@p1,qty_p=qty_p+@p1 where tr_type=42 and status=2 and comp_id=1 and id=@p0 and qty-qty_p>=@p1::real", order, q);
+        Q("update bills3 set status=3 where tr_type=42 and status=2 and comp_id=1 and id=@p0 and qty=qty_p", order);
+    }
+
+    static decimal BrDiff() => PrileRex.Services.ExternalService.get_br_account_diff(
+        new DB.fun { conn_string = $"Host=127.0.0.1;Port=5432;Username=postgres;Database={Db};Pooling=false", db_ = Db });
+
+    [Fact]
+    public void Production_order_takes_factor_and_costs_from_its_design_and_producing_posts_the_product_at_the_components_cost()
+    {
+        _ = ready.Value;
+        Q("insert into branches(id,name,comp_id,is_active) values(81,'b81',1,1),(82,'b82',1,1) on conflict do nothing");
+        int p = Item(801), a = Item(802), b = Item(803), other = Item(804), sup = Account(7008, 22);
+        Bill(2, 0, 81, sup, 2, "2025-06-01", a, 10, 4);
+        Bill(2, 0, 81, sup, 2, "2025-06-01", b, 20, 1.5m);
+        Func<string, object[], object?> sql = (s, x) => Q(s, x);
+        int design = Bills3(sql, 41, 1, 1, p, 2, 3, 2, 1, 0, (a, 2, 4), (b, 4, 1.5m));
+
+        // 5 of the product on a design for 2: factor 2.5, costs 2.5 times the design's, the session's lines scaled
+        Assert.Equal(2.5m, N("select factor_qty from get_bills3_42_factor_qty('s-eng',1,1,@p0,1,@p1,5,0,5)", p, design));
+        Assert.Equal("15,7.5,5,2.5", Q("select concat_ws(',',cost_t::float8,cost1::float8,cost2::float8,cost3::float8) from get_bills3_42_factor_qty('s-eng',1,1,@p0,1,@p1,5,0,5)", p, design));
+        Assert.Equal("5:4,10:1.5", Q("select string_agg(qty_t::float8||':'||price::float8,',' order by no_) from items_temp where session_id='s-eng' and user_id=1"));
+        Assert.Equal(0m, N("select factor_qty from get_bills3_42_factor_qty('s-eng',1,1,@p0,1,@p1,5,0,5)", other, design));
+
+        int order = Bills3(sql, 42, 82, 81, p, 5, 7.5m, 5, 2.5m, design, (a, 5, 4), (b, 10, 1.5m));
+        Recalc();
+        decimal d0 = BrDiff();
+        Q("update bills3 set status=1 where status=0 and tr_type=42 and comp_id=1 and id=@p0", order);
+        Assert.Equal(15m, N(@"select sum(case when t_cus_id=b_id then -out_ else ""in""*out_ end) from cus_tr_curr_view where bill_id=@p0 and tr_type=42 and b_id=@p1", order, Inv(82)));
+        Assert.Equal(d0, BrDiff());
+        Q("update bills3 set status=2 where status=1 and tr_type=42 and comp_id=1 and id=@p0", order);
+
+        // 2 made: components 2 A at 4 and 4 B at 1.5 (14) from the store b81 to the workshop b82 and consumed there,
+        // the product received at (14 + 2/5 of 15) / 2 = 10
+        Produce(order, 2);
+        int b211 = Convert.ToInt32(Q("select id from bills where order_id=@p0 and tr_type=211", order));
+        Assert.Equal("82:2:10", Q("select b.br_id||':'||l.qty_pr::float8||':'||l.cost_price::float8 from bills b join bill_transactions l on l.bill_id=b.id where b.id=@p0 and l.item_id=@p1", b211, p));
+        int b31 = Convert.ToInt32(Q("select id from bills where order_id=@p0 and tr_type=31 and br_id=81 and to_br_id=82", order));
+        Assert.Equal(1, Convert.ToInt32(Q("select count(*) from bills where order_id=@p0 and tr_type=4 and adj_id=-1 and br_id=82", order)));
+        Assert.Equal("2|0|2", Q("select qty_p::float8||'|'||qty_t::float8||'|'||status from bills3 where id=@p0", order));
+        Assert.Equal(Q("select bill_no2 from bills where id=@p0", b211), Q("select no_211 from bills3 where id=@p0", order));
+        Recalc();
+        Assert.Equal(14m, Bal(b31, Inv(82)));
+        Assert.Equal(-14m, Bal(b31, Inv(81)));
+        decimal Last(int item, int br, string col) => N($"select {col} from items_cost_calc where item_id=@p0 and br_id=@p1 order by rowid desc limit 1", item, br);
+        Assert.Equal(10m, Last(p, 82, "n_u"));
+        Assert.Equal(8m, Last(a, 81, "n_q"));
+        Assert.Equal(0m, Last(a, 82, "n_q"));
+        Assert.Equal(16m, Last(b, 81, "n_q"));
+        Assert.Equal(d0, BrDiff());
+
+        // the rest (3) made: the order is done, the workshop account holds what its stock is worth, cost_t is all used
+        Produce(order, 3);
+        Recalc();
+        Assert.Equal(3, Convert.ToInt32(Q("select status from bills3 where id=@p0", order)));
+        Assert.Equal(50m, Last(p, 82, "n_t"));
+        Assert.Equal(50m, N(@"select sum(case when t_cus_id=b_id then -out_ else ""in""*out_ end) from cus_tr_curr_view where a_id is not null and b_id=@p0", Inv(82)));
+        Assert.Equal(d0, BrDiff());
+
+        // deleting the order removes its posting and the documents it made
+        Q("delete from bill_transactions3 where bill_id=@p0", order);
+        Q("delete from bills3 where id=@p0", order);
+        Assert.Equal(0, Convert.ToInt32(Q("select count(*) from bills where order_id=@p0", order)));
+        Assert.Equal(0, Convert.ToInt32(Q("select count(*) from transactions where bill_id=@p0 and tr_type=42", order)));
+    }
+
+    [Fact]
+    public async Task An_existing_production_order_opens_in_Bills3_and_its_factor_comes_from_the_design()
+    {
+        var c = await Session.SignIn(app);
+        Session.Sql("delete from items where name in ('منتج الإنتاج','مادة الإنتاج')");
+        int p = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active) values('منتج الإنتاج',1,1,1,1) returning id"));
+        int a = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active) values('مادة الإنتاج',1,1,1,1) returning id"));
+        Func<string, object[], object?> sql = (s, x) => Session.Sql(s, x);
+        int design = Bills3(sql, 41, 1, 1, p, 2, 3, 2, 1, 0, (a, 2, 4));
+        int order = Bills3(sql, 42, 1, 1, p, 5, 7.5m, 5, 2.5m, design, (a, 5, 4));
+
+        var factor = await c.PostAsJsonAsync("/Bills3/get_bills3_factor_qty",
+            new { tr_type_ = 42, id_ = order, comp_id_ = 1, item_id_ = p, unit_id_ = 1, bill_no2_ = design, qty_ = 3m, status_ = 0, br_id_ = 1 });
+        var j = await factor.Content.ReadFromJsonAsync<JsonElement>();
+        Assert.Equal(1.5m, j.GetProperty("factor_qty").GetDecimal());
+        Assert.Equal(9m, j.GetProperty("cost_t").GetDecimal());
+
+        var req = new HttpRequestMessage(HttpMethod.Get, $"/Bills3/Edit/{order}?t=42");
+        req.Headers.Add("X-Requested-With", "XMLHttpRequest");
+        var page = await c.SendAsync(req);
+        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        Assert.Contains("billForm", await page.Content.ReadAsStringAsync());
+        var lines = (await c.GetFromJsonAsync<JsonElement>("/Bills/GetItems?tr_type=42&curr_price=0&bill_id=0&b_tr_id=0")).GetProperty("data").EnumerateArray().ToArray();
+        Assert.Equal(5m, Assert.Single(lines).GetProperty("qty").GetDecimal());
     }
 }
