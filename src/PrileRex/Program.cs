@@ -14,7 +14,9 @@ var builder = WebApplication.CreateBuilder(args);
 Directory.SetCurrentDirectory(builder.Environment.ContentRootPath);
 ConfigAccessor.Configuration = builder.Configuration;
 
-builder.Services.AddControllersWithViews()
+// The project builds with nullable annotations on, so MVC would treat every non-nullable string or navigation of the
+// models (written without them in mind) as [Required]: Items/InsertItem, Docs/InsertItem … were refused for that.
+builder.Services.AddControllersWithViews(o => o.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true)
     .AddNewtonsoftJson(o => o.SerializerSettings.ContractResolver = new DefaultContractResolver());
 builder.Services.AddLocalization();
 builder.Services.AddDbContext<dbcontext>();
@@ -33,6 +35,8 @@ builder.Services.AddScoped<UserAuthService>();
 builder.Services.AddScoped<TokenService>();
 builder.Services.AddSingleton<SiteMapService>();
 builder.Services.AddHttpClient("DeployClient");
+builder.Services.AddHttpClient<AuthClientService>();
+builder.Services.AddHttpClient<ZatcaService>();
 
 var app = builder.Build();
 SessionHelper.Configure(app.Services.GetRequiredService<IHttpContextAccessor>());

@@ -57,7 +57,7 @@ namespace PrileRex.Controllers
 
             return Json(new
             {
-                success = Url.Action("Edit", "Docs", new { tr_type = tr_type_ })
+                success = Url.Action("Edit", "Docs", new { id = 0, t = tr_type_ })
             });
         }
     }

@@ -280,7 +280,7 @@ namespace PrileRex.Controllers
 
                     return StatusCode(500, "ERROR: " + ExternalService.get_exception_error(ex, _context));
                 }
-                return RedirectToAction("edit", new { p_id = 0, tr_type = model.bill_id == -2 ? -2 : model.tr_type });
+                return RedirectToAction("edit", new { id = 0, t = model.bill_id == -2 ? -2 : model.tr_type });
             }
             catch (Exception ex) { Console.WriteLine("🔥 Edit error: " + ex.Message + ":" + ex.InnerException + ":" + ex.StackTrace); return StatusCode(500, "ERROR: " + ExternalService.get_exception_error(ex, _context)); }
         }

@@ -143,6 +143,79 @@ order by a.date_ desc,a.id desc";
         return _in;
     }
 
+    [HttpPost]
+    public IActionResult InsertItem(string values)
+    {
+        if (reset_sessions_info())
+            return redirect_login();
+
+        ExternalService.VerifyPermission(_permissionService, 0, 4);
+        if (!_permissionService.GetResult().CanAdd)
+            return redirect_forbid();
+
+        var userInfo = ExternalService.get_user_info();
+        var item = new transaction { bill_id = -1, comp_id = userInfo.comp_id, user_id = userInfo.user_id, r_user_id = userInfo.user_id };
+        set_opening(item, Newtonsoft.Json.Linq.JObject.Parse(values), null, null);
+        if (item.cus_id == null || item.t_cus_id == null || item._out == null || item._out <= 0)
+            return BadRequest("Invalid.");
+        _context.transactions.Add(item);
+        _context.SaveChanges();
+        return Ok();
+    }
+
+    [HttpPut]
+    public IActionResult UpdateItem(int key, string values)
+    {
+        if (reset_sessions_info())
+            return redirect_login();
+
+        ExternalService.VerifyPermission(_permissionService, 0, 4);
+        if (!_permissionService.GetResult().CanEdit)
+            return redirect_forbid();
+
+        var userInfo = ExternalService.get_user_info();
+        var item = _context.transactions.FromSqlInterpolated($@"select * from transactions where id={key} and comp_id={userInfo.comp_id}
+and bill_id=-1 and check_user(r_user_id,{userInfo.user_id})").AsEnumerable().FirstOrDefault();
+        if (item == null)
+            return BadRequest("Error");
+
+        // The line's account and fund as stored (credit: cus_id is the account; debit: t_cus_id is).
+        int? account = item._in == -1 ? item.t_cus_id : item.cus_id;
+        int? fund = item._in == -1 ? item.cus_id : item.t_cus_id;
+        var dict = Newtonsoft.Json.Linq.JObject.Parse(values);
+        foreach (var n in new[] { "cr_amount", "db_amount" })
+            if (dict[n]?.Type == Newtonsoft.Json.Linq.JTokenType.Null) dict.Remove(n);
+        if (dict["cr_amount"] == null && dict["db_amount"] == null)
+        {
+            dict["cr_amount"] = item._in == -1 ? 0 : item._out;
+            dict["db_amount"] = item._in == -1 ? item._out : 0;
+        }
+        set_opening(item, dict, account, fund);
+        _context.SaveChanges();
+        return Ok();
+    }
+
+    // One opening line: the amount and its side from get_amount/get_IN; a credit books the account as cus_id and the
+    // fund as t_cus_id, a debit the other way round (as GetItems and fun.get_open_tr read them).
+    private void set_opening(transaction item, Newtonsoft.Json.Linq.JObject dict, int? account, int? fund)
+    {
+        foreach (var n in new[] { "cr_amount", "db_amount" })
+            if (dict[n]?.Type == Newtonsoft.Json.Linq.JTokenType.Null) dict.Remove(n);
+        if (dict["cus_id"] != null) account = (int?)dict["cus_id"];
+        if (dict["fund_id"] != null) fund = (int?)dict["fund_id"];
+        if (dict["date_"] != null && dict["date_"].Type != Newtonsoft.Json.Linq.JTokenType.Null)
+            item.date_ = DateOnly.FromDateTime(dict["date_"].Type == Newtonsoft.Json.Linq.JTokenType.Date ? (DateTime)dict["date_"]
+                : DateTime.Parse(dict["date_"].ToString().Substring(0, 10), System.Globalization.CultureInfo.InvariantCulture));
+        if (dict["remarks"] != null) item.remarks = (string)dict["remarks"];
+        if (dict["curr_id"] != null) item.curr_id = (int?)dict["curr_id"];
+        if (dict["cc_cus_id"] != null) item.cc_cus_id = (int?)dict["cc_cus_id"];
+        item.fund_id = fund;
+        item._out = get_amount(dict);
+        item._in = get_IN(dict);
+        item.cus_id = item._in == 1 ? account : fund;
+        item.t_cus_id = item._in == 1 ? fund : account;
+    }
+
     [HttpDelete]
     public IActionResult DeleteItem(int key)
     {

@@ -10,7 +10,7 @@ public class openingViewModel
     public int? fund_id { get; set; }
     public decimal? cr_amount { get; set; }
     public decimal? db_amount { get; set; }
-    public string remarks { get; set; }
+    public string? remarks { get; set; }
     public int? curr_id { get; set; }
     public int? cc_cus_id { get; set; }
     public int? bill_id { get; set; }

@@ -15,7 +15,7 @@ public class tr_p_tempsViewModel
     public decimal? db_amount { get; set; }
     public decimal? cr_curr_price { get; set; }
     public decimal? db_curr_price { get; set; }
-    public string remarks { get; set; }
+    public string? remarks { get; set; }
     public int? curr_id { get; set; }
     public decimal? curr_price { get; set; }
     public decimal? curr_price2 { get; set; }

@@ -1,1 +1,277 @@
 // The shell's client script for the accounts tree, currencies, units, items, item prices, opening balances and vouchers screens.
+
+// Shared helpers that shared.js provides; defined here only until it is there (shared.js loads first and wins).
+(function () {
+    function def(name, fn) { if (typeof window[name] !== "function") window[name] = fn; }
+    def("num_format", function (e) {
+        var v = e && typeof e === "object" ? e.value : e;
+        if (v === null || v === undefined || v === "") return "";
+        return Number(v).toLocaleString("en-US", { maximumFractionDigits: 2 });
+    });
+    def("validateRequiredId", function (e) { return e.value !== null && e.value !== undefined && e.value !== ""; });
+    def("onSelectBoxInit", function (e) { });
+    def("onToolbarPreparing_all", function (e) { });
+    def("onRowUpdating_all", function (e) { e.newData = $.extend({}, e.oldData, e.newData); });
+})();
+
+// ---------------------------------------------------------------------------------------------------------------
+// Common for this area's grids
+function masters_ajax_error(xhr) {
+    var t = xhr && xhr.responseJSON;
+    var m = t ? (t.r || t.ok || t.message || (typeof t === "string" ? t : JSON.stringify(t))) : (xhr && (xhr.responseText || xhr.statusText));
+    display_error(m || "خطأ");
+}
+function masters_json(url, body, type) {
+    return $.ajax({ url: url, type: type || "POST", contentType: "application/json", data: JSON.stringify(body) })
+        .fail(masters_ajax_error);
+}
+// A DevExtreme store on the project's actions; insert/update/delete send `values` and `key` as forms (DataSourceLoadOptions style).
+function masters_store(o) {
+    var s = DevExpress.data.AspNet.createStore(o);
+    return s;
+}
+
+// ---------------------------------------------------------------------------------------------------------------
+// Vouchers list (Docs/Index)
+function docs_index_grid(sel, t, canDelete) {
+    var buttons = [{ hint: "تعديل", icon: "edit", onClick: function (e) { docs_open(e.row.data); } }];
+    if (canDelete) buttons.push({ hint: "حذف", icon: "trash", onClick: function (e) { docs_delete(e.row.data, e.component); } });
+    var cols = [
+        { dataField: "p_ref_no", caption: t == -2 ? "رقم القيد" : "رقم السند", dataType: "number" },
+        { dataField: "p_date", caption: "التاريخ", dataType: "date", format: "yyyy-MM-dd" }];
+    if (t != -2) cols.push({ dataField: "doc_type", caption: "نوع السند" }, { dataField: "cash_name", caption: "الصندوق / البنك" },
+        { dataField: "pay_type", caption: "نوع الدفع" });
+    cols.push({ dataField: "p_amount", caption: "المبلغ", dataType: "number", customizeText: num_format },
+        { dataField: "curr_name", caption: "العملة" }, { dataField: "cc_cus_name", caption: "مركز التكلفة", visible: t != -2 },
+        { dataField: "p_remarks", caption: "البيان" }, { type: "buttons", width: 90, buttons: buttons });
+    return $(sel).dxDataGrid({
+        dataSource: DevExpress.data.AspNet.createStore({ key: "p_id", loadUrl: "/Docs/Get", loadParams: { tr_type: t } }),
+        remoteOperations: true, showBorders: true, showRowLines: true, columnAutoWidth: true, rtlEnabled: true,
+        paging: { pageSize: 20 }, searchPanel: { visible: true }, headerFilter: { visible: true },
+        onToolbarPreparing: onToolbarPreparing_all,
+        onRowDblClick: function (e) { docs_open(e.data); },
+        columns: cols
+    }).dxDataGrid("instance");
+}
+function docs_type_of(row) { return row.bill_id == -2 ? -2 : row.tr_type; }
+function docs_open(row) { loadPartial("/Docs/Edit?id=" + row.p_id + "&t=" + docs_type_of(row)); }
+function docs_delete(row, grid) {
+    DevExpress.ui.dialog.confirm("حذف السند رقم " + row.p_ref_no + "؟", "حذف").done(function (ok) {
+        if (!ok) return;
+        masters_json("/Docs/Delete", { p_id: row.p_id, bill_id: row.bill_id, tr_type: docs_type_of(row) == -2 ? 0 : row.tr_type, comp_id: row.comp_id })
+            .done(function () { if (grid) grid.refresh(); });
+    });
+}
+
+// ---------------------------------------------------------------------------------------------------------------
+// Voucher editor (Views_Docs_Edit): receipts 5, payments 6, journal entries -2. Lines live in tr_p_temps for the session.
+function doc_form() { var f = $("#billForm"); return f.length ? f.dxForm("instance") : null; }
+function doc_data() { var f = doc_form(); return f ? f.option("formData") : {}; }
+function doc_tr_type() { return parseInt($("#hf_tr_type_").val() || "0", 10); }
+function doc_grid() { var g = $("#grid"); return g.length ? g.dxDataGrid("instance") : null; }
+function doc_date_text(d) {
+    if (!d) return null;
+    if (typeof d === "string") return d.substring(0, 10);
+    return DevExpress.localization.formatDate(d, "yyyy-MM-dd");
+}
+// The header values every line carries to Docs/InsertItem and Docs/UpdateItem.
+function doc_line(values) {
+    var h = doc_data(), t = doc_tr_type();
+    return $.extend({}, values, {
+        p_id: h.p_id || 0, p_curr_id: h.p_curr_id, bill_id: h.bill_id, tr_type: t == -2 ? 0 : (h.tr_type || t),
+        cash_id: h.cash_id, p_date: doc_date_text(h.p_date), no_: values.no_ || 0
+    });
+}
+
+var customTranStore = new DevExpress.data.CustomStore({
+    key: "no_",
+    load: function () {
+        return $.getJSON("/Docs/GetItems", { tr_type: doc_tr_type() }).then(function (r) { return r.data || r; });
+    },
+    insert: function (values) {
+        return masters_json("/Docs/InsertItem", doc_line(values));
+    },
+    update: function (key, values) {
+        return masters_json("/Docs/UpdateItem", doc_line($.extend({}, values, { no_: key })));
+    },
+    remove: function (key) {
+        return masters_json("/Docs/DeleteItem", { id: key, p_id: doc_data().p_id || 0, tr_type: doc_tr_type() });
+    }
+});
+
+function onFormReady(e) { doc_summary_bar(); }
+
+function onRowInserting_doc(e) {
+    if (e.data.cus_id == null) { e.cancel = true; display_error("الرجاء اختيار الحساب"); return; }
+    if (doc_tr_type() != -2 && !(e.data.amount > 0)) { e.cancel = true; display_error("الرجاء إدخال المبلغ"); }
+}
+function onRowUpdating_doc(e) {
+    // UpdateItem takes the whole line, not only the changed fields.
+    e.newData = $.extend({}, e.oldData, e.newData);
+    if (doc_tr_type() == -2) {
+        if (e.newData.cr_amount > 0 && e.newData.db_amount > 0) {
+            var changed = e.newData.cr_amount !== e.oldData.cr_amount ? "db_amount" : "cr_amount";
+            e.newData[changed] = 0;
+        }
+    }
+}
+function onInitNewRow_doc(e) {
+    var h = doc_data();
+    e.data.curr_id = h.p_curr_id != null ? h.p_curr_id : 0;
+    if (doc_tr_type() == -2) { e.data.cr_amount = 0; e.data.db_amount = 0; }
+}
+function onRowInserted_grid(e) { doc_summary_bar(); }
+function onRowUpdated_grid(e) { doc_summary_bar(); }
+function onEditorPreparing_doc(e) {
+    if (e.parentType !== "dataRow") return;
+    // In a journal entry a line is either a debit or a credit: entering one clears the other.
+    if (e.dataField === "cr_amount" || e.dataField === "db_amount") {
+        var other = e.dataField === "cr_amount" ? "db_amount" : "cr_amount";
+        var prev = e.editorOptions.onValueChanged;
+        e.editorOptions.onValueChanged = function (a) {
+            prev && prev(a);
+            if (a.value > 0) e.component.cellValue(e.row.rowIndex, other, 0);
+        };
+    }
+}
+// Receipt/payment total: the lines' amounts at the voucher's rate.
+function bill_det_summary_doc(options) {
+    if (options.name !== "SelectedRowsSummary") return;
+    if (options.summaryProcess === "start") options.totalValue = 0;
+    else if (options.summaryProcess === "calculate") options.totalValue += Number(options.value.amount || 0);
+    else if (options.summaryProcess === "finalize") {
+        options.totalValue = "الإجمالي: " + num_format({ value: options.totalValue });
+        doc_summary_bar();
+    }
+}
+// Journal entry: debit and credit totals and their difference.
+function bill_summary_combined(options) {
+    if (options.summaryProcess === "start") { options.totalValue = 0; options._s = 0; }
+    else if (options.summaryProcess === "calculate") {
+        var v = options.value;
+        if (options.name === "SelectedRowsSummary_cr") options.totalValue += Number(v.cr_amount || 0);
+        else if (options.name === "SelectedRowsSummary_db") options.totalValue += Number(v.db_amount || 0);
+        else if (options.name === "SelectedRowsSummary_doc_net") options.totalValue += Number(v.cr_amount || 0) - Number(v.db_amount || 0);
+    } else if (options.summaryProcess === "finalize") {
+        if (options.name === "SelectedRowsSummary_doc_net") options.totalValue = options.totalValue === 0 ? "متزن" : "الفرق: " + num_format({ value: options.totalValue });
+        else if (options.name === "SelectedRowsSummary_curr") options.totalValue = "";
+        else options.totalValue = num_format({ value: options.totalValue });
+        doc_summary_bar();
+    }
+}
+// The voucher's total (p_amount/p_amount2 on the form, which the save checks) and the bar under the grid.
+function doc_summary_bar() {
+    var g = doc_grid(), f = doc_form();
+    if (!g || !f) return;
+    var rows = g.getDataSource() ? g.getDataSource().items() : [];
+    var cr = 0, db = 0, amt = 0;
+    rows.forEach(function (r) { cr += Number(r.cr_amount || 0); db += Number(r.db_amount || 0); amt += Number(r.amount || 0); });
+    var h = f.option("formData");
+    if (doc_tr_type() == -2) { h.p_amount = cr; h.p_amount2 = db; }
+    else { h.p_amount = amt; h.p_amount2 = amt; }
+    $("#customSummaryBar").text(doc_tr_type() == -2
+        ? "مدين: " + num_format({ value: cr }) + " — دائن: " + num_format({ value: db })
+        : "إجمالي السند: " + num_format({ value: amt }));
+}
+
+// Header changes: the session's lines follow the header (Docs/refresh_doc_grid).
+function doc_refresh_lines(change_doc_type) {
+    var h = doc_data();
+    if (!h || h.bill_id == null) return $.Deferred().resolve().promise();
+    var body = { bill_id: h.bill_id, tr_type: h.tr_type || 0, p_id: h.p_id || 0, p_date: doc_date_text(h.p_date), p_curr_id: h.p_curr_id, cash_id: h.cash_id };
+    if (change_doc_type != null) body.change_doc_type = change_doc_type;
+    return masters_json("/Docs/refresh_doc_grid", body).done(function (r) {
+        if (r && r.v1 != null) h.p_id = r.v1;
+        var g = doc_grid(); if (g) g.refresh();
+    });
+}
+function onCurr_DateChanged(e) { if (e.event || e.previousValue !== undefined) doc_refresh_lines(); }
+function onDocCashChanged(e) {
+    var h = doc_data();
+    if (!h.p_id) {
+        $.post("/Docs/UpdateDocNo", { tr_id_: 0, tr_type_: h.tr_type, cash_id_: e.value, comp_id_: h.comp_id || 0 })
+            .done(function (r) { if (r && r.v1 && r.v2) doc_form().updateData("p_ref_no", parseInt(r.v2, 10)); })
+            .fail(masters_ajax_error);
+    } else doc_refresh_lines();
+}
+function onDocTypeChanged(e) {
+    if (e.previousValue == null || e.value === e.previousValue) return;
+    var h = doc_data();
+    // A new voucher is opened afresh under the other type (its number and columns depend on it);
+    // a saved one keeps its number and its lines take the new type's sign.
+    if (!h.p_id) { loadPartial("/Docs/Edit?id=0&t=" + e.value); return; }
+    $("#hf_tr_type_").val(e.value);
+    doc_refresh_lines(0);
+}
+function onPayChanged(e) {
+    var g = doc_grid(), cheque = e.value == 1;
+    if (g) { g.columnOption("cheque_no", "visible", cheque); g.columnOption("cheque_date", "visible", cheque); }
+    var f = doc_form();
+    if (f && f.itemOption("cash_item")) f.itemOption("cash_item", "label", { text: cheque || e.value > 0 ? "حساب البنك" : "حساب الصندوق" });
+}
+
+// Save and delete of the voucher (TopButton's "حفظ" and "حذف" call bill_save()/delete_bill(); on the voucher editor these
+// clicks are taken here, before the bill editors' handlers).
+function doc_is_editor() { return $("#EditForm").length && /\/Docs\/Edit/i.test($("#EditForm").attr("action") || "") && $("#billForm").length; }
+function doc_save() {
+    var g = doc_grid(), f = doc_form();
+    var pending = g && g.hasEditData() ? g.saveEditData() : $.Deferred().resolve().promise();
+    return $.when(pending).then(function () {
+        doc_summary_bar();
+        var v = f.validate();
+        if (v && !v.isValid) { display_error("الرجاء إكمال البيانات المطلوبة"); return; }
+        var h = f.option("formData"), fd = new FormData();
+        Object.keys(h).forEach(function (k) {
+            var x = h[k];
+            if (x === null || x === undefined) return;
+            if (k === "p_date") x = doc_date_text(x);
+            fd.append(k, x);
+        });
+        if (doc_tr_type() == -2) { fd.set("bill_id", -2); }
+        fd.append("BillTransactionsJson", JSON.stringify(g ? g.getDataSource().items() : []));
+        var token = $("#EditForm input[name=__RequestVerificationToken]").val();
+        if (token) fd.append("__RequestVerificationToken", token);
+        return fetch("/Docs/Edit", { method: "POST", body: fd, headers: { "X-Requested-With": "XMLHttpRequest" } })
+            .then(function (r) {
+                var path = new URL(r.url).pathname + new URL(r.url).search;
+                if (r.ok && !/\/Docs\/Edit$/i.test(new URL(r.url).pathname + "") ) { loadPartial(path); return; }
+                if (r.ok) { DevExpress.ui.notify({ message: "تم الحفظ", type: "success", displayTime: 2000 }); loadPartial(path); return; }
+                return r.text().then(function (t) {
+                    var m = t; try { var j = JSON.parse(t); m = j.r || j.e || t; } catch (x) { }
+                    display_error(m);
+                });
+            })
+            .catch(function (x) { display_error(x.message); });
+    });
+}
+function doc_delete() {
+    var h = doc_data();
+    if (!h.p_id) return;
+    DevExpress.ui.dialog.confirm("حذف السند؟", "حذف").done(function (ok) {
+        if (!ok) return;
+        masters_json("/Docs/Delete", { p_id: h.p_id, bill_id: h.bill_id, tr_type: h.tr_type || 0, comp_id: h.comp_id })
+            .done(function (r) { if (r && r.success) loadPartial(r.success); });
+    });
+}
+document.addEventListener("click", function (ev) {
+    if (!doc_is_editor()) return;
+    var b = ev.target.closest && ev.target.closest("#btn_save, #btn_delete");
+    if (!b || !b.closest("#top-button-container")) return;
+    ev.stopPropagation(); ev.preventDefault();
+    if (b.id === "btn_save") doc_save(); else doc_delete();
+}, true);
+
+// Grid handlers the voucher editor shares with the bill editors (bills.js writes them; these stand in until it does).
+(function () {
+    function def(name, fn) { if (typeof window[name] !== "function") window[name] = fn; }
+    def("onCellPrepared", function (e) { });
+    def("onCellClick", function (e) { });
+    def("onRowRemoving", function (e) { });
+    def("onKeyDown_edit", function (e) { });
+    def("onCustomCreating", function (e) { e.customItem = null; });
+    def("onCustomDeleteClick", function (e) { e.component.deleteRow(e.row.rowIndex); });
+    def("addSingleNewRow", function (e) {
+        var g = $(e.element).closest(".dx-datagrid").parent().dxDataGrid("instance");
+        (g || doc_grid()).addRow();
+    });
+})();
