@@ -12,6 +12,7 @@
     def("onSelectBoxInit", function (e) { });
     def("onToolbarPreparing_all", function (e) { });
     def("onRowUpdating_all", function (e) { e.newData = $.extend({}, e.oldData, e.newData); });
+    def("onEditorPreparing_keyboard_form", function (e) { });
 })();
 
 // ---------------------------------------------------------------------------------------------------------------
@@ -24,11 +25,6 @@ function masters_ajax_error(xhr) {
 function masters_json(url, body, type) {
     return $.ajax({ url: url, type: type || "POST", contentType: "application/json", data: JSON.stringify(body) })
         .fail(masters_ajax_error);
-}
-// A DevExtreme store on the project's actions; insert/update/delete send `values` and `key` as forms (DataSourceLoadOptions style).
-function masters_store(o) {
-    var s = DevExpress.data.AspNet.createStore(o);
-    return s;
 }
 
 // ---------------------------------------------------------------------------------------------------------------
@@ -98,6 +94,9 @@ var customTranStore = new DevExpress.data.CustomStore({
         return masters_json("/Docs/DeleteItem", { id: key, p_id: doc_data().p_id || 0, tr_type: doc_tr_type() });
     }
 });
+
+// Opening balances: the fund lookup takes no typed names.
+function onFundCreating(e) { e.customItem = null; }
 
 function onFormReady(e) { doc_summary_bar(); }
 
@@ -234,7 +233,7 @@ function doc_save() {
         return fetch("/Docs/Edit", { method: "POST", body: fd, headers: { "X-Requested-With": "XMLHttpRequest" } })
             .then(function (r) {
                 var path = new URL(r.url).pathname + new URL(r.url).search;
-                if (r.ok && !/\/Docs\/Edit$/i.test(new URL(r.url).pathname + "") ) { loadPartial(path); return; }
+                if (r.ok && !/\/Docs\/Edit(\/|$)/i.test(new URL(r.url).pathname)) { loadPartial(path); return; }
                 if (r.ok) { DevExpress.ui.notify({ message: "تم الحفظ", type: "success", displayTime: 2000 }); loadPartial(path); return; }
                 return r.text().then(function (t) {
                     var m = t; try { var j = JSON.parse(t); m = j.r || j.e || t; } catch (x) { }
@@ -275,3 +274,185 @@ document.addEventListener("click", function (ev) {
         (g || doc_grid()).addRow();
     });
 })();
+
+// ---------------------------------------------------------------------------------------------------------------
+// Screens that start with a company (#companyBox, which the item-group popup also reads) and load its grid below.
+function masters_company_screen(sel, container, urlOf) {
+    $(sel).attr("id", "companyBox");
+    $("#companyBox").dxSelectBox({
+        dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/Items/LoadComps" }),
+        valueExpr: "id", displayExpr: "name", rtlEnabled: true,
+        onValueChanged: function (e) { if (e.value != null) loadPartial(urlOf(e.value), false, container); }
+    });
+    var box = $("#companyBox").dxSelectBox("instance");
+    box.getDataSource().load().done(function (items) { if (items.length && box.option("value") == null) box.option("value", items[0].id); });
+}
+function masters_comp_id() { var c = $("#companyBox"); return c.length ? c.dxSelectBox("instance").option("value") : 0; }
+
+// ---------------------------------------------------------------------------------------------------------------
+// Chart of accounts / cost centres (AccountsTree/_ItemsTree)
+function accounts_tree(sel, comp_id, table_id, perm) {
+    var post = function (url, values) { return $.post(url, { key: 0, values: JSON.stringify(values) }).fail(masters_ajax_error); };
+    var store = new DevExpress.data.CustomStore({
+        key: "id_tree",
+        load: function () {
+            return $.getJSON("/AccountsTree/GetAccounts", { comp_id: comp_id, table_id: table_id }).then(function (r) { return r.data || r; });
+        },
+        insert: function (v) { return post("/AccountsTree/InsertItem", v); },
+        update: function (key, v) { return post("/AccountsTree/UpdateItem", v); },
+        remove: function (key) {
+            var r = tree.getNodeByKey(key).data;
+            return masters_json("/AccountsTree/DeleteItem", { table_id: table_id, comp_id: comp_id, acc_type: r.acc_type, id: r.id });
+        }
+    });
+    var editable = function (e) { return e.row.data.admin != 1 && !(e.row.data.id < 0); };
+    var cols = [
+        { dataField: "acc_name", caption: "الإسم", validationRules: [{ type: "required" }] },
+        { dataField: "acc_no_ref", caption: "الرقم", allowEditing: false },
+        { dataField: "acc_type", caption: "النوع", lookup: { dataSource: [{ id: 0, name: "مجموعة" }, { id: 1, name: "حساب" }], valueExpr: "id", displayExpr: "name" } },
+        { dataField: "parent_id", caption: "الأب", visible: false,
+          lookup: { dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/AccountsTree/LoadAccountTree", loadParams: { comp_id: comp_id, table_id: table_id } }), valueExpr: "id", displayExpr: "name" } }];
+    if (table_id == 1) cols.push({ dataField: "phone", caption: "الهاتف" }, { dataField: "email", caption: "البريد" },
+        { dataField: "address", caption: "العنوان" }, { dataField: "vat_no", caption: "الرقم الضريبي" }, { dataField: "cr_no", caption: "السجل التجاري" });
+    cols.push({ type: "buttons", buttons: [
+        { name: "add", visible: function (e) { return perm.add && e.row.data.acc_type == 0; } },
+        { name: "edit", visible: function (e) { return perm.edit && editable(e); } },
+        { name: "delete", visible: function (e) { return perm.delete && editable(e) && !e.row.node.hasChildren; } }] });
+    var tree = $(sel).dxTreeList({
+        dataSource: store, keyExpr: "id_tree", parentIdExpr: "parent_id_tree", rootValue: "-1",
+        showBorders: true, showRowLines: true, columnAutoWidth: true, rtlEnabled: true, searchPanel: { visible: true },
+        editing: { mode: "popup", allowAdding: perm.add, allowUpdating: perm.edit, allowDeleting: perm.delete, useIcons: true,
+            popup: { title: table_id == 1 ? "حساب" : "مركز تكلفة", showTitle: true, width: 700, height: "auto" },
+            form: { colCount: 2, items: ["acc_name", "acc_type", "parent_id"].concat(table_id == 1 ? ["phone", "email", "address", "vat_no", "cr_no"] : []) } },
+        columns: cols,
+        onInitNewRow: function (e) {
+            var parent = e.data.parent_id_tree ? parseInt(String(e.data.parent_id_tree).split("_")[0], 10) : null;
+            $.extend(e.data, { acc_type: 1, parent_id: parent, table_id: table_id, comp_id: comp_id, admin: 0 });
+        },
+        onRowInserting: function (e) {
+            $.extend(e.data, { table_id: table_id, comp_id: comp_id });
+            if (e.data.parent_id == null) {
+                if (e.data.acc_type == 1) { e.cancel = true; display_error("الرجاء اختيار المجموعة"); }
+                else e.data.parent_id = 0;
+            }
+        },
+        onRowUpdating: function (e) { e.newData = $.extend({}, e.oldData, e.newData); },
+        onToolbarPreparing: onToolbarPreparing_all
+    }).dxTreeList("instance");
+    return tree;
+}
+
+// ---------------------------------------------------------------------------------------------------------------
+// Items (Items/_ItemsGrid): item groups popup, defaults of a new item, the units of an item.
+function onToolbarPreparing_popup_item_type(e) {
+    onToolbarPreparing_all(e);
+    e.toolbarOptions.items.unshift({
+        location: "before", widget: "dxButton",
+        options: { icon: "folder", text: "مجموعات الأصناف", onClick: show_item_groups }
+    });
+}
+function show_item_groups() {
+    var body = { id: 0, popup_title: "مجموعات الأصناف", popup_placeholder: "اسم المجموعة", add_title: "ادخل اسم المجموعة",
+        add_error: "الاسم غير صحيح", input_type: "text", controller: "Items", table: "item_type", tr_type: 42, max_qty: 999999999,
+        def_input: "", Visible_grid: true, col_caption: "المجموعة" };
+    masters_json("/bills3/LoadPopupContent", body).done(function (html) {
+        var c = $("#item_groups_popup_container");
+        if (!c.length) c = $("<div id='item_groups_popup_container'></div>").appendTo("#spa-content");
+        c.html(html);
+        setTimeout(function () { var p = $("#popup_add_item_type").dxPopup("instance"); if (p) p.show(); }, 0);
+    });
+}
+function onInitNewRow_item(e) {
+    $.extend(e.data, { comp_id: masters_comp_id(), is_active: 1, o_qty: 0, o_cost: 0, u_val: 1,
+        o_date: DevExpress.localization.formatDate(new Date(), "yyyy-MM-dd") });
+}
+function ItemUnitsTemplate(container, options) {
+    if (!options.data || !options.data.id) return;
+    $("<a href='#' class='small'>الوحدات</a>").on("click", function (ev) {
+        ev.preventDefault();
+        masters_json("/Items/LoadUnitItemPopup", { item_id: options.data.id, unit_id: options.data.unit_id, comp_id: masters_comp_id() })
+            .done(function (html) {
+                var c = $("#unit_items_popup_container");
+                if (!c.length) c = $("<div id='unit_items_popup_container'></div>").appendTo("#spa-content");
+                c.html(html);
+            });
+    }).appendTo(container);
+}
+function unit_items_popup(sel, item_id, comp_id) {
+    var grid_id = "unit_items_grid";
+    $(sel).dxPopup({
+        title: "وحدات الصنف", width: 700, height: "auto", visible: true, showCloseButton: true, rtlEnabled: true,
+        contentTemplate: function () {
+            return $("<div id='" + grid_id + "'>").dxDataGrid({
+                dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/Items/GetUnitItems", loadParams: { item_id: item_id },
+                    insertUrl: "/Items/InsertUnitItem", updateUrl: "/Items/UpdateUnitItem", deleteUrl: "/Items/DeleteUnitItem",
+                    onAjaxError: function (x) { } }),
+                showBorders: true, rtlEnabled: true,
+                editing: { mode: "row", allowAdding: true, allowUpdating: true, allowDeleting: true, useIcons: true },
+                onInitNewRow: function (e) { e.data.item_id = item_id; e.data.u_val = 1; },
+                onRowInserting: function (e) { e.data.item_id = item_id; },
+                columns: [
+                    { dataField: "unit_id", caption: "الوحدة", validationRules: [{ type: "required" }],
+                      lookup: { dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/Bills/LoadUnits" }), valueExpr: "id", displayExpr: "name" } },
+                    { dataField: "u_val", caption: "العبوة", dataType: "number", validationRules: [{ type: "required" }] },
+                    { dataField: "barcode", caption: "باركود" }]
+            });
+        }
+    });
+}
+
+// ---------------------------------------------------------------------------------------------------------------
+// Branches (warehouses) of a company (Items/_BranchesGrid), kept by UsersController.
+function branches_grid(sel, comp_id, perm) {
+    return $(sel).dxDataGrid({
+        dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/Users/GetBranches", loadParams: { comp_id: comp_id },
+            insertUrl: "/Users/InsertBranch", updateUrl: "/Users/UpdateBranch" }),
+        showBorders: true, showRowLines: true, columnAutoWidth: true, rtlEnabled: true, searchPanel: { visible: true },
+        editing: { mode: "row", allowAdding: perm.add, allowUpdating: perm.edit, useIcons: true },
+        onInitNewRow: function (e) { e.data.comp_id = comp_id; e.data.is_active = 1; },
+        onRowInserting: function (e) { e.data.comp_id = comp_id; },
+        onRowUpdating: onRowUpdating_all,
+        onToolbarPreparing: onToolbarPreparing_all,
+        columns: [{ dataField: "id", caption: "#", allowEditing: false, width: 60 },
+            { dataField: "name", caption: "الإسم", validationRules: [{ type: "required" }] },
+            { dataField: "address", caption: "العنوان" }, { dataField: "gsm", caption: "الهاتف" },
+            { dataField: "is_active", caption: "مفعل", dataType: "boolean",
+              calculateCellValue: function (r) { return r.is_active == 1; }, setCellValue: function (n, v) { n.is_active = v ? 1 : 0; } }]
+    }).dxDataGrid("instance");
+}
+
+// ---------------------------------------------------------------------------------------------------------------
+// Item prices (ItemPrice/_ItemsGrid): one price per item, unit and currency; the history of a price as detail.
+function item_price_grid(sel, comp_id, perm) {
+    return $(sel).dxDataGrid({
+        dataSource: DevExpress.data.AspNet.createStore({ key: ["item_id", "unit_id", "curr_id"], loadUrl: "/ItemPrice/GetItems",
+            loadParams: { comp_id: comp_id }, insertUrl: "/ItemPrice/InsertPrice", updateUrl: "/ItemPrice/UpdatePrice" }),
+        showBorders: true, showRowLines: true, columnAutoWidth: true, rtlEnabled: true, searchPanel: { visible: true },
+        paging: { pageSize: 20 },
+        editing: { mode: "row", allowAdding: perm.add, allowUpdating: perm.edit, useIcons: true },
+        onInitNewRow: function (e) { e.data.curr_id = 0; e.data.date_ = DevExpress.localization.formatDate(new Date(), "yyyy-MM-dd"); },
+        onRowUpdating: onRowUpdating_all,
+        onToolbarPreparing: onToolbarPreparing_all,
+        onEditorPreparing: function (e) {
+            if (e.parentType === "dataRow" && ["item_id", "unit_id", "curr_id"].indexOf(e.dataField) >= 0 && !e.row.isNewRow) e.editorOptions.readOnly = true;
+        },
+        columns: [
+            { dataField: "item_id", caption: "الصنف", validationRules: [{ type: "required" }],
+              lookup: { dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/Items/LoadItemsByComp", loadParams: { comp_id: comp_id } }), valueExpr: "id", displayExpr: "name" } },
+            { dataField: "unit_id", caption: "الوحدة", validationRules: [{ type: "required" }],
+              lookup: { dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/Bills/LoadUnits" }), valueExpr: "id", displayExpr: "name" } },
+            { dataField: "curr_id", caption: "العملة", validationRules: [{ type: "required" }],
+              lookup: { dataSource: DevExpress.data.AspNet.createStore({ key: "id", loadUrl: "/Bills/LoadCurrency" }), valueExpr: "id", displayExpr: "name" } },
+            { dataField: "sls_u_price", caption: "سعر البيع", dataType: "number", customizeText: num_format, validationRules: [{ type: "required" }] },
+            { dataField: "cost_price", caption: "التكلفة", dataType: "number", customizeText: num_format, allowEditing: false },
+            { dataField: "date_", caption: "التاريخ", dataType: "date", format: "yyyy-MM-dd" }],
+        masterDetail: { enabled: true, template: function (c, o) {
+            $("<div>").dxDataGrid({
+                dataSource: DevExpress.data.AspNet.createStore({ key: "date_", loadUrl: "/ItemPrice/GetDetails", loadParams: { item_id: o.data.item_id, curr_id: o.data.curr_id } }),
+                showBorders: true, rtlEnabled: true,
+                columns: [{ dataField: "date_", caption: "التاريخ", dataType: "date", format: "yyyy-MM-dd" },
+                    { dataField: "sls_u_price", caption: "السعر", dataType: "number", customizeText: num_format }]
+            }).appendTo(c);
+        } }
+    }).dxDataGrid("instance");
+}
