@@ -116,7 +116,7 @@ namespace PrileRex.Controllers
                       (c.acc_p_id.ToString().StartsWith(filter_)  || filter_.Length==0)
 
 
-                      select new z<int,string>(c.id,c.name);
+                      select new z<int,string> { id = c.id, name = c.name };
 
             return Json(DataSourceLoader.Load(src, loadOptions));
 
