@@ -134,7 +134,7 @@ using PrileRex;
         });
         }
         function actAppSettings(){
-        window.open(`/users/loadact`, '_blank');
+        window.open(`/users/activation`, '_blank');
         }
         function updateAppSettings() {
         // console.log(""updateAppSettings:start"");

@@ -361,7 +361,8 @@ namespace PrileRex.Controllers
             }
             dbRecord.name = dict["name"].ToString();
             dbRecord.username = dict["username"].ToString();
-            dbRecord.pw = ExternalService.HashPassword(dict["pw"].ToString());
+            if (!string.IsNullOrEmpty((string?)dict["pw"]))
+                dbRecord.pw = ExternalService.HashPassword(dict["pw"].ToString());
             dbRecord.br_id = (int)dict["br_id"];
             dbRecord.role_id = (int)dict["role_id"];
             dbRecord.phone = (dict["phone"] == null) ? "" : dict["phone"].ToString();
@@ -813,6 +814,8 @@ namespace PrileRex.Controllers
                     imei = DB.fun.imei,
                     state = true,
                     show = true,
+                    showRequestButton = true,
+                    showRenewButton = true,
                 });
             }
             else
@@ -869,7 +872,7 @@ namespace PrileRex.Controllers
 
             }
 
-            return Json(new { success = true, message = message, messageColor= messageColor });
+            return Json(new { success = true, message = message, color = messageColor });
 
         }
 
@@ -917,6 +920,19 @@ namespace PrileRex.Controllers
             ViewBag.sys_conf = viewModel; 
             return viewModel;
 
+        }
+        // The printers this machine knows (the thermal printer picker of the settings page); none off Windows.
+        [HttpGet]
+        public IActionResult LoadPrinters()
+        {
+            if (reset_sessions_info())
+            {
+                return redirect_login();
+            }
+            var printers = new List<object>();
+            if (OperatingSystem.IsWindows())
+                foreach (string p in System.Drawing.Printing.PrinterSettings.InstalledPrinters) printers.Add(new { id = p, name = p });
+            return Json(printers);
         }
         public object LoadCustomers_Cash_only(DataSourceLoadOptions loadOptions)
         {

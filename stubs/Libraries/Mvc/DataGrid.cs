@@ -55,6 +55,7 @@ namespace DevExtreme.AspNet.Mvc.Builders
         public DataGridBuilder<T> OnEditorPrepared(string handler) => Fn("onEditorPrepared", handler);
         public DataGridBuilder<T> OnRowValidating(string handler) => Fn("onRowValidating", handler);
         public DataGridBuilder<T> OnEditingStart(string handler) => Fn("onEditingStart", handler);
+        public DataGridBuilder<T> OnSelectionChanged(string handler) => Fn("onSelectionChanged", handler);
     }
 
     public sealed class DataGridColumnCollectionFactory<T>

@@ -10,7 +10,7 @@ namespace DevExtreme.AspNet.Mvc
     public enum GridCommandColumnType { Buttons }
     public enum GridColumnButtonName { Edit }
     public enum Orientation { Horizontal }
-    public enum GridEditMode { Batch, Form, Popup, Row }
+    public enum GridEditMode { Batch, Cell, Form, Popup, Row }
     public enum GridScrollingMode { Standard, Virtual }
     public enum GridNewRowPosition { ViewportBottom }
     public enum FormLabelLocation { Left }
