@@ -51,7 +51,9 @@ namespace PrileRex.Services
             var json = _httpContextAccessor?.HttpContext?.Session.GetString(key);
             if (string.IsNullOrEmpty(json)) return null;
 
-            return JsonConvert.DeserializeObject<DataTable>(json);
+            // An empty table comes back without its columns (its JSON is "[]"), which Select cannot filter: none then.
+            var table = JsonConvert.DeserializeObject<DataTable>(json);
+            return table?.Columns.Count > 0 ? table : null;
         }
         public static void SetSiteMapNodeInSession(string key, List<SiteMapNode> table)
         {
