@@ -78,10 +78,10 @@ public class DatabaseTests(AppFixture app)
     public async Task Small_functions_follow_their_rules()
     {
         await Fresh();
-        Assert.Equal(1, Scalar("select get_page_priv(22, 4, 1)"));      // granted
+        Assert.Equal(1, Scalar("select get_page_priv(22, 4, 0)"));      // granted
         Assert.Equal(0, Scalar("select get_page_priv(22, 4, 99)"));     // page has it, role lacks it
-        Assert.Equal(-1, Scalar("select get_page_priv(999, 1, 1)"));    // page lacks the privilege
-        Assert.Equal(true, Scalar("select check_user(7, 1)"));          // admin sees everyone's rows
+        Assert.Equal(-1, Scalar("select get_page_priv(999, 1, 0)"));    // page lacks the privilege
+        Assert.Equal(true, Scalar("select check_user(7, 0)"));          // admin sees everyone's rows
         Assert.Equal(false, Scalar("select check_user(7, 99)"));        // others only their own
         Assert.Equal("1.5", Scalar("select trim_zero(1.500)"));
         Assert.Equal(20m, Scalar("select get_disc_value(0, 10, 200)")); // percentage
@@ -110,7 +110,7 @@ public class DatabaseTests(AppFixture app)
     public async Task PermissionService_reads_PrivilegeResults()
     {
         await Fresh();
-        AsRequest("1");
+        AsRequest("0");
         using var db = new dbcontext();
         var admin = new PermissionService(db).VerifyPermission(22);
         Assert.True(admin.CanView && admin.CanAdd && admin.CanEdit && admin.CanDelete);

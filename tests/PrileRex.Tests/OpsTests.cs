@@ -203,7 +203,7 @@ public class OpsTests(AppFixture app)
         c = await Session.SignIn(app);
         var after = Json(await c.GetStringAsync("/api/session/status"));
         Assert.True(after.GetProperty("hasSession").GetBoolean());
-        Assert.Equal("1", after.GetProperty("userId").GetString());
+        Assert.Equal("0", after.GetProperty("userId").GetString());
         Assert.Equal(23, after.GetProperty("page").GetInt32());
 
         Session.Sql("update sys_conf set value_='2000-01-01' where id=22");

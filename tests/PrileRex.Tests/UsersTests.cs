@@ -124,17 +124,11 @@ public class UsersTests(AppFixture app)
         await Ok(Form(admin, "/Users/DeleteUser", new() { ["key"] = id.ToString() }));
         Assert.Null(Session.Sql("select id from users where id=@p0", id));
 
-        // User 0 and role 0 are refused.
-        Session.Sql("insert into users(id, name, username, pw, is_active, br_id, role_id) values (0, 'root', 'root_user', '', 1, 1, 1) on conflict do nothing");
-        Session.Sql("insert into roles(id, name) values (0, 'root') on conflict do nothing");
-        try
-        {
-            Assert.Equal(HttpStatusCode.NotFound, (await Form(admin, "/Users/DeleteUser", new() { ["key"] = "0" })).StatusCode);
-            Assert.Equal(HttpStatusCode.NotFound, (await Form(admin, "/Users/DeleteRole", new() { ["key"] = "0" })).StatusCode);
-            Assert.Equal(1L, Session.Sql("select count(*) from users where id=0"));
-            Assert.Equal(1L, Session.Sql("select count(*) from roles where id=0"));
-        }
-        finally { Session.Sql("delete from users where id=0; delete from roles where id=0"); }
+        // User 0 and role 0 (the seed's admin and its role) are refused.
+        Assert.Equal(HttpStatusCode.NotFound, (await Form(admin, "/Users/DeleteUser", new() { ["key"] = "0" })).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await Form(admin, "/Users/DeleteRole", new() { ["key"] = "0" })).StatusCode);
+        Assert.Equal(1L, Session.Sql("select count(*) from users where id=0"));
+        Assert.Equal(1L, Session.Sql("select count(*) from roles where id=0"));
     }
 
     [Fact]
