@@ -379,9 +379,6 @@
     };
 
     // ---------- validation ----------
-    if (typeof window.validateRequiredId !== "function") {
-        window.validateRequiredId = function (e) { return e.value !== null && e.value !== undefined && e.value !== ""; };
-    }
     window.validateCusId = function (e) {
         var d = bill_data();
         return !!e.value || ((bill_tr_type() === 1 || bill_tr_type() === 2) && parseInt(d.bill_type, 10) === 1);
@@ -393,12 +390,6 @@
     window.validateAdjId = function (e) { return e.value !== null && e.value !== undefined; };
     window.validate_paid_amount = function (e) { return bill_num(e.value) >= 0; };
     window.validatePrice = function (e) { return bill_num(e.value) > 0; };
-    if (typeof window.num_format !== "function") {
-        window.num_format = function (cellInfo) { return cellInfo.value === null || cellInfo.value === undefined ? "" : bill_fmt(cellInfo.value); };
-    }
-    if (typeof window.onSelectBoxInit !== "function") {
-        window.onSelectBoxInit = function () { };
-    }
 
     // ---------- toolbar ----------
     // Save: the pending lines first, then the header form to <controller>/Edit. A redirect (the licence gate's activation

@@ -1,20 +1,5 @@
 // The shell's client script for the accounts tree, currencies, units, items, item prices, opening balances and vouchers screens.
 
-// Shared helpers that shared.js provides; defined here only until it is there (shared.js loads first and wins).
-(function () {
-    function def(name, fn) { if (typeof window[name] !== "function") window[name] = fn; }
-    def("num_format", function (e) {
-        var v = e && typeof e === "object" ? e.value : e;
-        if (v === null || v === undefined || v === "") return "";
-        return Number(v).toLocaleString("en-US", { maximumFractionDigits: 2 });
-    });
-    def("validateRequiredId", function (e) { return e.value !== null && e.value !== undefined && e.value !== ""; });
-    def("onSelectBoxInit", function (e) { });
-    def("onToolbarPreparing_all", function (e) { });
-    def("onRowUpdating_all", function (e) { e.newData = $.extend({}, e.oldData, e.newData); });
-    def("onEditorPreparing_keyboard_form", function (e) { });
-})();
-
 // ---------------------------------------------------------------------------------------------------------------
 // Common for this area's grids
 function masters_ajax_error(xhr) {
@@ -259,21 +244,6 @@ document.addEventListener("click", function (ev) {
     ev.stopPropagation(); ev.preventDefault();
     if (b.id === "btn_save") doc_save(); else doc_delete();
 }, true);
-
-// Grid handlers the voucher editor shares with the bill editors (bills.js writes them; these stand in until it does).
-(function () {
-    function def(name, fn) { if (typeof window[name] !== "function") window[name] = fn; }
-    def("onCellPrepared", function (e) { });
-    def("onCellClick", function (e) { });
-    def("onRowRemoving", function (e) { });
-    def("onKeyDown_edit", function (e) { });
-    def("onCustomCreating", function (e) { e.customItem = null; });
-    def("onCustomDeleteClick", function (e) { e.component.deleteRow(e.row.rowIndex); });
-    def("addSingleNewRow", function (e) {
-        var g = $(e.element).closest(".dx-datagrid").parent().dxDataGrid("instance");
-        (g || doc_grid()).addRow();
-    });
-})();
 
 // ---------------------------------------------------------------------------------------------------------------
 // Screens that start with a company (#companyBox, which the item-group popup also reads) and load its grid below.

@@ -67,8 +67,3 @@ function backup_restore() {
             .always(function () { $("#restoreBtn").prop("disabled", false); $("#backupFile").val(""); });
     });
 }
-
-// The settings page's update button (check_update) reports through toast(); until the shared helper lands in shared.js.
-if (typeof window.toast !== "function") {
-    window.toast = function (message, type, displayTime) { DevExpress.ui.notify(message, type, displayTime); };
-}

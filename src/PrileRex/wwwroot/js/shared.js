@@ -155,4 +155,9 @@
             return true;
         }
     };
+
+    // A short notice (the settings page's save and update messages).
+    window.toast = function (message, type, displayTime) {
+        DevExpress.ui.notify({ message: message, type: type || "info", displayTime: displayTime || 2000 });
+    };
 })();
