@@ -154,7 +154,7 @@ public class DatabaseTests(AppFixture app)
         Assert.NotEmpty(await db.cus_tr_curr_views.Where(a => a.b_id == -19).ToListAsync());
         await db.transactions_vs.Where(t => t._in == 1).ToListAsync();
         await db.bill_transactions3_vs.Select(t => t.c_val).ToListAsync();
-        Assert.Equal(2, await db.customers.Where(b => new[] { "121", "122" }.Contains(b.acc_p_id.ToString().Substring(0, 3))).CountAsync());
+        Assert.True(await db.customers.Where(b => new[] { "121", "122" }.Contains(b.acc_p_id.ToString().Substring(0, 3))).CountAsync() >= 2); // the seed's cash and bank, and any other test's
         Assert.NotEmpty(await db.Set<PageRoleViewModel>().FromSqlRaw("select b.id as id, a.id p_g_id,b.id page_id,a.id||'-'||a.name page_group ,b.name page_name,get_page_priv(b.id,1, 1) p1,get_page_priv(b.id,2, 1) p2,get_page_priv(b.id,3, 1) p3,get_page_priv(b.id,4, 1) p4,1 role_id from page_group a,pages b where a.id=b.p_g_id").ToListAsync());
     }
 }

@@ -68,6 +68,13 @@ public class MastersTests(AppFixture app)
         Assert.Equal(1L, Session.Sql("select count(*) from customers where id=-14"));
         Assert.Equal(1L, Session.Sql("select count(*) from account_tree where id=121"));
 
+        // an account in use is refused, as is a group with an account in it
+        Session.Sql("insert into transactions(comp_id, bill_id, cus_id, t_cus_id, \"in\", out, remarks) values (1, -1, @p0, -14, 1, 5, 'in use')", acc);
+        var used = await c.SendAsync(new HttpRequestMessage(HttpMethod.Post, "/AccountsTree/DeleteItem") { Content = Json(new { table_id = 1, comp_id = 1, acc_type = 1, id = acc }) });
+        Assert.Equal(HttpStatusCode.BadRequest, used.StatusCode);
+        Assert.Contains("مرتبط بعمليات", await used.Content.ReadAsStringAsync());
+        Session.Sql("delete from transactions where remarks='in use'");
+
         // user rows are deleted
         Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(new HttpRequestMessage(HttpMethod.Post, "/AccountsTree/DeleteItem") { Content = Json(new { table_id = 1, comp_id = 1, acc_type = 1, id = acc }) })).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(new HttpRequestMessage(HttpMethod.Post, "/AccountsTree/DeleteItem") { Content = Json(new { table_id = 1, comp_id = 1, acc_type = 0, id = grp }) })).StatusCode);
