@@ -74,6 +74,9 @@ public class MastersTests(AppFixture app)
         Assert.Equal(HttpStatusCode.BadRequest, used.StatusCode);
         Assert.Contains("مرتبط بعمليات", await used.Content.ReadAsStringAsync());
         Session.Sql("delete from transactions where remarks='in use'");
+        Session.Sql("insert into customers(id, comp_id, name, acc_p_id) values (999001, 1, 'حساب الفرع', @p0)", grp);
+        Assert.Equal(HttpStatusCode.BadRequest, (await c.SendAsync(new HttpRequestMessage(HttpMethod.Post, "/AccountsTree/DeleteItem") { Content = Json(new { table_id = 1, comp_id = 1, acc_type = 0, id = grp }) })).StatusCode);
+        Session.Sql("delete from customers where id=999001");
 
         // user rows are deleted
         Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(new HttpRequestMessage(HttpMethod.Post, "/AccountsTree/DeleteItem") { Content = Json(new { table_id = 1, comp_id = 1, acc_type = 1, id = acc }) })).StatusCode);
