@@ -150,4 +150,55 @@ public class BillsTests(AppFixture app)
         }
         Assert.Equal(before, Convert.ToInt64(Session.Sql("select count(*) from bills")));
     }
+
+    [Fact]
+    public async Task The_toolbar_actions_answer_on_saved_documents()
+    {
+        var c = await Ready();
+        Assert.Contains("id=\"loadPopup_Container\"", await c.GetStringAsync("/"));   // where the toolbar's popups are put
+        // a credit purchase in dollars, as the save writes it (admin is user 0)
+        Session.Sql("insert into currency(id,name,curr_type,code_name) values(7,'دولار الفواتير',1,'USD') on conflict do nothing");
+        Session.Sql("insert into currency_price(curr_id,f_date,price) values(7,'2025-01-01',3.75)");
+        Session.Sql("insert into customers(id,comp_id,name,acc_p_id,is_active) values(9111,1,'مورد الفواتير',221,1) on conflict do nothing");
+        var id = Convert.ToInt32(Session.Sql(@"insert into bills(date_,tr_type,is_back,br_id,cus_id,cash_id,bill_type,comp_id,user_id,r_user_id,curr_id,curr_price,bill_no2,amount)
+            values('2025-03-04',2,0,1,9111,1,2,1,0,0,7,3.75,9902,20) returning id"));
+        Session.Sql(@"insert into bill_transactions(bill_id,item_id,unit_id,qty,qty_pr,qty_t,u_val,sls_u_price,cost_price,tax_id,tax_type_id,t_val,d_val,u_cost2,tax_per)
+            values(@p0,@p1,1,2,2,2,1,0,10,2,0,0,0,0,0)", id, itemA);
+        Session.Sql("update bills set id=id where id=@p0", id);
+        var edit = await (await c.SendAsync(Xhr(HttpMethod.Get, $"/Bills/Edit/{id}?t=2"))).Content.ReadAsStringAsync();
+        foreach (var b in new[] { "delete_bill()", "print_bill()", "showBillTransactionsPopup()", "show_Popup_Curr_Price()" }) Assert.Contains(b, edit);
+
+        // القيود: the purchase's postings balance
+        var tr = (await c.GetFromJsonAsync<JsonElement>($"/Bills/GetTransactions?bill_id={id}")).EnumerateArray().ToArray();
+        Assert.Equal(2, tr.Length);
+        Assert.Equal(tr.Sum(r => r.GetProperty("debit").GetDecimal()), tr.Sum(r => r.GetProperty("credit").GetDecimal()));
+        // the rate popup: its grid, then a new rate saved on the bill, the toolbar answered with it
+        Assert.Contains("popup_curr_list", await c.GetStringAsync($"/Bills/LoadCurrPriceGrid?tr_type=2&bill_id={id}&user_id=0&p_id={id}&date_=2025-03-04&curr_id=7&curr_price=3.75"));
+        var up = await c.PostAsJsonAsync("/Bills/UpdateCurrPrice", new
+        {
+            values = new { id = 7, price = 3.8m, bill_id = id, p_id = id, tr_type = 2, no_ = "0" },
+            formData = new { id, tr_type = 2, curr_id = 7, curr_price = 3.75m, date_ = "2025-03-04", user_id = 0, comp_id = 1, br_id = 1 }
+        });
+        Assert.Contains("data-curr-price=\"3.8\"", await up.Content.ReadAsStringAsync());
+        Assert.Equal(3.8m, Session.Sql("select curr_price from bills where id=@p0", id));
+        // delete: the answer opens a new purchase
+        var del = await c.PostAsJsonAsync("/Bills/Delete", id);
+        Assert.Contains("t=2", (await del.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("redirectUrl").GetString());
+        Assert.Equal(0L, Session.Sql("select count(*) from bills where id=@p0", id));
+
+        // production: a design's cost refreshed; its order (material in stock) started, then finished
+        var mat = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active,o_qty,o_cost,o_br_id,o_date) values('مادة الفواتير',1,1,1,1,10,4,1,'2025-01-01') returning id"));
+        int Doc3(int tr, int order) => Convert.ToInt32(Session.Sql(@"insert into bills3(bill_no2,tr_type,comp_id,user_id,r_user_id,date_,bill_no,is_back,br_id,bill_type,curr_id,cash_id,
+            discount_id,d_val,adj_id,cost1,cost2,cost3,cost_t,br_id1,br_id2,br_id3,cost1_id,cost2_id,cost3_id,qty,qty_p,qty_t,item_id,unit_id,base_unit,u_val,order_id,status,remarks)
+            values((select coalesce(max(bill_no2),0)+1 from bills3 where tr_type=@p0),@p0,1,0,0,current_date,'0',0,1,1,0,1,1,0,0,1,1,1,3,1,-2,0,-21,-22,-23,2,0,0,@p1,1,1,1,@p2,0,'') returning id", tr, itemB, order));
+        int design = Doc3(41, 0), order = Doc3(42, design);
+        foreach (var d in new[] { design, order })
+            Session.Sql("insert into bill_transactions3(bill_id,item_id,unit_id,qty,qty_t,qty_pr,u_val,base_unit,cost_price,sls_u_price) values(@p0,@p1,1,2,2,2,1,1,4,0)", d, mat);
+        object Req(int tr, int doc) => new { tr_type_ = tr, id_ = doc, comp_id_ = 1, item_id_ = itemB, unit_id_ = 1, bill_no2_ = design, qty_ = 2m, status_ = 0, br_id_ = 1 };
+        Assert.Equal("0", await (await c.PostAsJsonAsync("/Bills3/refresh_cost", Req(41, design))).Content.ReadAsStringAsync());
+        Assert.Equal("0", await (await c.PostAsJsonAsync("/Bills3/start_bill", Req(42, order))).Content.ReadAsStringAsync());
+        Assert.Equal("0", await (await c.PostAsJsonAsync("/Bills3/finish_bill", Req(42, order))).Content.ReadAsStringAsync());
+        Assert.Equal(2, Convert.ToInt32(Session.Sql("select status from bills3 where id=@p0", order)));
+        Assert.Equal("-1", await (await c.PostAsJsonAsync("/Bills3/finish_bill", Req(42, order))).Content.ReadAsStringAsync());   // only a started order
+    }
 }

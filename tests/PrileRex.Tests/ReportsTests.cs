@@ -25,9 +25,9 @@ public class ReportsTests(AppFixture app)
         item = Convert.ToInt32(Session.Sql("select id from items where name='قلم التقارير'"));
         purchase = Bill(2, Sup, "2025-02-01", 20, 5);
         sale = Bill(1, Cus, "2025-03-01", 8, 10);
-        // a receipt voucher: cash 1 debited, the customer credited 30
-        Session.Sql(@"insert into transactions(cus_id,t_cus_id,""in"",out,curr_id,curr_price,p_curr_id,p_curr_price,date_,p_date,bill_id,tr_type,comp_id,user_id,r_user_id,p_id,p_ref_no,cash_id,remarks,p_remarks)
-            values(1,@p0,1,30,0,1,0,1,'2025-03-05','2025-03-05',-3,6,1,1,1,@p1,77,1,'دفعة','دفعة')", Cus, Voucher);
+        // a receipt voucher as DocsController's doc_save writes it: its line (the customer credited 30), then the cash counter line
+        Session.Sql(@"insert into transactions(cus_id,""in"",out,curr_id,curr_price,p_curr_id,p_curr_price,date_,p_date,bill_id,tr_type,comp_id,user_id,r_user_id,p_id,p_ref_no,p_amount,cash_id,remarks,p_remarks)
+            values(@p0,-1,30,0,1,0,1,'2025-03-05','2025-03-05',-3,5,1,0,0,@p1,77,30,1,'دفعة','دفعة'),(1,1,30,0,1,0,1,'2025-03-05','2025-03-05',-3,5,1,0,0,@p1,77,30,1,'سند قبض/دفعة#77','دفعة')", Cus, Voucher);
         return c;
     });
 
@@ -149,7 +149,9 @@ public class ReportsTests(AppFixture app)
         Assert.Contains("80", bill);
         Assert.Contains(no!, bill);
         Assert.Contains("100", await Pdf($"/Pdf/GenerateInvoice?p_tr_id={purchase}&comp_id=1&user_id=1&tr_type=2&bill_no2=1"));
-        var doc = await Pdf($"/Pdf/GenerateDoc?p_tr_id={Voucher}&comp_id=1&user_id=1&tr_type=6&bill_id=-3&bill_no2=77");
+        var doc = (await Pdf($"/Pdf/GenerateDoc?p_tr_id={Voucher}&comp_id=1&user_id=0&tr_type=5&bill_id=-3&bill_no2=77")).Normalize(System.Text.NormalizationForm.FormKC);
+        Assert.Contains("سند قبض", doc);
+        Assert.Contains("عميل التقارير", doc);   // the voucher's line
         Assert.Contains("30", doc);
         var st = await Pdf($"/Pdf/GenerateAccount?report_id=1&cus_details_id={Cus}&f_date=%25&t_date=%25&curr_id=-1");
         Assert.Contains("50", st);

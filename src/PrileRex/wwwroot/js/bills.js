@@ -436,10 +436,12 @@
         });
     };
 
+    // The voucher editor (Docs) shares this toolbar: its header has p_id and bill_id (-3 receipt or payment, -2 journal).
     window.print_bill = function () {
-        var d = bill_data();
-        if (!d.id) { display_error("احفظ المستند أولاً"); return; }
-        window.open("/Pdf/GenerateInvoice?" + $.param({ p_tr_id: d.id, comp_id: d.comp_id || "", user_id: d.user_id || "", tr_type: bill_tr_type(), bill_no2: d.bill_no2 || "" }), "_blank");
+        var d = bill_data(), doc = d.p_id !== undefined;
+        if (!(doc ? d.p_id : d.id)) { display_error("احفظ المستند أولاً"); return; }
+        if (doc) { window.open("/Pdf/GenerateDoc?" + $.param({ p_tr_id: d.p_id, comp_id: d.comp_id, user_id: d.user_id, tr_type: d.tr_type || 0, bill_id: d.bill_id, bill_no2: d.p_ref_no }), "_blank"); return; }
+        window.open("/Pdf/GenerateInvoice?" + $.param({ p_tr_id: d.id, comp_id: d.comp_id ?? "", user_id: d.user_id ?? "", tr_type: bill_tr_type(), bill_no2: d.bill_no2 || "" }), "_blank");
     };
 
     // Offer (8, 9) → a new sale or purchase prefilled from it; sale or purchase (1, 2) → its return on the same screen.
@@ -529,9 +531,9 @@
 
     // The bill's postings (Bills/GetTransactions) in a popup.
     window.showBillTransactionsPopup = function () {
-        var d = bill_data();
-        if (!d.id) { display_error("احفظ المستند أولاً"); return; }
-        $.getJSON("/Bills/GetTransactions", { bill_id: d.id }).done(function (rows) {
+        var d = bill_data(), doc = d.p_id !== undefined;
+        if (!(doc ? d.p_id : d.id)) { display_error("احفظ المستند أولاً"); return; }
+        $.getJSON(doc ? "/Bills/GetTransactions_doc" : "/Bills/GetTransactions", doc ? { p_id: d.p_id, tr_type: d.tr_type || 0 } : { bill_id: d.id }).done(function (rows) {
             var data = rows && rows.data ? rows.data : rows;
             $("#transactionsPopup").dxPopup({
                 title: "القيود", showTitle: true, width: "70%", height: "auto", rtlEnabled: true, visible: true, showCloseButton: true,
@@ -558,7 +560,7 @@
         $("#infoPopup_content").html(
             "<div>الرقم: <b>" + (d.bill_no2 || "") + "</b></div>" +
             "<div>التاريخ: <b>" + (bill_date_str(d.date_) || "") + "</b></div>" +
-            "<div>المستخدم: <b>" + (d.user_id || "") + "</b></div>" +
+            "<div>المستخدم: <b>" + (d.user_id ?? "") + "</b></div>" +
             "<div>الصافي: <b>" + bill_fmt(bill_totals().net) + "</b></div>");
     };
 })();
