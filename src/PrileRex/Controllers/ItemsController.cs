@@ -178,7 +178,7 @@ where a.comp_id={comp_id} order by a.id desc
                 JsonConvert.PopulateObject(valuesAsString, item);
                 if (!TryValidateModel(item))
                     return BadRequest(ModelState);
-                if (dict_org["unit_item_id"] is not null && dict_org["u_val"] != null)
+                if (dict_org["unit_item_id"] is JValue { Type: not JTokenType.Null } && dict_org["u_val"] is JValue { Type: not JTokenType.Null })
                 {
                     int unit_item_id_ = (int)dict_org["unit_item_id"];
                     decimal u_val_ = (decimal)dict_org["u_val"];
@@ -248,7 +248,7 @@ where a.comp_id={comp_id} order by a.id desc
                 _context.items.Add(item);
                 await _context.SaveChangesAsync();
 
-                if (dict_org["unit_item_id"] is not null && dict_org["u_val"] != null)
+                if (dict_org["unit_item_id"] is JValue { Type: not JTokenType.Null } && dict_org["u_val"] is JValue { Type: not JTokenType.Null })
                 {
                     int unit_item_id_ = (int)dict_org["unit_item_id"];
                     decimal u_val_ = (decimal)dict_org["u_val"];

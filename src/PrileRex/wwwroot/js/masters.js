@@ -396,7 +396,9 @@ function branches_grid(sel, comp_id, perm) {
 function item_price_grid(sel, comp_id, perm) {
     return $(sel).dxDataGrid({
         dataSource: DevExpress.data.AspNet.createStore({ key: ["item_id", "unit_id", "curr_id"], loadUrl: "/ItemPrice/GetItems",
-            loadParams: { comp_id: comp_id }, insertUrl: "/ItemPrice/InsertPrice", updateUrl: "/ItemPrice/UpdatePrice" }),
+            loadParams: { comp_id: comp_id }, insertUrl: "/ItemPrice/InsertPrice", updateUrl: "/ItemPrice/UpdatePrice",
+            // UpdatePrice binds an int key that it does not use (the row is named by its values): not the composite key.
+            onBeforeSend: function (op, s) { if (op === "update") s.data.key = 0; } }),
         showBorders: true, showRowLines: true, columnAutoWidth: true, rtlEnabled: true, searchPanel: { visible: true },
         paging: { pageSize: 20 },
         editing: { mode: "row", allowAdding: perm.add, allowUpdating: perm.edit, useIcons: true },
