@@ -296,7 +296,7 @@ function accounts_tree(sel, comp_id, table_id, perm) {
             form: { colCount: 2, items: ["acc_name", "acc_type", "parent_id"].concat(table_id == 1 ? ["phone", "email", "address", "vat_no", "cr_no"] : []) } },
         columns: cols,
         onInitNewRow: function (e) {
-            var parent = e.data.parent_id_tree ? parseInt(String(e.data.parent_id_tree).split("_")[0], 10) : null;
+            var parent = e.data.parent_id_tree && e.data.parent_id_tree != "-1" ? parseInt(String(e.data.parent_id_tree).split("_")[0], 10) : null;
             $.extend(e.data, { acc_type: 1, parent_id: parent, table_id: table_id, comp_id: comp_id, admin: 0 });
         },
         onRowInserting: function (e) {
