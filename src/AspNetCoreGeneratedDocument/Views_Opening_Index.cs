@@ -40,7 +40,7 @@ namespace AspNetCoreGeneratedDocument
         function onInitNewRow_opening(e) {
         e.data = {
         date_: new Date().toISOString().slice(0, 10), // Today's date in yyyy-MM-dd
-        remarks: "",fund_id: -13,curr_id: 0
+        remarks: "",fund_id: -13,curr_id: 0,cr_amount: 0,db_amount: 0
         };
         }
         function onToolbarPreparing_opening(e) {

@@ -114,7 +114,8 @@ function onEditorPreparing_doc(e) {
         var prev = e.editorOptions.onValueChanged;
         e.editorOptions.onValueChanged = function (a) {
             prev && prev(a);
-            if (a.value > 0) e.component.cellValue(e.row.rowIndex, other, 0);
+            // Only when the other is set: setting a cell redraws an edit form, which loses a click on its Save.
+            if (a.value > 0 && Number(e.component.cellValue(e.row.rowIndex, other))) e.component.cellValue(e.row.rowIndex, other, 0);
         };
     }
 }

@@ -62,9 +62,18 @@
     };
 
     // Select boxes search their list (the store sends searchExpr/searchValue to the Load actions).
+    // A query parameter of the page: of the shell's own URL, or of the screen loaded in it (?p=/Opening/Load?t=-1&r=…).
+    window.getQueryParam = function (name) {
+        var q = new URLSearchParams(window.location.search), inner = q.get("p");
+        if (q.has(name) || !inner || inner.indexOf("?") < 0) return q.get(name);
+        return new URLSearchParams(inner.substring(inner.indexOf("?") + 1)).get(name);
+    };
+
     window.onSelectBoxInit = function (e) {
         var c = e.component;
-        c.option({ searchEnabled: true, searchExpr: c.option("displayExpr") || "name", searchMode: "contains", searchTimeout: 300 });
+        // A grid lookup's editor gets its displayExpr as a function, which a server filter cannot name.
+        var d = c.option("displayExpr");
+        c.option({ searchEnabled: true, searchExpr: typeof d === "string" ? d : "name", searchMode: "contains", searchTimeout: 300 });
     };
 
     // ExternalService.ApplyRequired on form items: a value must be chosen; 0 and negative ids are real ids
