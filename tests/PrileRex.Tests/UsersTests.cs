@@ -175,6 +175,7 @@ public class UsersTests(AppFixture app)
         Session.Sql("delete from branches where comp_id in (select id from companies where name='شركة الاختبار'); delete from companies where name='شركة الاختبار'");
         await Ok(Grid(admin, "/Users/InsertCompany", new { name = "شركة الاختبار" }));
         var comp = Id("select id from companies where name='شركة الاختبار'");
+        Assert.Equal(1, Session.Sql("select is_active from companies where id=@p0", comp)); // the company pickers list active ones
         await Ok(Grid(admin, "/Users/InsertBranch", new { name = "فرع الاختبار", comp_id = comp, is_active = true }));
         var branch = Id("select id from branches where name='فرع الاختبار'");
         await Ok(Grid(admin, "/Users/UpdateBranch", new { id = branch, name = "فرع الاختبار", comp_id = comp, gsm = "0500", is_active = 1 }, branch));

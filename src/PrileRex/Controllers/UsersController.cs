@@ -523,8 +523,8 @@ namespace PrileRex.Controllers
                 param1 = (dict["param1"] == null) ? "" : dict["param1"].ToString(),
                 param2 = (dict["param2"] == null) ? "" : dict["param2"].ToString(),
                 tax_no = (dict["tax_no"] == null) ? "" : dict["tax_no"].ToString(),
-                cr_no = (dict["cr_no"] == null) ? "" : dict["cr_no"].ToString()
-
+                cr_no = (dict["cr_no"] == null) ? "" : dict["cr_no"].ToString(),
+                is_active = (dict["is_active"] == null) ? 1 : (int)dict["is_active"]
             };
             if (dict["UploadedImage"] != null)
             {
