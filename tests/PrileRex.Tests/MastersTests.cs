@@ -117,8 +117,8 @@ public class MastersTests(AppFixture app)
         var list = await Data(c, "/Items/GetItems?comp_id=1");
         Assert.Contains(list.EnumerateArray(), r => r.GetProperty("id").GetInt32() == item);
 
-        var up = await c.SendAsync(new HttpRequestMessage(HttpMethod.Put, "/Items/UpdateItem") { Content = Form(("key", item.ToString()), ("values", "{\"name\":\"صنف معدل\",\"remarks\":\"ملاحظة\"}")) });
-        Assert.Equal(HttpStatusCode.OK, up.StatusCode);
+        var up = await c.SendAsync(new HttpRequestMessage(HttpMethod.Put, "/Items/UpdateItem") { Content = Form(("key", item.ToString()), ("values", "{\"name\":\"صنف معدل\",\"remarks\":\"ملاحظة\",\"unit_item_id\":null,\"u_val\":null}")) });
+        Assert.Equal(HttpStatusCode.OK, up.StatusCode); // the grid sends the whole row: an item without a second unit has them null
         Assert.Equal("صنف معدل", Session.Sql("select name from items where id=@p0", item));
 
         // a second unit of the item, changed, then removed
