@@ -114,7 +114,8 @@ function onEditorPreparing_doc(e) {
         var prev = e.editorOptions.onValueChanged;
         e.editorOptions.onValueChanged = function (a) {
             prev && prev(a);
-            if (a.value > 0) e.component.cellValue(e.row.rowIndex, other, 0);
+            // Only when the other is set: setting a cell redraws an edit form, which loses a click on its Save.
+            if (a.value > 0 && Number(e.component.cellValue(e.row.rowIndex, other))) e.component.cellValue(e.row.rowIndex, other, 0);
         };
     }
 }
@@ -296,7 +297,7 @@ function accounts_tree(sel, comp_id, table_id, perm) {
             form: { colCount: 2, items: ["acc_name", "acc_type", "parent_id"].concat(table_id == 1 ? ["phone", "email", "address", "vat_no", "cr_no"] : []) } },
         columns: cols,
         onInitNewRow: function (e) {
-            var parent = e.data.parent_id_tree ? parseInt(String(e.data.parent_id_tree).split("_")[0], 10) : null;
+            var parent = e.data.parent_id_tree && e.data.parent_id_tree != "-1" ? parseInt(String(e.data.parent_id_tree).split("_")[0], 10) : null;
             $.extend(e.data, { acc_type: 1, parent_id: parent, table_id: table_id, comp_id: comp_id, admin: 0 });
         },
         onRowInserting: function (e) {
@@ -396,7 +397,9 @@ function branches_grid(sel, comp_id, perm) {
 function item_price_grid(sel, comp_id, perm) {
     return $(sel).dxDataGrid({
         dataSource: DevExpress.data.AspNet.createStore({ key: ["item_id", "unit_id", "curr_id"], loadUrl: "/ItemPrice/GetItems",
-            loadParams: { comp_id: comp_id }, insertUrl: "/ItemPrice/InsertPrice", updateUrl: "/ItemPrice/UpdatePrice" }),
+            loadParams: { comp_id: comp_id }, insertUrl: "/ItemPrice/InsertPrice", updateUrl: "/ItemPrice/UpdatePrice",
+            // UpdatePrice binds an int key that it does not use (the row is named by its values): not the composite key.
+            onBeforeSend: function (op, s) { if (op === "update") s.data.key = 0; } }),
         showBorders: true, showRowLines: true, columnAutoWidth: true, rtlEnabled: true, searchPanel: { visible: true },
         paging: { pageSize: 20 },
         editing: { mode: "row", allowAdding: perm.add, allowUpdating: perm.edit, useIcons: true },
