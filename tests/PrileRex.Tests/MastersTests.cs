@@ -171,6 +171,8 @@ public class MastersTests(AppFixture app)
         Assert.Equal(HttpStatusCode.OK, b.StatusCode);
         Assert.Equal("1,-14,1,500", Session.Sql("select concat_ws(',',cus_id,t_cus_id,\"in\",out::int) from transactions where remarks='افتتاحي 1' and bill_id=-1"));
         Assert.Equal("-14,2,-1,200", Session.Sql("select concat_ws(',',cus_id,t_cus_id,\"in\",out::int) from transactions where remarks='افتتاحي 2' and bill_id=-1"));
+        // the reports see each line balanced: the credit (دائن) of 200 credits the account and debits the fund
+        Assert.Equal("-14:200,2:-200", Session.Sql("select string_agg(acc_id||':'||amt::int, ',' order by acc_id) from acc_moves_v where remarks='افتتاحي 2'"));
         var rows = (await Data(c, "/Opening/GetItems")).EnumerateArray().Where(r => r.GetProperty("remarks").GetString()?.StartsWith("افتتاحي") == true).ToList();
         Assert.Equal(2, rows.Count);
         Assert.Contains(rows, r => r.GetProperty("cus_id").GetInt32() == 2 && r.GetProperty("db_amount").GetDecimal() == 200m);
