@@ -11,11 +11,21 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Razor.Runtime.TagHelpers;
     using DevExtreme.AspNet.Mvc;
     using PrileRex;
+    using Kendo.Mvc.UI;
+    using DevExtras.MVC.Controls;
     using Microsoft.AspNetCore.Http;
     using PrileRex.Models_db;
     using PrileRex.Models;
+    using PrileRex.Models.bills;
     using PrileRex.Services;
     using PrileRex.Controllers;
+    using PrileRex.Models_db.main;
+    using PrileRex.Models.bills.reports;
+    using PrileRex.Models.outbox;
+    using PrileRex.Models.notifications;
+    using PrileRex.Models.admin_service;
+    using PrileRex.Models.zatca;
+    using PrileRex.Models.ksadev.admin_service;
     using Newtonsoft.Json;
 
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemMetadataAttribute("Identifier", "/Views/Units/Index.cshtml")]

@@ -9,6 +9,7 @@ using System.Text.Json;
 using Newtonsoft.Json;
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.EntityFrameworkCore;
+using X.PagedList;
 using Microsoft.Extensions.Caching.Memory;
 using Newtonsoft.Json.Serialization;
 using mohaseb;

@@ -3,7 +3,9 @@ using System.Diagnostics;
 using Microsoft.AspNetCore.Mvc;
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_rep;
 using PrileRex.Services;
+using PrileRex.wwwroot;
 
 namespace PrileRex.Controllers
 {
