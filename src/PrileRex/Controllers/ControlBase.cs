@@ -20,12 +20,14 @@ namespace mohaseb
         public static DB.fun define_db2()
         {
             var db_name = get_db_name2();
-            return new DB.fun { db_ = db_name, conn_string = string.Format(DB.fun.db_conn, DB.fun.get_web_conf3("db_ip"), db_name) };
+            return new DB.fun { db_ = db_name, conn_string = conn_string_for(db_name) };
         }
 
         protected DB.fun define_db3() => define_db2();
 
-        protected string get_conn_string() => string.Format(DB.fun.db_conn, DB.fun.get_web_conf3("db_ip"), get_db_name());
+        protected string get_conn_string() => conn_string_for(get_db_name());
+
+        private static string conn_string_for(string db_name) => string.Format(DB.fun.db_conn, DB.fun.get_web_conf3("db_ip"), db_name);
 
         protected string get_db_name() => db_name_for_port(HttpContext.Connection.LocalPort);
 

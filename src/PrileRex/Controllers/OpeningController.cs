@@ -155,7 +155,7 @@ order by a.date_ desc,a.id desc";
 
         var userInfo = ExternalService.get_user_info();
         var item = new transaction { bill_id = -1, comp_id = userInfo.comp_id, user_id = userInfo.user_id, r_user_id = userInfo.user_id };
-        set_opening(item, Newtonsoft.Json.Linq.JObject.Parse(values), null, null);
+        set_opening(item, opening_values(values), null, null);
         if (item.cus_id == null || item.t_cus_id == null || item._out == null || item._out <= 0)
             return BadRequest("Invalid.");
         _context.transactions.Add(item);
@@ -182,9 +182,7 @@ and bill_id=-1 and check_user(r_user_id,{userInfo.user_id})").AsEnumerable().Fir
         // The line's account and fund as stored (credit: cus_id is the account; debit: t_cus_id is).
         int? account = item._in == -1 ? item.t_cus_id : item.cus_id;
         int? fund = item._in == -1 ? item.cus_id : item.t_cus_id;
-        var dict = Newtonsoft.Json.Linq.JObject.Parse(values);
-        foreach (var n in new[] { "cr_amount", "db_amount" })
-            if (dict[n]?.Type == Newtonsoft.Json.Linq.JTokenType.Null) dict.Remove(n);
+        var dict = opening_values(values);
         if (dict["cr_amount"] == null && dict["db_amount"] == null)
         {
             dict["cr_amount"] = item._in == -1 ? 0 : item._out;
@@ -195,12 +193,19 @@ and bill_id=-1 and check_user(r_user_id,{userInfo.user_id})").AsEnumerable().Fir
         return Ok();
     }
 
+    // The grid's values, an amount sent as null counting as not sent.
+    private static Newtonsoft.Json.Linq.JObject opening_values(string values)
+    {
+        var dict = Newtonsoft.Json.Linq.JObject.Parse(values);
+        foreach (var n in new[] { "cr_amount", "db_amount" })
+            if (dict[n]?.Type == Newtonsoft.Json.Linq.JTokenType.Null) dict.Remove(n);
+        return dict;
+    }
+
     // One opening line: the amount and its side from get_amount/get_IN; a credit books the account as cus_id and the
     // fund as t_cus_id, a debit the other way round (as GetItems and fun.get_open_tr read them).
     private void set_opening(transaction item, Newtonsoft.Json.Linq.JObject dict, int? account, int? fund)
     {
-        foreach (var n in new[] { "cr_amount", "db_amount" })
-            if (dict[n]?.Type == Newtonsoft.Json.Linq.JTokenType.Null) dict.Remove(n);
         if (dict["cus_id"] != null) account = (int?)dict["cus_id"];
         if (dict["fund_id"] != null) fund = (int?)dict["fund_id"];
         if (dict["date_"] != null && dict["date_"].Type != Newtonsoft.Json.Linq.JTokenType.Null)
