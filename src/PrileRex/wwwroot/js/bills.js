@@ -20,12 +20,7 @@
     }
     function bill_num(v) { var n = parseFloat(v); return isNaN(n) ? 0 : n; }
     function bill_round(v) { return Math.round(v * 100000) / 100000; }
-    function bill_xhr_error(xhr) {
-        var j = xhr && xhr.responseJSON;
-        if (j && (j.error_mess || j.message || j.error)) return j.error_mess || j.message || j.error;
-        if (j && j.errors) return JSON.stringify(j.errors);
-        return (xhr && (xhr.responseText || xhr.statusText)) || "خطأ";
-    }
+    var bill_xhr_error = xhr_message;
     function bill_post(url, body) {
         return $.ajax({ url: url, method: "POST", contentType: "application/json", data: JSON.stringify(body) });
     }

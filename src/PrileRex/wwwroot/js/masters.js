@@ -2,11 +2,7 @@
 
 // ---------------------------------------------------------------------------------------------------------------
 // Common for this area's grids
-function masters_ajax_error(xhr) {
-    var t = xhr && xhr.responseJSON;
-    var m = t ? (t.r || t.ok || t.message || (typeof t === "string" ? t : JSON.stringify(t))) : (xhr && (xhr.responseText || xhr.statusText));
-    display_error(m || "خطأ");
-}
+function masters_ajax_error(xhr) { display_error(xhr_message(xhr)); }
 function masters_json(url, body, type) {
     return $.ajax({ url: url, type: type || "POST", contentType: "application/json", data: JSON.stringify(body) })
         .fail(masters_ajax_error);

@@ -43,6 +43,17 @@
         else DevExpress.ui.notify({ message: text, type: "error", displayTime: 4000 });
     };
     window.clear_error = function () { $("#errorContainer").empty(); };
+    // The message of a failed request: the field the controllers answer with ({error_mess}, {r}, {message} …), else its text.
+    window.xhr_message = function (xhr) {
+        var j = xhr && xhr.responseJSON;
+        if (typeof j === "string" && j) return j;
+        if (j && typeof j === "object") {
+            var m = j.error_mess || j.r || j.ok || j.message || j.error;
+            if (m) return m;
+            if (j.errors) return JSON.stringify(j.errors);
+        }
+        return (xhr && (xhr.responseText || xhr.statusText)) || "خطأ";
+    };
 })();
 
 // The grids' export buttons: PDF through the server (Pdf/ExportRawDataPdf, or Pdf/ExportGroupedPdf when grouped), Excel in the browser.
