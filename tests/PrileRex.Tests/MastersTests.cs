@@ -12,24 +12,18 @@ public class MastersTests(AppFixture app)
     static Task<HttpClient>? ready;
     Task<HttpClient> Ready() => ready ??= Session.SignIn(app);
 
-    static HttpRequestMessage Ajax(HttpMethod m, string url, HttpContent? body = null)
-    {
-        var r = new HttpRequestMessage(m, url) { Content = body };
-        r.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        return r;
-    }
     static FormUrlEncodedContent Form(params (string k, string v)[] f) => new(f.Select(x => new KeyValuePair<string, string>(x.k, x.v)));
     static StringContent Json(object o) => new(JsonSerializer.Serialize(o), Encoding.UTF8, "application/json");
     static async Task<JsonElement> Data(HttpClient c, string url)
     {
-        var r = await c.SendAsync(Ajax(HttpMethod.Get, url));
+        var r = await c.SendAsync(Session.Ajax(HttpMethod.Get, url));
         Assert.Equal(HttpStatusCode.OK, r.StatusCode);
         var j = JsonDocument.Parse(await r.Content.ReadAsStringAsync()).RootElement;
         return j.ValueKind == JsonValueKind.Object && j.TryGetProperty("data", out var d) ? d : j;
     }
     static async Task<string> Page(HttpClient c, string url)
     {
-        var r = await c.SendAsync(Ajax(HttpMethod.Get, url));
+        var r = await c.SendAsync(Session.Ajax(HttpMethod.Get, url));
         Assert.Equal(HttpStatusCode.OK, r.StatusCode);
         return await r.Content.ReadAsStringAsync();
     }
@@ -126,7 +120,7 @@ public class MastersTests(AppFixture app)
         var units = await Data(c, $"/Items/GetUnitItems?item_id={item}");
         var ui = units.EnumerateArray().Single(r => r.GetProperty("unit_id").GetInt32() == 2).GetProperty("id").GetInt32();
         Assert.Contains("unit_items_popup(", await (await c.PostAsync("/Items/LoadUnitItemPopup", Json(new { item_id = item, unit_id = 1, comp_id = 1 }))).Content.ReadAsStringAsync());
-        Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(Ajax(HttpMethod.Put, "/Items/UpdateUnitItem", Form(("key", ui.ToString()), ("values", "{\"u_val\":24}"))))).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(Session.Ajax(HttpMethod.Put, "/Items/UpdateUnitItem", Form(("key", ui.ToString()), ("values", "{\"u_val\":24}"))))).StatusCode);
         Assert.Equal(24m, Session.Sql("select u_val from unit_item where id=@p0", ui));
         Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(new HttpRequestMessage(HttpMethod.Delete, "/Items/DeleteUnitItem") { Content = Form(("key", ui.ToString())) })).StatusCode);
         Assert.Equal(0L, Session.Sql("select count(*) from unit_item where id=@p0", ui));

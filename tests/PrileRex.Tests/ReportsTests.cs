@@ -41,12 +41,6 @@ public class ReportsTests(AppFixture app)
         return id;
     }
 
-    static List<JsonElement> Rows(string json)
-    {
-        var d = JsonDocument.Parse(json).RootElement;
-        if (d.ValueKind == JsonValueKind.Object) d = d.GetProperty("data");
-        return d.EnumerateArray().ToList();
-    }
     static decimal N(JsonElement r, string f) => r.GetProperty(f).ValueKind == JsonValueKind.Number ? r.GetProperty(f).GetDecimal() : decimal.Parse(r.GetProperty(f).GetString()!);
 
     async Task<List<JsonElement>> Post(string url, object body)
@@ -54,7 +48,7 @@ public class ReportsTests(AppFixture app)
         var r = await (await Ready()).PostAsJsonAsync(url, body);
         var s = await r.Content.ReadAsStringAsync();
         Assert.True(r.IsSuccessStatusCode, s);
-        return Rows(s);
+        return Session.Rows(s);
     }
 
     static string PdfText(byte[] pdf)
@@ -100,12 +94,12 @@ public class ReportsTests(AppFixture app)
     public async Task Trial_balance_balances_and_the_balance_sheet_carries_the_profit()
     {
         var c = await Ready();
-        var rows = Rows(await c.GetStringAsync("/Reports/GetTrailBalance?report_id=1&f_date=%25&t_date=%25"));
+        var rows = Session.Rows(await c.GetStringAsync("/Reports/GetTrailBalance?report_id=1&f_date=%25&t_date=%25"));
         var heads = rows.Where(r => r.GetProperty("f5").GetInt32() == 1).ToList();
         Assert.Equal(heads.Sum(r => N(r, "cr_l")), heads.Sum(r => N(r, "db_l")));
         Assert.Contains(rows, r => r.GetProperty("id").GetInt32() == Cus && N(r, "cr_l") == 50m);
         // income: sales 80 less the cost of 8 pens at the average (10×2 + 20×5)/30 = 4
-        var inc = Rows(await c.GetStringAsync("/Reports/GetTrailBalance?report_id=2&f_date=2025-01-01&t_date=2025-12-31"));
+        var inc = Session.Rows(await c.GetStringAsync("/Reports/GetTrailBalance?report_id=2&f_date=2025-01-01&t_date=2025-12-31"));
         Assert.Contains(inc, r => r.GetProperty("id").GetInt32() == -26 && N(r, "cr_l") >= 32m);
         var sheet = JsonDocument.Parse(await c.GetStringAsync("/Reports/GetBalanceSheet?f_date=%25&t_date=%25")).RootElement[0];
         decimal Sum(string side) => sheet.GetProperty(side).EnumerateArray().Where(r => r.GetProperty("f3").GetInt32() == 1).Sum(r => N(r, "f2"));

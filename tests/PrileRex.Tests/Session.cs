@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Npgsql;
 
 namespace PrileRex.Tests;
@@ -30,5 +31,21 @@ public static class Session
         }
         await client.PostAsync("/Account/Login", new FormUrlEncodedContent(new Dictionary<string, string> { ["UserName"] = user, ["Password"] = pw }));
         return client;
+    }
+
+    // A request as the shell's scripts send it (the screens answer partials and JSON to these).
+    public static HttpRequestMessage Ajax(HttpMethod m, string url, HttpContent? body = null)
+    {
+        var r = new HttpRequestMessage(m, url) { Content = body };
+        r.Headers.Add("X-Requested-With", "XMLHttpRequest");
+        return r;
+    }
+
+    // The rows of a grid's answer: a LoadResult's data, or a plain array.
+    public static List<JsonElement> Rows(string json)
+    {
+        var d = JsonDocument.Parse(json).RootElement;
+        if (d.ValueKind == JsonValueKind.Object) d = d.GetProperty("data");
+        return d.EnumerateArray().ToList();
     }
 }

@@ -15,8 +15,7 @@ public class ShellTests(AppFixture app)
     static Task<HttpClient>? ready;
     Task<HttpClient> Ready() => ready ??= Session.SignIn(app);
 
-    static HttpRequestMessage Ajax(string url) =>
-        new(HttpMethod.Get, url) { Headers = { { "X-Requested-With", "XMLHttpRequest" } } };
+    static HttpRequestMessage Ajax(string url) => Session.Ajax(HttpMethod.Get, url);
 
     static List<JsonElement> Rows(string json, out int total)
     {

@@ -9,27 +9,15 @@ namespace PrileRex.Tests;
 [Collection("app")]
 public class UsersTests(AppFixture app)
 {
-    static HttpRequestMessage Ajax(HttpMethod m, string url, HttpContent? body = null)
-    {
-        var r = new HttpRequestMessage(m, url) { Content = body };
-        r.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        return r;
-    }
-    static Task<HttpResponseMessage> Get(HttpClient c, string url) => c.SendAsync(Ajax(HttpMethod.Get, url));
+    static Task<HttpResponseMessage> Get(HttpClient c, string url) => c.SendAsync(Session.Ajax(HttpMethod.Get, url));
     static Task<HttpResponseMessage> Form(HttpClient c, string url, Dictionary<string, string> f) =>
-        c.SendAsync(Ajax(HttpMethod.Post, url, new FormUrlEncodedContent(f)));
+        c.SendAsync(Session.Ajax(HttpMethod.Post, url, new FormUrlEncodedContent(f)));
     // The grids' stores post the key and the row as a JSON string named values.
     static Task<HttpResponseMessage> Grid(HttpClient c, string url, object values, int? key = null)
     {
         var f = new Dictionary<string, string> { ["values"] = JsonSerializer.Serialize(values) };
         if (key != null) f["key"] = key.ToString()!;
         return Form(c, url, f);
-    }
-    static List<JsonElement> Rows(string json)
-    {
-        var d = JsonDocument.Parse(json).RootElement;
-        if (d.ValueKind == JsonValueKind.Object) d = d.GetProperty("data");
-        return d.EnumerateArray().ToList();
     }
     static async Task<string> Ok(Task<HttpResponseMessage> t)
     {
@@ -111,10 +99,10 @@ public class UsersTests(AppFixture app)
         var admin = await Admin();
         var id = await AddUser(admin, "grid_user", "pass1", 1);
         var pw = (string)Session.Sql("select pw from users where id=@p0", id)!;
-        Assert.Contains(Rows(await Ok(Get(admin, "/Users/GetUsers"))), r => r.GetProperty("username").GetString() == "grid_user");
+        Assert.Contains(Session.Rows(await Ok(Get(admin, "/Users/GetUsers"))), r => r.GetProperty("username").GetString() == "grid_user");
 
         // The grid sends the row as it was read (no password): the name changes, the password stays.
-        var row = Rows(await Ok(Get(admin, "/Users/GetUsers"))).Single(r => r.GetProperty("id").GetInt32() == id);
+        var row = Session.Rows(await Ok(Get(admin, "/Users/GetUsers"))).Single(r => r.GetProperty("id").GetInt32() == id);
         var edited = JsonSerializer.Deserialize<Dictionary<string, object?>>(row.GetRawText())!;
         edited["name"] = "مستخدم معدل";
         await Ok(Grid(admin, "/Users/UpdateUser", edited, id));
@@ -143,15 +131,15 @@ public class UsersTests(AppFixture app)
 
         // No privilege on page 22 (users): the access-denied answer.
         var user = await Session.SignIn(app, "perm_user", "perm1");
-        var denied = await user.SendAsync(Ajax(HttpMethod.Get, "/Users/Load"));
+        var denied = await user.SendAsync(Session.Ajax(HttpMethod.Get, "/Users/Load"));
         Assert.EndsWith("/Account/AccessDenied", denied.Headers.Location!.ToString());
         Assert.Contains("\"Code\":403", await Ok(Get(user, "/Account/AccessDenied")));
 
         // Grant "add" on page 22 through the permissions grid.
-        var page = Rows(await Ok(Get(admin, $"/Users/LoadPermissions?role_id={role}"))).Single(r => r.GetProperty("page_id").GetInt32() == 22);
+        var page = Session.Rows(await Ok(Get(admin, $"/Users/LoadPermissions?role_id={role}"))).Single(r => r.GetProperty("page_id").GetInt32() == 22);
         Assert.Equal(0, page.GetProperty("p2").GetInt32());
         await Ok(Grid(admin, "/Users/UpdatePermission", new { id = 22, role_id = role, p1 = 1, p2 = 1, p3 = 0, p4 = 0 }, 22));
-        page = Rows(await Ok(Get(admin, $"/Users/LoadPermissions?role_id={role}"))).Single(r => r.GetProperty("page_id").GetInt32() == 22);
+        page = Session.Rows(await Ok(Get(admin, $"/Users/LoadPermissions?role_id={role}"))).Single(r => r.GetProperty("page_id").GetInt32() == 22);
         Assert.Equal(1, page.GetProperty("p2").GetInt32());
         Assert.Equal(0, page.GetProperty("p3").GetInt32());
 
@@ -180,9 +168,9 @@ public class UsersTests(AppFixture app)
         var branch = Id("select id from branches where name='فرع الاختبار'");
         await Ok(Grid(admin, "/Users/UpdateBranch", new { id = branch, name = "فرع الاختبار", comp_id = comp, gsm = "0500", is_active = 1 }, branch));
 
-        var list = Rows(await Ok(Get(admin, $"/Users/GetBranches?comp_id={comp}")));
+        var list = Session.Rows(await Ok(Get(admin, $"/Users/GetBranches?comp_id={comp}")));
         Assert.Equal("0500", Assert.Single(list).GetProperty("gsm").GetString());
-        Assert.DoesNotContain(Rows(await Ok(Get(admin, "/Users/GetBranches?comp_id=1"))), r => r.GetProperty("id").GetInt32() == branch);
+        Assert.DoesNotContain(Session.Rows(await Ok(Get(admin, "/Users/GetBranches?comp_id=1"))), r => r.GetProperty("id").GetInt32() == branch);
 
         await Ok(Grid(admin, "/Users/UpdateCompany", new { id = comp, name = "شركة الاختبار", tax_no = "399999999900003" }, comp));
         Assert.Equal("399999999900003", Session.Sql("select tax_no from companies where id=@p0", comp));
@@ -198,9 +186,9 @@ public class UsersTests(AppFixture app)
         var page = await Html(Get(admin, "/Users/Loadsettings"));
         Assert.Contains("taxGrid", page);
         Assert.Contains("تفعيل الإشتراك", page); // not licensed
-        Assert.Empty(Rows(await Ok(Get(admin, "/Users/LoadPrinters")))); // no printers on this machine
-        Assert.Contains(Rows(await Ok(Get(admin, "/Users/LoadCustomers_Cash_only"))), r => r.GetProperty("id").GetInt32() == 1);
-        Assert.Contains(Rows(await Ok(Get(admin, "/Users/LoadCustomers_Bank_only"))), r => r.GetProperty("id").GetInt32() == 2);
+        Assert.Empty(Session.Rows(await Ok(Get(admin, "/Users/LoadPrinters")))); // no printers on this machine
+        Assert.Contains(Session.Rows(await Ok(Get(admin, "/Users/LoadCustomers_Cash_only"))), r => r.GetProperty("id").GetInt32() == 1);
+        Assert.Contains(Session.Rows(await Ok(Get(admin, "/Users/LoadCustomers_Bank_only"))), r => r.GetProperty("id").GetInt32() == 2);
 
         var old = (string)Session.Sql("select value_ from sys_conf where id=12")!;
         try
@@ -216,7 +204,7 @@ public class UsersTests(AppFixture app)
         await Ok(Grid(admin, "/Users/InsertTax", new { name = "ضريبة الاختبار", tax_type_id = 1, per = 5, is_active = true, is_default = false }));
         var tax = Id("select id from tax where name='ضريبة الاختبار'");
         await Ok(Grid(admin, "/Users/UpdateTax", new { id = tax, name = "ضريبة الاختبار", tax_type_id = 1, per = 7.5, is_active = 1, is_default = 0 }, tax));
-        var row = Rows(await Ok(Get(admin, "/Users/GetTax"))).Single(t => t.GetProperty("id").GetInt32() == tax);
+        var row = Session.Rows(await Ok(Get(admin, "/Users/GetTax"))).Single(t => t.GetProperty("id").GetInt32() == tax);
         Assert.Equal(7.5m, row.GetProperty("per").GetDecimal());
         Session.Sql("delete from tax where id=@p0", tax);
     }
