@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Net;
 using System.Text;
 using System.Text.Json;
@@ -87,6 +88,24 @@ public class MastersTests(AppFixture app)
         Assert.Equal($"{ccg}0001,{ccg}0002", Session.Sql("select string_agg(acc_no::text, ',' order by acc_no) from cc_customers where acc_p_id=@p0", ccg));
         var cc = await Data(c, "/AccountsTree/GetAccounts?comp_id=1&table_id=2");
         Assert.Equal(3, cc.EnumerateArray().Count(r => r.GetProperty("acc_name").GetString()!.StartsWith("مركز") || r.GetProperty("acc_name").GetString() == "مراكز الاختبار"));
+
+        // the root group renamed as the tree sends it: masters.js's onRowUpdating, run in node on the row as loaded (parent null)
+        var root = cc.EnumerateArray().Single(r => r.GetProperty("acc_name").GetString() == "مراكز الاختبار").GetRawText();
+        var sent = Node(await c.GetStringAsync("/js/masters.js"), $"accounts_tree('#t', 1, 2, {{}}); var e = {{ oldData: {root}, newData: {{ acc_name: 'مراكز معدلة' }} }}; o.onRowUpdating(e); console.log(JSON.stringify(e.newData));");
+        Assert.Equal(HttpStatusCode.OK, (await c.PostAsync("/AccountsTree/UpdateItem", Form(("key", "0"), ("values", sent)))).StatusCode);
+        Assert.Equal("مراكز معدلة", Session.Sql("select name from cc_account_tree where id=@p0", ccg));
+    }
+
+    // Runs a screen's script in node, with jQuery and DevExpress stood in for by stubs that keep a widget's options in o.
+    static string Node(string script, string run)
+    {
+        var p = Process.Start(new ProcessStartInfo("node", "-") { RedirectStandardInput = true, RedirectStandardOutput = true })!;
+        p.StandardInput.Write("var o, onToolbarPreparing_all, $ = function () { return { dxTreeList: function (x) { o = o || x; return this; } }; }, document = { addEventListener: function () {} };\n$.extend = Object.assign;\n" +
+            "var DevExpress = { data: { CustomStore: function () {}, AspNet: { createStore: function () {} } } };\n" + script + "\n" + run);
+        p.StandardInput.Close();
+        var r = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return r;
     }
 
     [Fact]

@@ -303,7 +303,8 @@ function accounts_tree(sel, comp_id, table_id, perm) {
                 else e.data.parent_id = 0;
             }
         },
-        onRowUpdating: function (e) { e.newData = $.extend({}, e.oldData, e.newData); },
+        // a top-level row is loaded with parent null: UpdateItem reads its parent 0, as InsertItem stored it
+        onRowUpdating: function (e) { e.newData = $.extend({}, e.oldData, e.newData); if (e.newData.parent_id == null) e.newData.parent_id = 0; },
         onToolbarPreparing: onToolbarPreparing_all
     }).dxTreeList("instance");
     return tree;
