@@ -190,6 +190,13 @@ public class MastersTests(AppFixture app)
         Assert.Equal(2, rows.Count);
         Assert.Contains(rows, r => r.GetProperty("cus_id").GetInt32() == 2 && r.GetProperty("db_amount").GetDecimal() == 200m);
 
+        // 100 in a foreign currency counts at the currency's rate of its date (3.75): 375 in the reports
+        var usd = Convert.ToInt32(Session.Sql("insert into currency(name,curr_type,code_name) values('دولار الافتتاحي',1,'USO') returning id"));
+        Session.Sql("insert into currency_price(curr_id,f_date,price) values(@p0,'2025-01-01',3.75)", usd);
+        await c.PostAsync("/Opening/InsertItem", Form(("values", $"{{\"cus_id\":2,\"date_\":\"2025-02-01\",\"db_amount\":100,\"curr_id\":{usd},\"fund_id\":-14,\"remarks\":\"بالدولار\"}}")));
+        Assert.Equal(-375m, Session.Sql("select amt*rate from acc_moves_v where remarks='بالدولار' and acc_id=2"));
+        Session.Sql("delete from transactions where remarks='بالدولار'");
+
         // the credit becomes a debit of 300
         var id = Convert.ToInt32(Session.Sql("select id from transactions where remarks='افتتاحي 1' and bill_id=-1"));
         var up = await c.SendAsync(new HttpRequestMessage(HttpMethod.Put, "/Opening/UpdateItem") { Content = Form(("key", id.ToString()), ("values", "{\"cus_id\":1,\"cr_amount\":0,\"db_amount\":300,\"curr_id\":0,\"fund_id\":-14,\"remarks\":\"افتتاحي 1\"}")) });

@@ -214,6 +214,8 @@ and bill_id=-1 and check_user(r_user_id,{userInfo.user_id})").AsEnumerable().Fir
         if (dict["remarks"] != null) item.remarks = (string)dict["remarks"];
         if (dict["curr_id"] != null) item.curr_id = (int?)dict["curr_id"];
         if (dict["cc_cus_id"] != null) item.cc_cus_id = (int?)dict["cc_cus_id"];
+        // valued at the currency's rate of its date, as the Excel import's openings are (acc_rate)
+        item.curr_price = _context.Database.SqlQuery<decimal>($"select acc_rate({item.curr_id}, null, {item.date_}) as \"Value\"").AsEnumerable().First();
         item.fund_id = fund;
         item._out = get_amount(dict);
         item._in = get_IN(dict);
