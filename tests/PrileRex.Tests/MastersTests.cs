@@ -169,6 +169,9 @@ public class MastersTests(AppFixture app)
         await c.SendAsync(new HttpRequestMessage(HttpMethod.Put, "/ItemPrice/UpdatePrice") { Content = Form(("key", "0"), ("values", $"{{\"item_id\":{item},\"unit_id\":1,\"curr_id\":0,\"sls_u_price\":8,\"date_\":\"2025-02-01\"}}")) });
         Assert.Equal(8m, Session.Sql("select sls_u_price from item_price where item_id=@p0 and unit_id=1 and curr_id=0", item));
         Assert.Equal(1L, Session.Sql("select count(*) from item_price where item_id=@p0 and unit_id=1", item));
+        // each price set leaves its history row, at the unit's price, listed under the row
+        var history = (await Data(c, $"/ItemPrice/GetDetails?item_id={item}&curr_id=0")).EnumerateArray().Select(r => r.GetProperty("sls_u_price").GetDecimal()).OrderBy(x => x);
+        Assert.Equal(new[] { 7.5m, 8m, 70m }, history);
     }
 
     [Fact]
