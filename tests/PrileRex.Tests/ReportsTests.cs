@@ -9,7 +9,7 @@ namespace PrileRex.Tests;
 [Collection("app")]
 public class ReportsTests(AppFixture app)
 {
-    const int Cus = 9101, Sup = 9102, Voucher = 9501;
+    const int Cus = 9101, Sup = 9102, Voucher = 9501, Cc = 9201;
     static int item, sale, purchase;
     static Task<HttpClient>? ready;
 
@@ -25,6 +25,8 @@ public class ReportsTests(AppFixture app)
         item = Convert.ToInt32(Session.Sql("select id from items where name='قلم التقارير'"));
         purchase = Bill(2, Sup, "2025-02-01", 20, 5);
         sale = Bill(1, Cus, "2025-03-01", 8, 10);
+        Session.Sql("insert into cc_customers(id,comp_id,name) select @p0,1,'قسم التقارير' where not exists(select 1 from cc_customers where id=@p0)", Cc);
+        Session.Sql("update bills set cc_cus_id=@p0 where id=@p1", Cc, sale);
         // a receipt voucher as DocsController's doc_save writes it: its line (the customer credited 30), then the cash counter line
         Session.Sql(@"insert into transactions(cus_id,""in"",out,curr_id,curr_price,p_curr_id,p_curr_price,date_,p_date,bill_id,tr_type,comp_id,user_id,r_user_id,p_id,p_ref_no,p_amount,cash_id,remarks,p_remarks)
             values(@p0,-1,30,0,1,0,1,'2025-03-05','2025-03-05',-3,5,1,0,0,@p1,77,30,1,'دفعة','دفعة'),(1,1,30,0,1,0,1,'2025-03-05','2025-03-05',-3,5,1,0,0,@p1,77,30,1,'سند قبض/دفعة#77','دفعة')", Cus, Voucher);
@@ -88,6 +90,11 @@ public class ReportsTests(AppFixture app)
         Assert.Equal(50m, N(rows.Last(), "bal_r"));
         tot = await Post("/Reports/GetGridData", new { f_date = "%", t_date = "%", id = 16, t = "0", item_id = "", br_id = "", cus_id = "", curr_id = "", unit_id = "", end_date = "", cus_name = "" });
         Assert.Equal(50m, N(tot.Single(r => r.GetProperty("id").GetInt32() == Cus), "net_bal"));
+        // the cost centre of the sale: its revenue 80 credit (db), its cost 8 × 4 debit (cr); report 19 the same balance
+        rows = await Post("/Reports/GetAccountDetails", new { report_id = 2, cus_details_id = Cc, curr_id = -1, f_date = "%", t_date = "%" });
+        Assert.Equal((80m, 32m, -48m), (rows.Sum(r => N(r, "db_r")), rows.Sum(r => N(r, "cr_r")), N(rows.Last(), "bal_r")));
+        tot = await Post("/Reports/GetGridData", new { id = 19, f_date = "%", t_date = "%" });
+        Assert.Equal(-48m, N(tot.Single(r => r.GetProperty("id").GetInt32() == Cc), "net_bal"));
     }
 
     [Fact]
