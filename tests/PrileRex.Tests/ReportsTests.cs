@@ -92,7 +92,8 @@ public class ReportsTests(AppFixture app)
         Assert.Equal(50m, N(tot.Single(r => r.GetProperty("id").GetInt32() == Cus), "net_bal"));
         // the cost centre of the sale: its revenue 80 credit (db), its cost 8 × 4 debit (cr); report 19 the same balance
         rows = await Post("/Reports/GetAccountDetails", new { report_id = 2, cus_details_id = Cc, curr_id = -1, f_date = "%", t_date = "%" });
-        Assert.Equal((80m, 32m, -48m), (rows.Sum(r => N(r, "db_r")), rows.Sum(r => N(r, "cr_r")), N(rows.Last(), "bal_r")));
+        Assert.Equal(new[] { ("المبيعات", 0m, 80m, -80m), ("تكلفة المبيعات", 32m, 0m, -48m) },
+            rows.Select(r => (r.GetProperty("f_name").GetString(), N(r, "cr_r"), N(r, "db_r"), N(r, "bal_r"))));
         tot = await Post("/Reports/GetGridData", new { id = 19, f_date = "%", t_date = "%" });
         Assert.Equal(-48m, N(tot.Single(r => r.GetProperty("id").GetInt32() == Cc), "net_bal"));
     }
