@@ -32,7 +32,7 @@ public class ShellTests(AppFixture app)
         var page = await home.Content.ReadAsStringAsync();
         Assert.Equal(HttpStatusCode.OK, home.StatusCode);
         Assert.Contains("id=\"top-menu\"", page);
-        Assert.Contains("id=\"spa-content\"", page);
+        Assert.Contains("id=\"spa-container\"", page);
         Assert.Contains("href=\"/currency/load\" data-spa-link", page);
         Assert.Contains("/js/shared.js", page);
 

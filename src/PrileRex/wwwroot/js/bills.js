@@ -269,7 +269,7 @@
 
     function bill_popup_host() {
         var h = $("#bill_popup_host");
-        if (!h.length) h = $('<div id="bill_popup_host"></div>').appendTo("#spa-content");
+        if (!h.length) h = $('<div id="bill_popup_host"></div>').appendTo("#spa-container");
         return h;
     }
 

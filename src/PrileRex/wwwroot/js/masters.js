@@ -324,7 +324,7 @@ function show_item_groups() {
         def_input: "", Visible_grid: true, col_caption: "المجموعة" };
     masters_json("/bills3/LoadPopupContent", body).done(function (html) {
         var c = $("#item_groups_popup_container");
-        if (!c.length) c = $("<div id='item_groups_popup_container'></div>").appendTo("#spa-content");
+        if (!c.length) c = $("<div id='item_groups_popup_container'></div>").appendTo("#spa-container");
         c.html(html);
         setTimeout(function () { var p = $("#popup_add_item_type").dxPopup("instance"); if (p) p.show(); }, 0);
     });
@@ -340,7 +340,7 @@ function ItemUnitsTemplate(container, options) {
         masters_json("/Items/LoadUnitItemPopup", { item_id: options.data.id, unit_id: options.data.unit_id, comp_id: masters_comp_id() })
             .done(function (html) {
                 var c = $("#unit_items_popup_container");
-                if (!c.length) c = $("<div id='unit_items_popup_container'></div>").appendTo("#spa-content");
+                if (!c.length) c = $("<div id='unit_items_popup_container'></div>").appendTo("#spa-container");
                 c.html(html);
             });
     }).appendTo(container);

@@ -1,9 +1,9 @@
-// The page shell's client script: loads each screen's partial view into #spa-content and keeps the
+// The page shell's client script: loads each screen's partial view into #spa-container and keeps the
 // browser history, plus the helpers that the views share.
 (function () {
     window.loadPartial = function (url, push, container) {
         if (!url) return;
-        var target = $(container || "#spa-content");
+        var target = $(container || "#spa-container");
         // No cache-busting parameter: the Breadcrumb component matches the request URL against the sitemap.
         return $.ajax({ url: url, type: "GET", headers: { "X-Requested-With": "XMLHttpRequest", "Cache-Control": "no-cache" } })
             .done(function (data, status, xhr) {
