@@ -53,17 +53,17 @@
         if (i >= 0) { var s = items.splice(i, 1)[0]; s.location = "before"; items.unshift(s); }
     };
 
-    // The custom summaries of the other reports: the sums of the selected rows (report 9); diffSummary* are filled by onContentReady.
-    if (typeof window.bill_summary_combined !== "function") {
-        window.bill_summary_combined = function (options) {
-            var field = { SelectedRowsSummary: "amount", SelectedRowsSummary_net: "net_total" }[options.name];
-            if (!field) return;
-            if (options.summaryProcess === "start") options.totalValue = 0;
-            else if (options.summaryProcess === "calculate") {
-                var grid = options.component, sel = grid.getSelectedRowKeys();
-                if (!sel.length || grid.isRowSelected(options.value)) options.totalValue += toNumber(options.value[field]) || 0;
-            } else if (options.summaryProcess === "finalize") options.totalValue = format(options.totalValue, true);
-        };
-    }
+    // bill_summary_combined serves every grid that names it: the other reports' sums of the selected rows (report 9) here, the
+    // journal entry's items (masters.js) by their own names; diffSummary* are filled by onContentReady.
+    var doc_summary_combined = window.bill_summary_combined;
+    window.bill_summary_combined = function (options) {
+        var field = { SelectedRowsSummary: "amount", SelectedRowsSummary_net: "net_total" }[options.name];
+        if (!field) return doc_summary_combined && doc_summary_combined(options);
+        if (options.summaryProcess === "start") options.totalValue = 0;
+        else if (options.summaryProcess === "calculate") {
+            var grid = options.component, sel = grid.getSelectedRowKeys();
+            if (!sel.length || grid.isRowSelected(options.value)) options.totalValue += toNumber(options.value[field]) || 0;
+        } else if (options.summaryProcess === "finalize") options.totalValue = format(options.totalValue, true);
+    };
 
 })();
