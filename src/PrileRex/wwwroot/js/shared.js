@@ -94,15 +94,19 @@
     }
     // Report cell template: the document number as a link to the document (a bill by bill_id, a voucher or
     // journal by its header id org_p_id); other rows as plain text.
-    window.billNoTemplate = function (container, options) {
-        var d = options.data || {};
-        var text = options.displayValue != null ? options.displayValue : options.value;
+    function row_url(d) {
         var t = d.bill_tr_type != null && d.bill_tr_type !== 0 ? d.bill_tr_type : d.tr_type;
         var id = d.bill_id > 0 ? d.bill_id : d.org_p_id;
-        var url = id != null && id !== 0 && text != null && text !== "" ? edit_url(t, id) : null;
+        return id != null && id !== 0 ? edit_url(t, id) : null;
+    }
+    window.billNoTemplate = function (container, options) {
+        var text = options.displayValue != null ? options.displayValue : options.value;
+        var url = text != null && text !== "" ? row_url(options.data || {}) : null;
         if (!url) { $(container).text(text == null ? "" : text); return; }
         $("<a>").attr("href", "javascript:void(0)").text(text).on("click", function () { spa_link(url); }).appendTo(container);
     };
+    // A double-click on a movement row (item balances, other reports 2, 13 and 15) opens its document, as the number's link does.
+    window.RowDblClick = function (e) { var url = e.rowType === "data" && row_url(e.data || {}); if (url) spa_link(url); };
 
     // The value of the date box whose element id is given, as a local yyyy-MM-dd, or "%" (no date) as the
     // report actions expect.
