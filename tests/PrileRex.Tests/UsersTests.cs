@@ -62,6 +62,10 @@ public class UsersTests(AppFixture app)
         var right = await Login(c, "admin", "admin");
         Assert.Contains("last_spa", await right.Content.ReadAsStringAsync());
         Assert.Contains("usersGrid", await Ok(Get(c, "/Users/Load")));
+        // The top bar shows admin every report entry: page 31 (كشف حساب) only when it and page 25 give two rows, one view each.
+        var bar = await Ok(c.GetAsync("/"));
+        foreach (var url in new[] { "loadCustomer_Details_list?t=1", "loadTrail_Balance?t=1", "loadBalance_Sheet", "LoadOthers_Reports" })
+            Assert.Matches($"<li style=\"\\s*\"><a class=\"dropdown-item\" href=\"/reports/{Regex.Escape(url)}\"", bar);
 
         var logout = await c.GetAsync("/Account/Logout");
         Assert.EndsWith("/Account/Login", logout.Headers.Location!.ToString());
