@@ -168,6 +168,7 @@ public class UsersTests(AppFixture app)
         await Ok(Grid(admin, "/Users/InsertCompany", new { name = "شركة الاختبار" }));
         var comp = Id("select id from companies where name='شركة الاختبار'");
         Assert.Equal(1, Session.Sql("select is_active from companies where id=@p0", comp)); // the company pickers list active ones
+        Assert.Contains(Session.Rows(await Ok(Get(admin, "/Items/LoadComps"))), r => r.GetProperty("id").GetInt32() == comp); // user 0's picker: all
         await Ok(Grid(admin, "/Users/InsertBranch", new { name = "فرع الاختبار", comp_id = comp, is_active = true }));
         var branch = Id("select id from branches where name='فرع الاختبار'");
         await Ok(Grid(admin, "/Users/UpdateBranch", new { id = branch, name = "فرع الاختبار", comp_id = comp, gsm = "0500", is_active = 1 }, branch));

@@ -259,7 +259,7 @@ namespace PrileRex.Services
             else if (table_name == "companies")
             {
                 var data = _context.companies.AsQueryable()
-               .Where(b => b.is_active == 1 && (b.id == user_.comp_id||user_.comp_id==0))
+               .Where(b => b.is_active == 1 && (b.id == user_.comp_id||user_.user_id==0))
                .OrderBy(i => i.id).Select(i => new z<int, string>()
                {
                    id = i.id,
