@@ -113,6 +113,13 @@ public class UsersTests(AppFixture app)
         Assert.Equal("مستخدم معدل", Session.Sql("select name from users where id=@p0", id));
         Assert.Equal(pw, Session.Sql("select pw from users where id=@p0", id));
 
+        // A deactivated user is refused, with no session to open the shell with.
+        edited["is_active"] = 0;
+        await Ok(Grid(admin, "/Users/UpdateUser", edited, id));
+        var off = app.Client();
+        Assert.Equal(HttpStatusCode.Unauthorized, (await Login(off, "grid_user", "pass1")).StatusCode);
+        Assert.EndsWith("/Account/Login", (await off.GetAsync("/Home/Default")).Headers.Location?.ToString());
+
         await Ok(Form(admin, "/Users/DeleteUser", new() { ["key"] = id.ToString() }));
         Assert.Null(Session.Sql("select id from users where id=@p0", id));
 

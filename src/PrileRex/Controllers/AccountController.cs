@@ -52,21 +52,21 @@ namespace PrileRex.Controllers
             if (!ModelState.IsValid)
                 return View(model);
 
-            // 1) Verify username/password ONCE
+            // 1) Load user (as done inside ValidateUser) to create tokens; a deactivated one is refused before ValidateUser fills the session
+            var user = await _context.users
+                .Where(c => c.username == model.UserName)
+                .FirstOrDefaultAsync();
+
+            if (user?.is_active == 0)
+                return Unauthorized();
+
+            // 2) Verify username/password ONCE
             var valid = await ValidateUser(model);
             if (!valid)
             {
                 ModelState.AddModelError(string.Empty, "Invalid username or password.");
                 return View(model);
             }
-
-            // 2) Load user (as done inside ValidateUser) to create tokens
-            var user = await _context.users
-                .Where(c => c.username == model.UserName)
-                .FirstOrDefaultAsync();
-
-            if (user == null || user.is_active == 0)
-                return Unauthorized();
 
             // 3) Issue tokens (access + refresh)
             var jwt = await _tokens.CreateTokensAsync(user,
