@@ -62,6 +62,10 @@ public class UsersTests(AppFixture app)
         var right = await Login(c, "admin", "admin");
         Assert.Contains("last_spa", await right.Content.ReadAsStringAsync());
         Assert.Contains("usersGrid", await Ok(Get(c, "/Users/Load")));
+        // The top bar shows admin every report entry: page 31 (كشف حساب) only when it and page 25 give two rows, one view each.
+        var bar = await Ok(c.GetAsync("/"));
+        foreach (var url in new[] { "loadCustomer_Details_list?t=1", "loadTrail_Balance?t=1", "loadBalance_Sheet", "LoadOthers_Reports" })
+            Assert.Matches($"<li style=\"\\s*\"><a class=\"dropdown-item\" href=\"/reports/{Regex.Escape(url)}\"", bar);
 
         var logout = await c.GetAsync("/Account/Logout");
         Assert.EndsWith("/Account/Login", logout.Headers.Location!.ToString());
@@ -108,6 +112,13 @@ public class UsersTests(AppFixture app)
         await Ok(Grid(admin, "/Users/UpdateUser", edited, id));
         Assert.Equal("مستخدم معدل", Session.Sql("select name from users where id=@p0", id));
         Assert.Equal(pw, Session.Sql("select pw from users where id=@p0", id));
+
+        // A deactivated user is refused, with no session to open the shell with.
+        edited["is_active"] = 0;
+        await Ok(Grid(admin, "/Users/UpdateUser", edited, id));
+        var off = app.Client();
+        Assert.Equal(HttpStatusCode.Unauthorized, (await Login(off, "grid_user", "pass1")).StatusCode);
+        Assert.EndsWith("/Account/Login", (await off.GetAsync("/Home/Default")).Headers.Location?.ToString());
 
         await Ok(Form(admin, "/Users/DeleteUser", new() { ["key"] = id.ToString() }));
         Assert.Null(Session.Sql("select id from users where id=@p0", id));
@@ -164,6 +175,7 @@ public class UsersTests(AppFixture app)
         await Ok(Grid(admin, "/Users/InsertCompany", new { name = "شركة الاختبار" }));
         var comp = Id("select id from companies where name='شركة الاختبار'");
         Assert.Equal(1, Session.Sql("select is_active from companies where id=@p0", comp)); // the company pickers list active ones
+        Assert.Contains(Session.Rows(await Ok(Get(admin, "/Items/LoadComps"))), r => r.GetProperty("id").GetInt32() == comp); // user 0's picker: all
         await Ok(Grid(admin, "/Users/InsertBranch", new { name = "فرع الاختبار", comp_id = comp, is_active = true }));
         var branch = Id("select id from branches where name='فرع الاختبار'");
         await Ok(Grid(admin, "/Users/UpdateBranch", new { id = branch, name = "فرع الاختبار", comp_id = comp, gsm = "0500", is_active = 1 }, branch));
