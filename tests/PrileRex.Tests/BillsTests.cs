@@ -16,7 +16,7 @@ public class BillsTests(AppFixture app)
     Task<HttpClient> Ready() => ready ??= Task.Run(async () =>
     {
         var c = await Session.SignIn(app);
-        Session.Sql("delete from items where name in ('قلم الفواتير','دفتر الفواتير')");
+        Session.Sql("delete from items where name in ('قلم الفواتير','دفتر الفواتير','مخزون الفواتير')");
         itemA = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active) values('قلم الفواتير',1,1,1,1) returning id"));
         itemB = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active) values('دفتر الفواتير',1,1,1,1) returning id"));
         Session.Sql("insert into unit_item(item_id,unit_id,u_val) select @p0,1,1 where not exists(select 1 from unit_item where item_id=@p0)", itemA);
@@ -34,9 +34,9 @@ public class BillsTests(AppFixture app)
     // A line as the editor's script sends it (bills.js bill_dto).
     static object Line(int tr, int? item, decimal qty, decimal price, int? no = null) => new
     {
-        no_ = no, item_id = item, unit_id = 1, qty, item_price = price, item_total = qty * price, tax_id = 1,
+        no_ = no, item_id = item, unit_id = 1, unit_name = "حبة", qty, item_price = price, item_total = qty * price, tax_id = 1,
         tr_type = tr, bill_tr_type = tr, bill_date = DateTime.Today.ToString("yyyy-MM-dd"), bill_curr_id = "0", bill_br_id = "1",
-        bill_is_back = 0, bill_b_tr_id = 0, bill_curr_price = 0m, bill_id = 0, bill_adj_id = 0
+        bill_is_back = 0, bill_b_tr_id = 0, bill_curr_price = 1m, bill_id = 0, bill_adj_id = 0
     };
 
     static async Task<JsonElement[]> Lines(HttpClient c, int tr)
@@ -98,6 +98,17 @@ public class BillsTests(AppFixture app)
             { ["d_val_"] = "4", ["cost2_"] = "0", ["curr_id_"] = "0", ["discount_id_"] = "1", ["bill_no_"] = "0" }));
         Assert.Equal(HttpStatusCode.OK, r2.StatusCode);
         Assert.Equal(4m, (await Lines(c, 2)).Single().GetProperty("d_val").GetDecimal());
+
+        // a stock issue (11) and a transfer (3) take a line of an item in stock at its cost
+        var stocked = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active,o_qty,o_cost,o_br_id,o_date) values('مخزون الفواتير',1,1,1,1,10,4,1,'2025-01-01') returning id"));
+        Session.Sql("select recreate_items_cost_calc_optimized2()");
+        foreach (var t in new[] { 11, 3 })
+        {
+            await c.SendAsync(Xhr(HttpMethod.Get, $"/Bills/Edit/0?t={t}"));
+            var r = await c.PostAsJsonAsync("/Bills/InsertItem", Line(t, stocked, 2, 4));
+            Assert.True(r.IsSuccessStatusCode, await r.Content.ReadAsStringAsync());
+            Assert.Equal(8m, Assert.Single(await Lines(c, t)).GetProperty("item_total").GetDecimal());
+        }
     }
 
     [Fact]

@@ -42,7 +42,8 @@
         dto.bill_br_id = String(d.br_id || d.br_id1 || 0);
         dto.bill_is_back = parseInt(d.is_back, 10) || 0;
         dto.bill_b_tr_id = parseInt(d.b_tr_id, 10) || 0;
-        dto.bill_curr_price = bill_num(d.curr_price);
+        dto.bill_curr_price = bill_num(d.curr_price) || 1;
+        dto.unit_name = bill_unit_names[row.unit_id] || row.unit_name;
         dto.bill_id = parseInt(d.id, 10) || 0;
         dto.bill_adj_id = parseInt(d.adj_id, 10) || 0;
         delete dto.__KEY__;
@@ -88,7 +89,7 @@
         }
     });
 
-    var bill_units_cache = {};
+    var bill_units_cache = {}, bill_unit_names = {};
     function bill_units_store(item_id) {
         item_id = parseInt(item_id, 10) || 0;
         if (!bill_units_cache[item_id]) {
@@ -129,6 +130,7 @@
         });
     }
     function bill_fill_price(ctx, item_id, unit_name) {
+        bill_unit_names[bill_get(ctx, "unit_id")] = unit_name;
         return bill_item_info(item_id, unit_name).done(function (r) {
             if (!Array.isArray(r)) return;
             var price = bill_num(r[0]);
