@@ -347,7 +347,7 @@
         var dfd = $.Deferred();
         e.customItem = dfd.promise();
         window.onCustomerSaved = function (id, name) { dfd.resolve({ id: id, name: name }); };
-        var parent = bill_tr_type() === 2 ? 22 : 123;
+        var parent = bill_tr_type() === 2 ? 221 : 123;
         $.get("/Bills/AddCustomer", { name: e.text, parent_id: parent }).done(function (html) {
             bill_popup_host().html(html);
         }).fail(function (xhr) { dfd.reject(); display_error(bill_xhr_error(xhr)); });
