@@ -293,7 +293,7 @@
         });
         var disc = bill_num(d.d_val);
         if (parseInt(d.discount_id, 10) === 0) disc = total * disc / 100;
-        var cost2 = bill_num(d.cost2);
+        var cost2 = bill_num(d.cost1) + bill_num(d.cost2) + bill_num(d.cost3);
         var net = total - disc + tax + cost2;
         return { total: bill_round(total), tax: bill_round(tax), disc: bill_round(disc), cost2: bill_round(cost2), net: bill_round(net), paid: bill_num(d.paid_amount) };
     }
@@ -500,6 +500,8 @@
     window.onUnitChanged_form = function () { bill3_factor(); };
     window.onQtyChanged_form = function () { bill3_factor(); };
     window.onOrderChanged_form = function () { bill3_factor(); };
+    // Design (41): its direct, overhead and other costs count in the totals.
+    window.refresh_gv_41 = bill_show_summary;
 
     // Stock count (7): fill the sheet with the store's balances.
     window.add_inv_items = function () {
