@@ -330,7 +330,8 @@
     };
 
     // ---------- header handlers ----------
-    window.onFormReady = function () { bill_show_summary(); };
+    // A new production order taken from a design (?r=) opens with the design set: its factor and components.
+    window.onFormReady = function () { bill_show_summary(); if (!bill_data().id) bill3_factor(); };
     window.onStatusChanged = function () { bill_show_summary(); };
     window.onAdjTypeChanged = function () { bill_show_summary(); };
     window.onCusSelectInit = function () { };
