@@ -144,7 +144,10 @@ function bill_summary_combined(options) {
 function doc_summary_bar() {
     var g = doc_grid(), f = doc_form();
     if (!g || !f) return;
-    var rows = g.getDataSource() ? g.getDataSource().items() : [];
+    // The summary runs while the rows load: the bar waits for them.
+    var ds = g.getDataSource();
+    if (ds && ds.isLoading()) { setTimeout(doc_summary_bar, 50); return; }
+    var rows = ds ? ds.items() : [];
     var cr = 0, db = 0, amt = 0;
     rows.forEach(function (r) { cr += Number(r.cr_amount || 0); db += Number(r.db_amount || 0); amt += Number(r.amount || 0); });
     var h = f.option("formData");
