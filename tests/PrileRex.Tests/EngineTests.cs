@@ -149,6 +149,16 @@ public class EngineTests(AppFixture app)
         Assert.Equal(20m, Qty(0, "2025-05-03"));
     }
 
+    [Fact]
+    public async Task A_journal_entry_written_as_daily_save_writes_it_lists_among_the_journal_entries()
+    {
+        var c = await Session.SignIn(app);
+        // DocsController.6 daily_save's insert names no tr_type: Docs/Get and Docs/Edit take a journal entry's as 0
+        Session.Sql(@"insert into transactions(p_id,p_amount,p_ref_no,cus_id,out,""in"",curr_id,p_curr_id,bill_id,date_,p_date,curr_price,p_curr_price,user_id,r_user_id,comp_id)
+            values(9701,50,97,2,50,1,0,0,-2,current_date,current_date,1,1,0,0,1),(9701,50,97,3,50,-1,0,0,-2,current_date,current_date,1,1,0,0,1)");
+        Assert.Contains(Session.Rows(await c.GetStringAsync("/Docs/Get?tr_type=-2")), r => r.GetProperty("p_id").GetInt32() == 9701);
+    }
+
     // A design (41) or production order (42) as Bills3Controller.Edit saves it: the header (unit 1, bill_no "0"), then
     // its lines (qty, qty_t and qty_pr alike, cost per base unit). sql runs on the database at hand.
     static int Bills3(Func<string, object[], object?> sql, int tr, int br, int br1, int item, decimal qty, decimal c1, decimal c2, decimal c3,
