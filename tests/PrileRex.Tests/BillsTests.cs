@@ -197,6 +197,19 @@ public class BillsTests(AppFixture app)
         Assert.Contains("t=2", (await del.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("redirectUrl").GetString());
         Assert.Equal(0L, Session.Sql("select count(*) from bills where id=@p0", id));
 
+        // «إصدار QR» on a cash sale of 30 + 32 with tax 9.3 of a branch without a device, saved as the editor writes it
+        // (amount: the net with tax): the QR is written and carries that net and tax
+        var sale = Convert.ToInt32(Session.Sql(@"insert into bills(date_,tr_type,is_back,br_id,cash_id,bill_type,comp_id,user_id,r_user_id,curr_id,curr_price,bill_no2,amount,tax_amount,d_amount,cost2)
+            values(current_date,1,0,1,1,1,1,0,0,0,1,9903,71.3,9.3,0,0) returning id"));
+        Session.Sql(@"insert into bill_transactions(bill_id,item_id,unit_id,qty,qty_pr,qty_t,u_val,sls_u_price,cost_price,tax_id,tax_type_id,t_val,d_val,u_cost2,tax_per)
+            values(@p0,@p1,1,1,1,1,1,30,0,1,1,4.5,0,0,15),(@p0,@p2,1,1,1,1,1,32,0,1,1,4.8,0,0,15)", sale, itemA, itemB);
+        Assert.True((await c.PostAsJsonAsync("/Bills/zatca_submit", sale)).IsSuccessStatusCode);
+        var qr = Convert.FromBase64String((string?)Session.Sql("select qr from bills where id=@p0", sale) ?? "");
+        var tags = new Dictionary<int, string>();
+        for (int i = 0; i + 1 < qr.Length; i += 2 + qr[i + 1]) tags[qr[i]] = System.Text.Encoding.UTF8.GetString(qr, i + 2, qr[i + 1]);
+        Assert.Equal("71.30", tags.GetValueOrDefault(4));
+        Assert.Equal("9.3", tags.GetValueOrDefault(5));
+
         // production: a design's cost refreshed; its order (material in stock) started, then finished
         var mat = Convert.ToInt32(Session.Sql("insert into items(name,comp_id,unit_id,u_val,is_active,o_qty,o_cost,o_br_id,o_date) values('مادة الفواتير',1,1,1,1,10,4,1,'2025-01-01') returning id"));
         int Doc3(int tr, int order) => Convert.ToInt32(Session.Sql(@"insert into bills3(bill_no2,tr_type,comp_id,user_id,r_user_id,date_,bill_no,is_back,br_id,bill_type,curr_id,cash_id,
