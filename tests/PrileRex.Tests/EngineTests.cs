@@ -45,14 +45,15 @@ public class EngineTests(AppFixture app)
 
     static decimal N(string sql, params object[] args) => Math.Round(Convert.ToDecimal(Q(sql, args) ?? 0m), 4);
 
-    // A bill as BillsController.9 saves it: the header, then its lines (prices per base unit, u_val 1), then the no-op update.
+    // A bill as BillsController.9 saves it: the header (amount: the net with tax), then its lines (prices per base unit,
+    // u_val 1), then the no-op update.
     static int Bill(int tr, int back, int br, int? cus, int type, string date, int item, decimal qty, decimal price, decimal tax = 0,
         int? toBr = null, int origin = 0, int? adj = null)
     {
         _ = ready.Value;
-        var id = Convert.ToInt32(Q(@"insert into bills(date_,tr_type,is_back,br_id,to_br_id,cus_id,cash_id,bill_type,comp_id,user_id,curr_id,curr_price,bill_no,adj_id,bill_no2)
-            values(@p0::date,@p1,@p2,@p3,@p4,@p5,1,@p6,1,1,0,0,@p7,@p8,(select coalesce(max(bill_no2),0)+1 from bills)) returning id",
-            date, tr, back, br, (object?)toBr ?? DBNull.Value, (object?)cus ?? DBNull.Value, type, origin, (object?)adj ?? DBNull.Value));
+        var id = Convert.ToInt32(Q(@"insert into bills(date_,tr_type,is_back,br_id,to_br_id,cus_id,cash_id,bill_type,comp_id,user_id,curr_id,curr_price,bill_no,adj_id,bill_no2,amount)
+            values(@p0::date,@p1,@p2,@p3,@p4,@p5,1,@p6,1,1,0,0,@p7,@p8,(select coalesce(max(bill_no2),0)+1 from bills),@p9) returning id",
+            date, tr, back, br, (object?)toBr ?? DBNull.Value, (object?)cus ?? DBNull.Value, type, origin, (object?)adj ?? DBNull.Value, qty * price + tax));
         Q(@"insert into bill_transactions(bill_id,item_id,unit_id,qty,qty_pr,qty_t,u_val,sls_u_price,cost_price,t_val,tax_id,tax_type_id)
             values(@p0,@p1,1,@p2,@p2,@p2,1,@p3,@p4,@p5,1,1)", id, item, qty, tr == 1 ? price : 0m, tr == 1 ? 0m : price, tax);
         Q("update bills set id=id where id=@p0", id);

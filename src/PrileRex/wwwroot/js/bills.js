@@ -310,8 +310,8 @@
             "<span class='mx-2'>الصافي: <b id='sum_net'>" + bill_fmt(t.net) + "</b></span>");
         $("#remain_Container").text("المتبقي: " + bill_fmt(bill_round(t.net - t.paid)));
         var f = bill_form(), d = bill_data();
-        if (f && (d.amount !== t.total || d.tax_amount !== t.tax || d.d_amount !== t.disc)) {
-            d.amount = t.total; d.tax_amount = t.tax; d.d_amount = t.disc;
+        if (f && (d.amount !== t.net || d.tax_amount !== t.tax || d.d_amount !== t.disc)) {
+            d.amount = t.net; d.tax_amount = t.tax; d.d_amount = t.disc;
         }
     }
     window.bill_show_summary = bill_show_summary;
