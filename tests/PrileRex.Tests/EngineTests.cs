@@ -45,14 +45,15 @@ public class EngineTests(AppFixture app)
 
     static decimal N(string sql, params object[] args) => Math.Round(Convert.ToDecimal(Q(sql, args) ?? 0m), 4);
 
-    // A bill as BillsController.9 saves it: the header, then its lines (prices per base unit, u_val 1), then the no-op update.
+    // A bill as BillsController.9 saves it: the header (amount: the net with tax), then its lines (prices per base unit,
+    // u_val 1), then the no-op update.
     static int Bill(int tr, int back, int br, int? cus, int type, string date, int item, decimal qty, decimal price, decimal tax = 0,
         int? toBr = null, int origin = 0, int? adj = null)
     {
         _ = ready.Value;
-        var id = Convert.ToInt32(Q(@"insert into bills(date_,tr_type,is_back,br_id,to_br_id,cus_id,cash_id,bill_type,comp_id,user_id,curr_id,curr_price,bill_no,adj_id,bill_no2)
-            values(@p0::date,@p1,@p2,@p3,@p4,@p5,1,@p6,1,1,0,0,@p7,@p8,(select coalesce(max(bill_no2),0)+1 from bills)) returning id",
-            date, tr, back, br, (object?)toBr ?? DBNull.Value, (object?)cus ?? DBNull.Value, type, origin, (object?)adj ?? DBNull.Value));
+        var id = Convert.ToInt32(Q(@"insert into bills(date_,tr_type,is_back,br_id,to_br_id,cus_id,cash_id,bill_type,comp_id,user_id,curr_id,curr_price,bill_no,adj_id,bill_no2,amount)
+            values(@p0::date,@p1,@p2,@p3,@p4,@p5,1,@p6,1,1,0,0,@p7,@p8,(select coalesce(max(bill_no2),0)+1 from bills),@p9) returning id",
+            date, tr, back, br, (object?)toBr ?? DBNull.Value, (object?)cus ?? DBNull.Value, type, origin, (object?)adj ?? DBNull.Value, qty * price + tax));
         Q(@"insert into bill_transactions(bill_id,item_id,unit_id,qty,qty_pr,qty_t,u_val,sls_u_price,cost_price,t_val,tax_id,tax_type_id)
             values(@p0,@p1,1,@p2,@p2,@p2,1,@p3,@p4,@p5,1,1)", id, item, qty, tr == 1 ? price : 0m, tr == 1 ? 0m : price, tax);
         Q("update bills set id=id where id=@p0", id);
@@ -147,6 +148,16 @@ public class EngineTests(AppFixture app)
         Q("delete from bills where id=@p0", sale);
         Assert.Equal(0m, Debits(sale));
         Assert.Equal(20m, Qty(0, "2025-05-03"));
+    }
+
+    [Fact]
+    public async Task A_journal_entry_written_as_daily_save_writes_it_lists_among_the_journal_entries()
+    {
+        var c = await Session.SignIn(app);
+        // DocsController.6 daily_save's insert names no tr_type: Docs/Get and Docs/Edit take a journal entry's as 0
+        Session.Sql(@"insert into transactions(p_id,p_amount,p_ref_no,cus_id,out,""in"",curr_id,p_curr_id,bill_id,date_,p_date,curr_price,p_curr_price,user_id,r_user_id,comp_id)
+            values(9701,50,97,2,50,1,0,0,-2,current_date,current_date,1,1,0,0,1),(9701,50,97,3,50,-1,0,0,-2,current_date,current_date,1,1,0,0,1)");
+        Assert.Contains(Session.Rows(await c.GetStringAsync("/Docs/Get?tr_type=-2")), r => r.GetProperty("p_id").GetInt32() == 9701);
     }
 
     // A design (41) or production order (42) as Bills3Controller.Edit saves it: the header (unit 1, bill_no "0"), then

@@ -42,7 +42,8 @@
         dto.bill_br_id = String(d.br_id || d.br_id1 || 0);
         dto.bill_is_back = parseInt(d.is_back, 10) || 0;
         dto.bill_b_tr_id = parseInt(d.b_tr_id, 10) || 0;
-        dto.bill_curr_price = bill_num(d.curr_price);
+        dto.bill_curr_price = bill_num(d.curr_price) || 1;
+        dto.unit_name = bill_unit_names[row.unit_id] || row.unit_name;
         dto.bill_id = parseInt(d.id, 10) || 0;
         dto.bill_adj_id = parseInt(d.adj_id, 10) || 0;
         delete dto.__KEY__;
@@ -88,7 +89,7 @@
         }
     });
 
-    var bill_units_cache = {};
+    var bill_units_cache = {}, bill_unit_names = {};
     function bill_units_store(item_id) {
         item_id = parseInt(item_id, 10) || 0;
         if (!bill_units_cache[item_id]) {
@@ -129,6 +130,7 @@
         });
     }
     function bill_fill_price(ctx, item_id, unit_name) {
+        bill_unit_names[bill_get(ctx, "unit_id")] = unit_name;
         return bill_item_info(item_id, unit_name).done(function (r) {
             if (!Array.isArray(r)) return;
             var price = bill_num(r[0]);
@@ -291,7 +293,7 @@
         });
         var disc = bill_num(d.d_val);
         if (parseInt(d.discount_id, 10) === 0) disc = total * disc / 100;
-        var cost2 = bill_num(d.cost2);
+        var cost2 = bill_num(d.cost1) + bill_num(d.cost2) + bill_num(d.cost3);
         var net = total - disc + tax + cost2;
         return { total: bill_round(total), tax: bill_round(tax), disc: bill_round(disc), cost2: bill_round(cost2), net: bill_round(net), paid: bill_num(d.paid_amount) };
     }
@@ -308,8 +310,8 @@
             "<span class='mx-2'>الصافي: <b id='sum_net'>" + bill_fmt(t.net) + "</b></span>");
         $("#remain_Container").text("المتبقي: " + bill_fmt(bill_round(t.net - t.paid)));
         var f = bill_form(), d = bill_data();
-        if (f && (d.amount !== t.total || d.tax_amount !== t.tax || d.d_amount !== t.disc)) {
-            d.amount = t.total; d.tax_amount = t.tax; d.d_amount = t.disc;
+        if (f && (d.amount !== t.net || d.tax_amount !== t.tax || d.d_amount !== t.disc)) {
+            d.amount = t.net; d.tax_amount = t.tax; d.d_amount = t.disc;
         }
     }
     window.bill_show_summary = bill_show_summary;
@@ -328,7 +330,8 @@
     };
 
     // ---------- header handlers ----------
-    window.onFormReady = function () { bill_show_summary(); };
+    // A new production order taken from a design (?r=) opens with the design set: its factor and components.
+    window.onFormReady = function () { bill_show_summary(); if (!bill_data().id) bill3_factor(); };
     window.onStatusChanged = function () { bill_show_summary(); };
     window.onAdjTypeChanged = function () { bill_show_summary(); };
     window.onCusSelectInit = function () { };
@@ -345,7 +348,7 @@
         var dfd = $.Deferred();
         e.customItem = dfd.promise();
         window.onCustomerSaved = function (id, name) { dfd.resolve({ id: id, name: name }); };
-        var parent = bill_tr_type() === 2 ? 22 : 123;
+        var parent = bill_tr_type() === 2 ? 221 : 123;
         $.get("/Bills/AddCustomer", { name: e.text, parent_id: parent }).done(function (html) {
             bill_popup_host().html(html);
         }).fail(function (xhr) { dfd.reject(); display_error(bill_xhr_error(xhr)); });
@@ -498,6 +501,8 @@
     window.onUnitChanged_form = function () { bill3_factor(); };
     window.onQtyChanged_form = function () { bill3_factor(); };
     window.onOrderChanged_form = function () { bill3_factor(); };
+    // Design (41): its direct, overhead and other costs count in the totals.
+    window.refresh_gv_41 = bill_show_summary;
 
     // Stock count (7): fill the sheet with the store's balances.
     window.add_inv_items = function () {
