@@ -346,7 +346,7 @@ Write(Html.Raw(JsString(Model.controller)));
 
         if (controller == ""bills3"") {
             spa_link(`/Bills3/Edit/${id}?t=42`);
-        } else {
+        } else if ($(""#item_type_grid"").data(""dxDataGrid"")) {
             $(""#item_type_grid"").dxDataGrid(""instance"").refresh();
         }
     })
