@@ -85,6 +85,7 @@ using PrileRex.Services;
 </style>
 <script>
     var t_url = document.URL ;
+    function applyTopBackButton() {
      var btnBack = document.getElementById(""btn_back"");
       var btnInfo = document.getElementById(""btn_info"");
       if (btnBack) {
@@ -94,6 +95,12 @@ using PrileRex.Services;
               btnInfo.style.setProperty(""display"", showBack ? ""none"" : ""inline-flex"", ""important"");
           }
       }
+    }
+    if (document.readyState === ""loading"") {
+        document.addEventListener(""DOMContentLoaded"", applyTopBackButton);
+    } else {
+        applyTopBackButton();
+    }
 
 
     function showInfoPopup() {
