@@ -137,10 +137,10 @@ namespace AspNetCoreGeneratedDocument
 
 
         function onRowValidating_doc(e) {
-        const data = e.newData;
+        const data = Object.assign({}, e.oldData, e.newData);
 
-        const credit = data.credit_amount;
-        const debit = data.debit_amount;
+        const credit = data.cr_amount;
+        const debit = data.db_amount;
 
         if (credit && debit) {
         e.isValid = false;
