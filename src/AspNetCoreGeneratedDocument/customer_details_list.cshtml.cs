@@ -241,7 +241,7 @@ WriteLiteral(@"';
                 }
              }
              if(curr_id!=null&&$(""#currSelector"").dxSelectBox(""instance"")!=null&&toolbarLabelInstance_cus!=null){
-                 if(toolbarLabelInstance_cus.text()==""""){
+                 if(toolbarLabelInstance_cus.text()==""""&&curr_id!=""""){
                     // alert(curr_id);
                  $(""#currSelector"").dxSelectBox(""instance"")?.option(""value"",parseInt(curr_id));
                  }
