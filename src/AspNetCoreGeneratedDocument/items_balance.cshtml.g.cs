@@ -273,7 +273,7 @@ Write(await Component.InvokeAsync("Breadcrumb"));
                 WriteLiteral(";\r\n        if(report_id==1||report_id==3){\r\n        return {\r\n        f_date: getDateBoxValueAsLocalString(\"f_date\"),\r\n        t_date: getDateBoxValueAsLocalString(\"t_date\"),\r\n        report_id: report_id\r\n        };\r\n        }\r\n        else if(report_id==2) {\r\n        var item_id=\'");
 #nullable restore
 #line 139 "Views\Reports\items_balance.cshtml"
-                Write(item_id);
+                Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(item_id.ToString())));
 
 #line default
 #line hidden
@@ -281,7 +281,7 @@ Write(await Component.InvokeAsync("Breadcrumb"));
                 WriteLiteral("\';\r\n        var br_id=\'");
 #nullable restore
 #line 140 "Views\Reports\items_balance.cshtml"
-              Write(br_id);
+              Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(br_id.ToString())));
 
 #line default
 #line hidden
@@ -545,7 +545,7 @@ Write(dataGrid);
             const f_date = '");
 #nullable restore
 #line 494 "Views\Reports\items_balance.cshtml"
-                       Write(f_date);
+                       Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(f_date.ToString())));
 
 #line default
 #line hidden
@@ -553,7 +553,7 @@ Write(dataGrid);
             WriteLiteral("\';\r\n            const t_date = \'");
 #nullable restore
 #line 495 "Views\Reports\items_balance.cshtml"
-                       Write(t_date);
+                       Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(t_date.ToString())));
 
 #line default
 #line hidden
