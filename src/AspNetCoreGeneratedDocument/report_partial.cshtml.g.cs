@@ -252,7 +252,7 @@ Write(Html.Raw(JsNumber(report_id)));
                 WriteLiteral(";\r\n        var report_type=\'");
 #nullable restore
 #line (134,26)-(134,37) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(report_type);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(report_type)));
 
 #line default
 #line hidden
@@ -260,7 +260,7 @@ Write(report_type);
                 WriteLiteral("\';\r\n        var item_id=\'");
 #nullable restore
 #line (135,23)-(135,31) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(item_id);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(item_id.ToString())));
 
 #line default
 #line hidden
@@ -268,7 +268,7 @@ Write(item_id);
                 WriteLiteral("\';\r\n        var br_id=\'");
 #nullable restore
 #line (136,22)-(136,29) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(br_id);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(br_id.ToString())));
 
 #line default
 #line hidden
@@ -276,7 +276,7 @@ Write(br_id);
                 WriteLiteral("\';\r\n        var cus_id=\'");
 #nullable restore
 #line (137,23)-(137,31) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(cus_id);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(cus_id.ToString())));
 
 #line default
 #line hidden
@@ -284,7 +284,7 @@ Write(cus_id);
                 WriteLiteral("\';\r\n        var curr_id=\'");
 #nullable restore
 #line (138,24)-(138,33) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(curr_id);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(curr_id.ToString())));
 
 #line default
 #line hidden
@@ -292,7 +292,7 @@ Write(curr_id);
                 WriteLiteral("\';\r\n        var unit_id=\'");
 #nullable restore
 #line (139,24)-(139,33) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(unit_id);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(unit_id.ToString())));
 
 #line default
 #line hidden
@@ -300,7 +300,7 @@ Write(unit_id);
                 WriteLiteral("\';\r\n        var end_date=\'");
 #nullable restore
 #line (140,24)-(140,33) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(end_date);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(end_date.ToString())));
 
 #line default
 #line hidden
@@ -308,7 +308,7 @@ Write(end_date);
                 WriteLiteral("\';\r\n        var cus_name=\'");
 #nullable restore
 #line (141,24)-(141,33) "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-Write(cus_name);
+Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(cus_name.ToString())));
 
 #line default
 #line hidden
@@ -706,7 +706,7 @@ Write(Html.Raw(JsNumber(report_id)));
         })
         .OnToolbarPreparing("onToolbarPreparing_reports")
         .OnRowDblClick("OnRowDblClick_items");
-        if(report_id=="4")
+        if(report_id=="4" || report_id=="15")
         {
             b.OnContentReady("onContentReady");
         }
@@ -732,7 +732,7 @@ Write(b);
             const f_date = '");
 #nullable restore
 #line 492 "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-                      Write(f_date);
+                      Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(f_date.ToString())));
 
 #line default
 #line hidden
@@ -740,7 +740,7 @@ Write(b);
             WriteLiteral("\';\r\n            const t_date = \'");
 #nullable restore
 #line 493 "E:\Projects\MAHASEBA\2sln\PrileRex\Views\Reports\report_partial.cshtml"
-                      Write(t_date);
+                      Write(Html.Raw(global::System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(t_date.ToString())));
 
 #line default
 #line hidden
