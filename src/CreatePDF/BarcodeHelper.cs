@@ -25,9 +25,9 @@ namespace CreatePDF
         {
             var barcode = new Barcode128
             {
+                CodeType = codeType,
                 Code = code,
-                Extended = extended,
-                CodeType = codeType
+                Extended = extended
             };
             return barcode.CreateImageWithBarcode(pdfContentByte, null, null);
         }
