@@ -412,6 +412,7 @@ insert_log("exec_query:" + sql.Replace("'", "*") + ":" + ex.Message);
                 {
                     return_ = dr[0].ToString();
                 }
+                dr.Close();
                 return return_;
             }
             catch (Exception ex)
@@ -1390,7 +1391,7 @@ WHERE table_name = 'account_tree'
                 {
                     excute_query_update_del(@"delete from items_temp;");
                     excute_query_update_del(@"delete from tr_p_temps;");
-                    _cache.Set<int>("first_run", 1);
+                    _cache.Set<string>("first_run", "1");
                 }
             }
             catch (Exception)
@@ -2309,7 +2310,6 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
         public static void WriteResponse(HttpResponse response, byte[] filearray, string type, string filename_)
         {
 
-            response.Body = new MemoryStream();
             response.Headers["Cache-Control"] = "private, max-age=60";
             response.ContentType = "application/pdf";
             var disposition = new System.Net.Mime.ContentDisposition();
@@ -2317,7 +2317,7 @@ action_type,action_det,date_) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}','
             disposition.DispositionType = type;
 
             response.Headers.Append("Content-Disposition", disposition.ToString());
-            response.Body.Write(filearray, 0, filearray.Length);
+            response.Body.WriteAsync(filearray, 0, filearray.Length).GetAwaiter().GetResult();
         }
 
         public byte[] TLV(int tag, string value_)
