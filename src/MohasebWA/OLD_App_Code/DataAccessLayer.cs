@@ -224,9 +224,9 @@ and name!='{1}' order by name", comp_id, (fund_name ?? "").Replace("'", "''")));
 
 
             var comp_id = PrileRex.Services.SessionHelper.GetSessionValue("comp_id") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("comp_id").ToString());
-            // Reads the bill id from the session key session_tr_name, not from the parameter; a
+            // Reads the bill id from the session key named by the session_tr_name parameter; a
             // missing value gives -1 and no rows.
-            var  server_date = PrileRex.Services.SessionHelper.GetSessionValue("session_tr_name") == null ? -1 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("session_tr_name").ToString());
+            var  server_date = PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name) == null ? -1 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name).ToString());
             var  tr_type = PrileRex.Services.SessionHelper.GetSessionValue("tr_type") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("tr_type").ToString());
             var dbf = mohaseb.ControlBase.define_db2();
             // b_id and cus_name fall back to param2 when the bill has no matching customer.
