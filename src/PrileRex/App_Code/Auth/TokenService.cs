@@ -58,6 +58,16 @@ namespace PrileRex.App_Code.Auth
             string accessToken = new JwtSecurityTokenHandler().WriteToken(jwt);
             // 64 random bytes from the system RNG, Base64 encoded to an 88-character string.
             var refreshToken = Convert.ToBase64String(RandomNumberGenerator.GetBytes(64));
+            _db.api_tokens.Add(new api_token
+            {
+                user_id = user.id,
+                token_hash = refreshToken,
+                expires_at = now.AddDays(RefreshTokenDays),
+                created_at = now,
+                ip_address = IpAddress,
+                user_agent = UserAgent
+            });
+            await _db.SaveChangesAsync();
 
             return new JwtPair(accessToken, accessExp, refreshToken);
         }
