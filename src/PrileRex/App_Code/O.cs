@@ -16,8 +16,8 @@ namespace PrileRex.App_Code
         // magic numbers
         private static readonly byte[] BMP = new byte[] { 0x42, 0x4D }; // "BM"
         /// <summary>
-        /// JPEG and PNG signatures; the search order below picks the first marker type found, not
-        /// the earliest offset.
+        /// JPEG and PNG signatures; among BMP, JPEG and PNG the earliest offset wins, then the
+        /// remaining marker types are tried in order.
         /// </summary>
         private static readonly byte[] JPG = new byte[] { 0xFF, 0xD8, 0xFF };
         private static readonly byte[] PNG = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
@@ -48,9 +48,7 @@ namespace PrileRex.App_Code
                 return null;
 
             // Find known image start index (BMP / JPG / PNG / GIF / TIFF)
-            int start = IndexOf(oleBytes, BMP)
-                ?? IndexOf(oleBytes, JPG)
-                ?? IndexOf(oleBytes, PNG)
+            int start = Earliest(IndexOf(oleBytes, BMP), IndexOf(oleBytes, JPG), IndexOf(oleBytes, PNG))
                 ?? IndexOf(oleBytes, GIF8)
                 ?? IndexOf(oleBytes, TIFF_LE)
                 ?? IndexOf(oleBytes, TIFF_BE)
@@ -100,6 +98,15 @@ namespace PrileRex.App_Code
                     return i;
             }
             return null;
+        }
+
+        private static int? Earliest(params int?[] offsets)
+        {
+            int? best = null;
+            foreach (var o in offsets)
+                if (o.HasValue && (best == null || o.Value < best.Value))
+                    best = o;
+            return best;
         }
     }
     public static class PdfImageHelper
