@@ -71,6 +71,7 @@ namespace PrileRex.App_Code.zacat
             await using var conn = new NpgsqlConnection(_f.conn_string);
             await conn.OpenAsync();
 
+            long NextIcv;
             await using (var tx = await conn.BeginTransactionAsync())
             {
                 await using (var insertCmd = new NpgsqlCommand(queryininsert, conn, tx))
@@ -81,20 +82,13 @@ namespace PrileRex.App_Code.zacat
                 await using (var updateCmd = new NpgsqlCommand(queryinupdate, conn, tx))
                 {
                     updateCmd.Parameters.AddWithValue("device_id", deviceIdValue);
-                    await updateCmd.ExecuteNonQueryAsync();
+                    // The value returned by the UPDATE is the one reserved by this call. If parsing
+                    // fails, the value is 0 and no previous hash is looked up.
+                    long.TryParse(Convert.ToString(await updateCmd.ExecuteScalarAsync()), out NextIcv);
                 }
                 await tx.CommitAsync();
             }
 
-            long NextIcv;
-            // This read happens after the commit, so a concurrent reservation can make it return a
-            // later value than the one this call reserved. If parsing fails, the value is 0 and no
-            // previous hash is looked up.
-            await using (var selectCmd = new NpgsqlCommand("select next_icv-1 from device_counters where device_id=@device_id", conn))
-            {
-                selectCmd.Parameters.AddWithValue("device_id", deviceIdValue);
-                long.TryParse(Convert.ToString(await selectCmd.ExecuteScalarAsync()), out NextIcv);
-            }
             string prevHashB64 = null;
             // The first invoice for a device has no predecessor, so prevHashB64 stays null.
             if (NextIcv > 1)
