@@ -5,6 +5,7 @@ using static System.Net.Mime.MediaTypeNames;
 using Npgsql;
 using PrileRex.Models_db;
 using System;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 
@@ -44,9 +45,9 @@ namespace PrileRex.App_Code.zacat
                {
                    atc(1, sellerNameAr),
                    atc(2, sellerVat),
-                   atc(3, issueLocal.ToString("yyyy-MM-ddTHH:mm:sszzz")),
-                   atc(4, invoiceTotal.ToString("0.00")),
-                   atc(5, vatTotal.ToString("0.00")),
+                   atc(3, issueLocal.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture)),
+                   atc(4, invoiceTotal.ToString("0.00", CultureInfo.InvariantCulture)),
+                   atc(5, vatTotal.ToString("0.00", CultureInfo.InvariantCulture)),
                    atd (6, invoiceHash32),
                    atd (7, ecdsaSignature),
                    atd (8, ecdsaPublicKeyBytes),
