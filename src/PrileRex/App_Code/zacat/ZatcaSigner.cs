@@ -244,6 +244,25 @@ namespace PrileRex.App_Code.zacat
             // invoice reference excludes.
             signInfoNode.AppendChild(signedElement);
 
+            // The document is reloaded from its serialized form, so that namespace declarations are
+            // explicit. The SignedProperties digest and the SignatureValue are then taken over the
+            // ds-prefixed elements in the namespace context a verifier reads.
+            using (var rs = new MemoryStream())
+            {
+                xmlDoc.Save(rs);
+                rs.Position = 0;
+                xmlDoc.Load(rs);
+            }
+            var sigEl = (XmlElement)xmlDoc.SelectSingleNode("//ds:Signature[@Id='signature']", ns);
+            var spEl = (XmlElement)sigEl.SelectSingleNode("ds:Object/xades:QualifyingProperties/xades:SignedProperties", ns);
+            sigEl.SelectSingleNode("ds:SignedInfo/ds:Reference[@URI='#xadesSignedProperties']/ds:DigestValue", ns).InnerText =
+                Convert.ToBase64String(SHA256.HashData(CanonicalInContext(spEl)));
+            var sigDesc = (SignatureDescription)CryptoConfig.CreateFromName(ECDSA_SHA256_URI);
+            var sigHash = sigDesc.CreateDigest();
+            sigHash.ComputeHash(CanonicalInContext((XmlElement)sigEl.SelectSingleNode("ds:SignedInfo", ns)));
+            sigEl.SelectSingleNode("ds:SignatureValue", ns).InnerText =
+                Convert.ToBase64String(sigDesc.CreateFormatter(key).CreateSignature(sigHash));
+
             // ---- ICV / PIH hash of canonicalized entire doc (post-signature) ----
             var xf = new XmlDsigExcC14NTransform();
             xf.LoadInput(xmlDoc);
@@ -285,6 +304,22 @@ namespace PrileRex.App_Code.zacat
             }
             foreach (XmlNode child in node.ChildNodes)
                 ForcePrefixRecursive(child, prefix, ns);
+        }
+
+        private static byte[] CanonicalInContext(XmlElement el)
+        {
+            var doc = new XmlDocument { PreserveWhitespace = true };
+            var copy = (XmlElement)doc.AppendChild(doc.ImportNode(el, true));
+            for (var p = el.ParentNode as XmlElement; p != null; p = p.ParentNode as XmlElement)
+                foreach (XmlAttribute a in p.Attributes)
+                    if ((a.Prefix == "xmlns" || a.Name == "xmlns") && !copy.HasAttribute(a.Name))
+                        copy.SetAttribute(a.Name, a.Value);
+            var t = (Transform)CryptoConfig.CreateFromName(c14n11_URI);
+            t.LoadInput(doc);
+            using var s = (Stream)t.GetOutput(typeof(Stream));
+            using var buf = new MemoryStream();
+            s.CopyTo(buf);
+            return buf.ToArray();
         }
 
         private static Transform BuildXPath(
