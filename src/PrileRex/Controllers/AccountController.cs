@@ -252,8 +252,8 @@ namespace PrileRex.Controllers
                 }
             }
 
-            // Wrong 
-            if (!isValid)
+            // Wrong or deactivated
+            if (!isValid || user_.is_active == 0)
                 return false;
 
             //Define database connection and user parameters
