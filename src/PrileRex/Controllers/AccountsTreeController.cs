@@ -164,9 +164,9 @@ namespace PrileRex.Controllers
                 else if ((int)jObj["acc_type"] == 1)
                 {
 
-                    string q = string.Format("update customers set name='{0}',gsm='{1}',address='{2}',email='{3}'\r\n\r\n            ,acc_p_id='{4}',vat_no='{6}',acc_no={7},cr_no='{8}' where id={5} and id>0",
+                    string q = string.Format("update customers set name='{0}',gsm='{1}',address='{2}',email='{3}'\r\n\r\n            ,acc_p_id='{4}',vat_no='{6}',acc_no={7},cr_no='{8}' where id={5} and id>0 and comp_id={9}",
                         SqlText(jObj["acc_name"]), SqlText(jObj["phone"]), SqlText(jObj["address"]), SqlText(jObj["email"]), SqlText(jObj["parent_id"]), SqlNumber(id), SqlText(jObj["vat_no"]), SqlNumber(jObj["acc_no_ref"])
-                        , SqlText(jObj["cr_no"]));
+                        , SqlText(jObj["cr_no"]), SqlNumber(jObj["comp_id"]));
                     Console.WriteLine(q);
                     ins = db.ExecuteTransaction(new string[] { q }, ExternalService.get_user_info());
                     if (ins > 0)
@@ -194,8 +194,8 @@ namespace PrileRex.Controllers
                 {
                     var parent_id = int.Parse(jObj["parent_id"].ToString());
                   
-                    string q = string.Format("update cc_customers set name='{0}'\r\n            ,acc_p_id='{4}',acc_no={7} where id_no={5} and id>0",
-                       SqlText(jObj["acc_name"]), jObj["phone"], jObj["address"], jObj["email"], SqlText(jObj["parent_id"]), id, jObj["vat_no"], SqlNumber(jObj["acc_no_ref"]));
+                    string q = string.Format("update cc_customers set name='{0}'\r\n            ,acc_p_id='{4}',acc_no={7} where id={5} and id>0 and comp_id={8}",
+                       SqlText(jObj["acc_name"]), jObj["phone"], jObj["address"], jObj["email"], SqlText(jObj["parent_id"]), id, jObj["vat_no"], SqlNumber(jObj["acc_no_ref"]), SqlNumber(jObj["comp_id"]));
 
                     ins = db.ExecuteTransaction(new string[] { q }, ExternalService.get_user_info());
                    
@@ -341,6 +341,12 @@ namespace PrileRex.Controllers
         [HttpGet]
         public object LoadAccountTree(DataSourceLoadOptions loadOptions, int comp_id, int table_id)
         {
+            if (reset_sessions_info()) return redirect_login();
+            PrileRex.Services.ExternalService.VerifyPermission(_permissionService, 0, table_id == 1 ? 1 : 27);
+            if (!_permissionService.GetResult().CanView)
+            {
+                return redirect_forbid();
+            }
             if (table_id == 2)
             {
                 var items = from i in _context.cc_account_trees.AsQueryable().Where(b => b.comp_id == comp_id).OrderBy(i => i.name)
