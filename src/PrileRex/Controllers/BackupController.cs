@@ -178,6 +178,15 @@ namespace PrileRex.Controllers
         [HttpPost]
         public IActionResult RestoreBackup(IFormFile backupFile)
         {
+            if (reset_sessions_info())
+            {
+                return Unauthorized(new { success = false, message = "login" });
+            }
+            ExternalService.VerifyPermission(_permissionService, 0, 23); // Check permissions
+            if (!_permissionService.GetResult().CanAdd)
+            {
+                return Forbid();
+            }
 
             if (backupFile == null || backupFile.Length == 0)
                 return BadRequest("No file uploaded.");
