@@ -452,7 +452,8 @@ namespace PrileRex.Controllers
                     return redirect_activate();
                 }
                 var bill = model.id == 0 ? new bills3() : await _context.bills3s.FindAsync(model.id);
-                if (bill == null)
+                var user_ = ExternalService.get_user_info();
+                if (bill == null || (model.id != 0 && bill.comp_id != user_.comp_id))
                     return NotFound();
                 if (model.curr_id.GetValueOrDefault() != 0)
                 {
@@ -467,7 +468,7 @@ namespace PrileRex.Controllers
                 // تحديث بيانات الفاتورة
                 bill.bill_no2 = model.bill_no2;  // رقم التسلسلي
                 bill.tr_type = model.tr_type;  // نوع العملية
-                bill.comp_id = model.comp_id;  // رقم الشركة
+                bill.comp_id = int.Parse(SessionHelper.GetSessionValue("comp_id"));  // رقم الشركة
                 bill.r_user_id = int.Parse(SessionHelper.GetSessionValue("user_id"));
                 bill.date_ = model.date_;  // تاريخ الفاتورة
                 bill.amount = model.amount;  // مبلغ الفاتورة
@@ -805,7 +806,8 @@ namespace PrileRex.Controllers
             }
             var f = define_db();
 
-            if (f.update_cost_order(request.id_.ToString(), f.get_br_id_param1("-1", request.comp_id_.ToString()), request.tr_type_) == 1) { return Json(0); } else { return Json(-1); }
+            var user_ = ExternalService.get_user_info();
+            if (f.update_cost_order(request.id_.ToString(), f.get_br_id_param1("-1", user_.comp_id.ToString()), request.tr_type_) == 1) { return Json(0); } else { return Json(-1); }
 
         }
 
