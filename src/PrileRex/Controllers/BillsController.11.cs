@@ -139,7 +139,7 @@ namespace PrileRex.Controllers
 
                 await command.ExecuteNonQueryAsync();
                 DataTable payments = new DataTable();
-                bool payment_state = _context.Database.GetDbConnection().BeginTransaction().Connection.State == ConnectionState.Open;
+                bool payment_state = _context.Database.GetDbConnection().State == ConnectionState.Open;
                 string payment_sql = $"SELECT id, curr_id, curr_price from payments where tr_type in (4101,5101) and bill_id = {request.bill_id}";
                 if (!payment_state)
                 {
@@ -149,7 +149,7 @@ namespace PrileRex.Controllers
                 }
                 else
                 {
-                    payments.Load(_context.Database.GetDbConnection().BeginTransaction().Connection.CreateCommand().ExecuteQuery(payment_sql).DataReader);
+                    payments.Load(_context.Database.GetDbConnection().CreateCommand().ExecuteQuery(payment_sql).DataReader);
                 }
                 if (payments.Rows.Count > 0)
                 {
@@ -195,7 +195,8 @@ namespace PrileRex.Controllers
                     command.CommandText = query;
                     await command.ExecuteNonQueryAsync();
                 }
-                _context.Database.GetDbConnection().BeginTransaction().Connection.CreateCommand().ExecuteQuery($"exec Dcal.dbo.recalculate_bill {request.bill_id}");
+                command.CommandText = $"exec Dcal.dbo.recalculate_bill {request.bill_id}";
+                await command.ExecuteNonQueryAsync();
 
             }
             return Json(new {state = true});
@@ -279,7 +280,7 @@ namespace PrileRex.Controllers
         [HttpPost]
         public IActionResult UpdateFormAndSummary([FromBody] dynamic req)
         {
-            BillViewModel formData = (BillViewModel)req.formData;
+            BillViewModel formData = ((JToken)req.formData).ToObject<BillViewModel>();
             dynamic summaryState = req.summaryState;
 
             decimal state_cost2;
@@ -298,7 +299,7 @@ namespace PrileRex.Controllers
             if (!new int[] { 41, 42 }.Contains(formData.tr_type ?? 0))
                 formData.amount = calc_from_grid;
             else if (formData.tr_type == 41)
-                formData.amount = (data_sum_total + formData.cost1 + formData.cost2 + formData.cost2);
+                formData.amount = (data_sum_total + formData.cost1 + formData.cost2 + formData.cost3);
             else if (formData.tr_type == 42)
                 formData.amount = (data_sum_total + formData.cost_t);
 
