@@ -142,7 +142,7 @@ namespace PrileRex.Controllers
 
             IQueryable<ar<int, string,int>> src = from u in _context.unit_items 
                                                   
-                      where u.id == item_id
+                      where u.item_id == item_id
                       
                       select new ar<int,string,int>(u.unit_id,u.unit.name,u.item_id);
                 
