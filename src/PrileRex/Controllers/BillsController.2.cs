@@ -82,7 +82,7 @@ namespace PrileRex.Controllers
                 Console.WriteLine($"{ExternalService.format_number2(all_bal)}:pending_amount={ExternalService.format_number2(doc_out_)}:avilable_bal_={ExternalService.format_number2(avilable_bal)}:curr_amount={ExternalService.format_number2(curr_amount)}");
                 if (avilable_bal < 0)
                 {
-                    error = "رصيد [" + _context.customers.Where(c => c.comp_id == user_info.comp_id && c.id == cash_id_).FirstOrDefault()!.name + "] المتبقي: " + ExternalService.format_number2(all_bal / (decimal)curr_price);
+                    error = "رصيد [" + _context.customers.Where(c => c.comp_id == user_info.comp_id && c.id == cash_id_).FirstOrDefault()!.name + "] المتبقي: " + ExternalService.format_number2(curr_price > 0 ? all_bal / (decimal)curr_price : all_bal);
                 }
             }
             return error;
