@@ -280,7 +280,7 @@ namespace PrileRex.Controllers
             PrileRex.Models_db.bill bills_ = _context.bills.Where(b => b.comp_id == comp_id_ && (b.id == billId || b.id== r_billId) && b.br_id== br_id).FirstOrDefault(); 
             int bill_id_ = bills_ != null ? bills_.id : 0;
             var items_ = _context.bill_transactions
-                    .Where(u => u.bill_id == bill_id_ || billId == 0)
+                    .Where(u => (u.bill_id == bill_id_ || billId == 0) && u.item.comp_id == comp_id_)
                     .Select(u => new { id = u.item_id, name = u.item.name })
                     .Distinct()
                     .ToList();
