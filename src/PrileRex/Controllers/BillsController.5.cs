@@ -276,7 +276,7 @@ select b_name acc_name,d_name curr_name,
 ,(case when not(a.""in"" = 1 and (a.t_cus_id!=a.b_id or a.t_cus_id is null)) then round(out,5) else 0 end )::numeric credit
 ,(case when cus_id=cash_id then p_remarks else remarks end) remarks
 from cus_tr_curr_view a
-where p_id={0} and tr_type={1}
+where p_id={0} and tr_type={1} and a.comp_id={2}
 ";
 
             if (reset_sessions_info())
@@ -290,8 +290,10 @@ where p_id={0} and tr_type={1}
                 return redirect_forbid();
             }
 
+            Models.UserInfoDto userInfo = ExternalService.get_user_info();
+
             var result = await _context.Set<Models.Bill_Info_Dto>()
-                .FromSqlRaw(sql, p_id, tr_type)
+                .FromSqlRaw(sql, p_id, tr_type, userInfo.comp_id)
                 .ToListAsync();
 
             return Json(result);
