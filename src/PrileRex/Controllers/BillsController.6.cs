@@ -90,15 +90,15 @@ namespace PrileRex.Controllers
                     {
 
                         // With a unit on the branch, a flag is raised only when the bill has its
-                        // own unit id above zero and a status of zero or less; cus_vat_no must not
-                        // be null here, or Length throws.
+                        // own unit id above zero and a status of zero or less; a null cus_vat_no
+                        // counts as having none.
                         if (request.z_unit_id_.GetValueOrDefault() > 0)
                         {
                             if (request.z_status_.GetValueOrDefault() <= 0)
                             {
                                 // A pending bill with a customer VAT number shows the error;
                                 // without one it shows the pending message.
-                                if (request.cus_vat_no.Length > 0)
+                                if (!string.IsNullOrEmpty(request.cus_vat_no))
                                 {
                                     visible_qr_error = true;
                                 }
