@@ -106,7 +106,7 @@ namespace PrileRex.Controllers
 
                     // tr_id is nullable. A null value matches no bill, because id = NULL is never
                     // true in SQL.
-                    cmd.Parameters.AddWithValue("id", tr_id);
+                    cmd.Parameters.AddWithValue("id", (object?)tr_id ?? DBNull.Value);
 
                     // 6. تنفيذ الأمر والحصول على القارئ بشكل غير متزامن
                     await using (var reader = await cmd.ExecuteReaderAsync())
