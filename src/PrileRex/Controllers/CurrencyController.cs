@@ -151,9 +151,9 @@ public class CurrencyController(dbcontext context, IMemoryCache memoryCache, IBa
         var item = new currency
         {
             id = 0,
-            name = dict["name"].ToString(),
-            code_name = dict["code_name"].ToString(),
-            fils_name = dict["fils_name"].ToString(),
+            name = dict["name"]?.ToString(),
+            code_name = dict["code_name"]?.ToString(),
+            fils_name = dict["fils_name"]?.ToString(),
         };
 
         _context.currencies.Add(item);
@@ -189,16 +189,15 @@ public class CurrencyController(dbcontext context, IMemoryCache memoryCache, IBa
             return BadRequest(ModelState);
         }
 
-        // The row is looked up by the "id" inside the values, not by key, so the JSON must carry
-        // id.
-        var item = await _context.currencies.FindAsync((int)dict["id"]);
+        // The row is looked up by key, and only the fields present in the values are changed.
+        var item = await _context.currencies.FindAsync(key);
         if (item == null)
         {
             return NotFound("Item not found.");
         }
-        item.name = dict["name"].ToString();
-        item.code_name = dict["code_name"].ToString();
-        item.fils_name = dict["fils_name"].ToString();
+        if (dict["name"] != null) item.name = dict["name"].ToString();
+        if (dict["code_name"] != null) item.code_name = dict["code_name"].ToString();
+        if (dict["fils_name"] != null) item.fils_name = dict["fils_name"].ToString();
 
         try
         {
@@ -314,24 +313,24 @@ public class CurrencyController(dbcontext context, IMemoryCache memoryCache, IBa
         {
             return BadRequest(ModelState);
         }
-        var item = await _context.currency_prices.FindAsync((int)dict["id"]);
+        var item = await _context.currency_prices.FindAsync(key);
         if (item == null)
         {
             return NotFound("Item not found.");
         }
         // id is reassigned from the same value used by FindAsync, so the key does not change.
-        item.id = (int)dict["id"];
-        item.curr_id = (int)dict["curr_id"];
-        // Unlike insert, price has no default here. If it is missing, the decimal cast fails.
-        item.price = (decimal)dict["price"];
+        item.id = key;
+        if (dict["curr_id"] != null) item.curr_id = (int)dict["curr_id"];
+        // Unlike insert, price has no default here. If it is missing, the stored price is kept.
+        if (dict["price"] != null) item.price = (decimal)dict["price"];
         decimal compare_ratio = 0;
         if (dict["price_sar"] != null)
         {
             decimal.TryParse(dict["price_sar"].ToString(), out compare_ratio);
             item.price_sar = compare_ratio;
         }
-        item.f_date = ExternalService.convert_date_only(dict["f_date"].ToString());
-        item.t_date = ExternalService.convert_date_only((dict["t_date"] == null ? "" : dict["t_date"].ToString()));
+        if (dict["f_date"] != null) item.f_date = ExternalService.convert_date_only(dict["f_date"].ToString());
+        if (dict["t_date"] != null) item.t_date = ExternalService.convert_date_only(dict["t_date"].ToString());
 
         try
         {
