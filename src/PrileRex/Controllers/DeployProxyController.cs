@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
+using PrileRex.Services;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -11,15 +12,26 @@ namespace PrileRex.Controllers
     public class DeployProxyController : ControllerBase
     {
         private readonly HttpClient _http;
+        private readonly IPermissionService _permissionService;
 
-        public DeployProxyController(IHttpClientFactory f)
+        public DeployProxyController(IHttpClientFactory f, IPermissionService permissionService)
         {
             _http = f.CreateClient("DeployClient");
+            _permissionService = permissionService;
+        }
+
+        // Deploy and Start are for a signed-in user of the settings page (Users/Loadsettings, page 23) that starts the update.
+        private IActionResult? refused()
+        {
+            if (string.IsNullOrEmpty(SessionHelper.GetSessionValue("user_id"))) return Unauthorized();
+            ExternalService.VerifyPermission(_permissionService, 0, 23);
+            return _permissionService.GetResult().CanAdd ? null : StatusCode(403);
         }
 
         [HttpPost("Deploy")]
         public async Task<IActionResult> Deploy()
         {
+            if (refused() is IActionResult no) return no;
             var token = DB.fun.get_web_conf3("Token");  
             using var req = new HttpRequestMessage(HttpMethod.Post, DB.fun.get_web_conf3("deploy_url") + "/deploy");
             req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
@@ -32,6 +44,7 @@ namespace PrileRex.Controllers
         [HttpPost("Start")]
         public IActionResult Start()
         {
+            if (refused() is IActionResult no) return no;
             var token = DB.fun.get_web_conf3("Token"); 
 
             // شغّل في الخلفية بلا انتظار
