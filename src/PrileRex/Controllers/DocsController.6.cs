@@ -26,7 +26,11 @@ namespace PrileRex.Controllers
             string m = "";
             var user_ = ExternalService.get_user_info();
             var cash_name = _context.customers.Where
-        (c => c.comp_id == user_.comp_id && c.id == model_.cash_id).FirstOrDefault().name;
+        (c => c.comp_id == user_.comp_id && c.id == model_.cash_id).FirstOrDefault()?.name;
+            if (cash_name == null)
+            {
+                return "الصندوق غير موجود";
+            }
             if (t1.get_doc_tr_id_check3(model_.p_ref_no.ToString(), model_.tr_type.GetValueOrDefault(), model_.p_id.ToString(),
                 cash_name, user_.comp_id.ToString()) > 0)
             {
@@ -184,7 +188,7 @@ namespace PrileRex.Controllers
                 string mm = String.Format("update tr_p_temps set\r\np_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'\r\nwhere p_id={0} and session_id='{8}' and user_id='{9}'\r\n", z);
                 if (model_.p_id == 0)
                 {
-                    mm = String.Format("update tr_p_temps set\r\n                p_id={0} ,p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'\r\n                where  session_id='{8}' and user_id='{9}'\r\n                ", z);
+                    mm = String.Format("update tr_p_temps set\r\n                p_id={0} ,p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'\r\n                where p_id=0 and bill_id={5} and session_id='{8}' and user_id='{9}'\r\n                ", z);
                 }
 
 
