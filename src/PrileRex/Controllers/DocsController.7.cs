@@ -53,6 +53,8 @@ namespace PrileRex.Controllers
                 return NotFound("Item not found.");
 
             var user = ExternalService.get_user_info();
+            if (entity.user_id != user.user_id || entity.session_id != user.session_id)
+                return NotFound("Item not found.");
             entity.cus_id = dto.cus_id;
             entity.curr_id = dto.curr_id;
             entity.cc_cus_id = dto.cc_cus_id;
@@ -94,8 +96,11 @@ namespace PrileRex.Controllers
             // Extract id
             int id = (int)request.id;
             var entity = await _context.tr_p_temps.FindAsync(id);
-            if (entity == null)
+            var user = ExternalService.get_user_info();
+            if (entity == null || entity.user_id != user.user_id || entity.session_id != user.session_id)
                 return NotFound(new { ok = $"Item not found:{(int)request.id}" });
+            if (!_permissionService.GetResult().CanDelete && entity.p_id > 0)
+                return redirect_forbid();
 
             _context.tr_p_temps.Remove(entity);
             await _context.SaveChangesAsync();
@@ -211,7 +216,7 @@ namespace PrileRex.Controllers
 
                     res = "رصيد ["
                     + customer.name
-                    + "] المتبقي: " + ExternalService.format_number2(dto.tr_type == 6 ? bal_ : bal_ / curr_price_doc);
+                    + "] المتبقي: " + ExternalService.format_number2(dto.tr_type == 6 || curr_price_doc == 0 ? bal_ : bal_ / curr_price_doc);
                 }
             }
             return res;
@@ -252,9 +257,16 @@ namespace PrileRex.Controllers
         [HttpGet]
         public async Task<IActionResult> SuggestRemarks(string? term, int? accountId, int take = 20)
         {
+            if (reset_sessions_info())
+                return redirect_login();
+            var user_ = ExternalService.get_user_info();
+            if (!await _context.customers.AnyAsync(c => c.comp_id == user_.comp_id && c.id == accountId))
+                return redirect_forbid();
             term = term ?? string.Empty;
+            take = Math.Clamp(take, 0, 100);
 
             var q = _context.transactions_vs
+                .Where(r => r.comp_id == user_.comp_id)
                 .Where(r => r.cus_id == accountId || r.t_cus_id != null && r.t_cus_id == accountId)
                 .Where(r => EF.Functions.ILike(r.remarks, $"%{term}%"))
                 .Select(e=>e.remarks)
