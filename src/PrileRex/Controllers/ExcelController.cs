@@ -141,9 +141,9 @@ namespace PrileRex.Controllers
             var fileName = Path.GetFileName(excelFile.FileName);
             var fileExtension = Path.GetExtension(excelFile.FileName);
             var fileNamePath = UploadDirectory + fileName;
-            // The file is stored under the client's file name, so an upload with the same name
-            // replaces the previous file.
-            var filePath = Path.Combine(_env.ContentRootPath, UploadDirectory, fileName);
+            // The file is stored under a unique name for each upload, so uploads with the same
+            // client file name do not replace each other.
+            var filePath = Path.Combine(_env.ContentRootPath, UploadDirectory, Guid.NewGuid().ToString("N") + fileExtension);
 
             DB.fun f = define_db();
 
