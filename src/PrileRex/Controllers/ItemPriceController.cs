@@ -220,6 +220,8 @@ namespace PrileRex.Controllers
         /// </summary>
         private static string SqlText(JToken token)
         {
+            if (token is JValue value && value.Value is DateTime dateValue)
+                return dateValue.ToString("yyyy-MM-dd'T'HH:mm:ssK", CultureInfo.InvariantCulture);
             return (token?.ToString() ?? string.Empty).Replace("'", "''");
         }
 
