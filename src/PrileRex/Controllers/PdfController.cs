@@ -98,7 +98,7 @@ namespace PrileRex.Controllers
             {
                 if (get_sys_conf("10") == "2")
                 {
-                    int id = fill_bill_json(p_tr_id, tr_type, comp_id, user_id);
+                    int id = fill_bill_json(p_tr_id, tr_type, user_.comp_id.ToString(), user_.user_id.ToString());
                     return Json(new bg<int>(id));
                 }
                 else if (get_sys_conf("10") == "1")
@@ -111,7 +111,7 @@ namespace PrileRex.Controllers
                             SessionHelper.SetSessionValue("qr_code", "0");
                         }
                         Printer.ReceiptPrint R1 = new Printer.ReceiptPrint();
-                        R1.Print(printerName, p_tr_id, tr_type, comp_id, SessionHelper.GetSessionValue("qr_code"), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
+                        R1.Print(printerName, p_tr_id, tr_type, user_.comp_id.ToString(), SessionHelper.GetSessionValue("qr_code"), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
                     }
                     return Json(new bg<int>(0));
                 }
