@@ -209,6 +209,15 @@ else (select b.name from account_tree b where b.id = _id::bigint  and b.comp_id=
     public async Task<IActionResult> GetBalanceSheet(DataSourceLoadOptions loadOptions
     , string f_date = "%", string t_date = "%")
     {
+        if (reset_sessions_info())
+        {
+            return redirect_login();
+        }
+        Services.ExternalService.VerifyPermission(_permissionService, 0, 21);
+        if (!_permissionService.GetResult().CanView)
+        {
+            return redirect_forbid();
+        }
         var db_ = define_db();
         refresh_items_calc();
         IEnumerable<Object> Records = await db_.ExecuteDynamicQuery(get_sql_select("1", f_date, t_date));
@@ -522,6 +531,11 @@ where a.user_name in(select b.username from users b,branches c where b.br_id=c.i
         if (reset_sessions_info())
         {
             return redirect_login();
+        }
+        Services.ExternalService.VerifyPermission(_permissionService, 0, 25);
+        if (!_permissionService.GetResult().CanView)
+        {
+            return redirect_forbid();
         }
         var loadOptions = new DataSourceLoadOptions
         {
