@@ -133,12 +133,14 @@ namespace PrileRex.Controllers
             if (!ModelState.IsValid)
                 return BadRequest(ModelState);
 
-            var unit = await _context.units.FindAsync((int)dict["id"]);
+            var unit = await _context.units.FindAsync(key);
             if (unit == null)
                 return NotFound("Item not found.");
 
-            unit.name = dict["name"].ToString();
-            unit.code = dict["code"].ToString();
+            if (dict["name"] != null)
+                unit.name = dict["name"].ToString();
+            if (dict["code"] != null)
+                unit.code = dict["code"].ToString();
 
             try
             {
