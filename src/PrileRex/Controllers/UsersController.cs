@@ -401,7 +401,9 @@ namespace PrileRex.Controllers
             if (!_permissionService.GetResult().CanAdd) return 
                 redirect_forbid();
 
-            var dbRecord = await _context.users.FindAsync(key);
+            UserInfoDto user_ = ExternalService.get_user_info();
+            var dbRecord = await _context.users.Include(b => b.br)
+                .FirstOrDefaultAsync(c => c.id == key && (c.br.comp_id == user_.comp_id || user_.user_id == 0));
             if (dbRecord == null || dbRecord.id == 0)
             {
                 return NotFound(new { error = $"Item not found:{key}" });
@@ -459,7 +461,8 @@ namespace PrileRex.Controllers
             if (!_permissionService.GetResult().CanView) return 
                 redirect_forbid();
 
-            var records = _context.branches.OrderBy(r => r.id).Where(c => c.comp_id == comp_id) ;
+            UserInfoDto user_ = ExternalService.get_user_info();
+            var records = _context.branches.OrderBy(r => r.id).Where(c => c.comp_id == comp_id && (c.comp_id == user_.comp_id || user_.user_id == 0)) ;
             return Json(DataSourceLoader.Load(records, loadOptions));
         }
 
