@@ -24,9 +24,8 @@ namespace PrileRex.Models
             return _cache.GetOrCreate(CacheKey, entry =>
             {
                 entry.AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(30);
-                // The path is relative, so it resolves against the process working directory, not
-                // ContentRootPath.
-                var path = Path.Combine("App_Data", "HomeMenu.sitemap");
+                // The path is resolved against ContentRootPath, not the process working directory.
+                var path = Path.Combine(_env.ContentRootPath, "App_Data", "HomeMenu.sitemap");
 
                 return LoadSiteMapFromXml(path);
             })!;
