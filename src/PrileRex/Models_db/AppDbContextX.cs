@@ -11,7 +11,7 @@ namespace PrileRex.Models_db
 {
     public class AppDbContextX : DbContext
     {
-        public AppDbContextX(DbContextOptions<dbcontext> options) : base(options) { }
+        public AppDbContextX(DbContextOptions<AppDbContextX> options) : base(options) { }
 
         public DbSet<bill> Bills_ { get; set; }
 
