@@ -170,18 +170,14 @@ namespace PrileRex
 
 					//if above bordered portion holds BITMAP indicator "BM"
 					int startIndex = -1;
-					// Signatures are tried in a fixed order, and the first one found wins. A "BM"
-					// that happens to appear in the header area therefore beats a later JPEG or
-					// PNG marker.
-					if (systext.IndexOf(BITMAP_ID_BLOCK) != -1)
-						startIndex = systext.IndexOf(BITMAP_ID_BLOCK);
-					else if (systext.IndexOf(JPG_ID_BLOCK) != -1)
-						startIndex = systext.IndexOf(JPG_ID_BLOCK);
-					else if (systext.IndexOf(PNG_ID_BLOCK) != -1)
-						startIndex = systext.IndexOf(PNG_ID_BLOCK);
-					else if (systext.IndexOf(GIF_ID_BLOCK) != -1)
+					// Among BM, JPEG and PNG the earliest offset wins, then GIF and TIFF are tried
+					// in order.
+					foreach (string block in new[] { BITMAP_ID_BLOCK, JPG_ID_BLOCK, PNG_ID_BLOCK })
+						if (systext.IndexOf(block) != -1 && (startIndex == -1 || systext.IndexOf(block) < startIndex))
+							startIndex = systext.IndexOf(block);
+					if (startIndex == -1 && systext.IndexOf(GIF_ID_BLOCK) != -1)
 						startIndex = systext.IndexOf(GIF_ID_BLOCK);
-					else if (systext.IndexOf(TIFF_ID_BLOCK) != -1)
+					else if (startIndex == -1 && systext.IndexOf(TIFF_ID_BLOCK) != -1)
 						startIndex = systext.IndexOf(TIFF_ID_BLOCK);
 
 					// With no signature in range, the code assumes the standard 78-byte OLE
@@ -3867,7 +3863,7 @@ and a.p_id={2}
 		}
 
 		/// <summary>
-		/// Writes the PDF into a fresh response body as an inline file named
+		/// Writes the PDF into the response body as an inline file named
 		/// {file_name}-{tr_id}.pdf. The ContentDisposition object is built but never added.
 		/// GetBuffer can contain unused bytes beyond Length, and those get written too.
 		/// </summary>
@@ -3876,7 +3872,6 @@ and a.p_id={2}
 		{
 			//Clear response content & Add header
 			response.Headers.Clear();
-			response.Body = new MemoryStream();
 			response.ContentType = "application/pdf";
 			response.Headers["Cache-Control"] = "private, max-age=60";
 			System.Net.Mime.ContentDisposition contentDisposition = new System.Net.Mime.ContentDisposition();
@@ -3886,7 +3881,7 @@ and a.p_id={2}
 
 
 			response.Headers.Append("Content-Disposition", string.Format("inline;filename={0}-{1}.pdf", file_name, tr_id));                //Write the file into response
-			response.Body.Write(PDFData.GetBuffer(), 0, PDFData.GetBuffer().Length);
+			response.Body.WriteAsync(PDFData.GetBuffer(), 0, PDFData.GetBuffer().Length).GetAwaiter().GetResult();
 		}
 	}
 }
