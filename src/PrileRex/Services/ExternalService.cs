@@ -40,7 +40,7 @@ namespace PrileRex.Services
 
         public static object get_data(dbcontext _context, DataSourceLoadOptions loadOptions, string table_name)
         {
-            loadOptions.StringToLower = true;
+            if (loadOptions != null) loadOptions.StringToLower = true;
             UserInfoDto user_ = get_user_info();
             if (table_name == "customers")
             {
