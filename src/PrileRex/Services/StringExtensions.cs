@@ -27,7 +27,7 @@ namespace PrileRex.Services
 
             // Force en-US so "." is decimal and "," is thousands
             var culture = CultureInfo.CreateSpecificCulture("en-US");
-            return int.Parse(input, culture);
+            return (int)decimal.Parse(input, NumberStyles.Number, culture);
         }
     }
 }
