@@ -215,9 +215,18 @@ namespace PrileRex.Services
             CancellationToken ct = default)
         {
             var url = $"{base_url}/api/invoices/create-and-submit";
-            // BuildInvoiceAsync returns null on any failure, in which case payload.egsUnitId and
-            // payload.currencyRate below throw.
+            // BuildInvoiceAsync returns null on any failure, in which case nothing is sent and a
+            // failed result is returned.
             var payload = await BuildInvoiceAsync(dt_bill, invoice_item_s, ct);
+            if (payload == null)
+            {
+                return new()
+                {
+                    HttpStatusCode = 400,
+                    ValidationStatus = "Invalid invoice",
+                    Errors = new() { "Invalid invoice" },
+                };
+            }
             Console.WriteLine(JsonSerializer.Serialize(payload));
             var response = await PostAsJsonAsync(url, payload, ct);
             // A second 401 can still come back after PostAsJsonAsync's own token refresh. A full
@@ -354,13 +363,13 @@ namespace PrileRex.Services
                 billEntity.xml_file = file_name.Replace(file_dir, "");
                 billEntity.curr_price_sar = currencyRate;
                 // All bill and unit changes are written in this one call. Any exception above
-                // means none of them are persisted, and the caller gets no signal beyond the
-                // console line.
+                // means none of them are persisted, and it is logged and passed on to the caller.
                 await _context.SaveChangesAsync();
             }
             catch (Exception ex)
             {
                 Console.WriteLine("Error:update_bill_info:" + ex.Message + ":" + ex.InnerException);
+                throw;
             }
         }
 
