@@ -64,8 +64,8 @@ namespace PrileRex.Services
                 locationAddress = model.Address,
                 businessCategory = model.BusinessCategory,
                 industry = model.BusinessCategory,
-                streetName = model.address_parts.City,
-                buildingNumber = model.address_parts.BuildingNumber +" "+model.address_parts.StreetName ,
+                streetName = model.address_parts.StreetName,
+                buildingNumber = model.address_parts.BuildingNumber ,
                 plotIdentification = model.address_parts.City+" "+model.address_parts.PostalCode,
                 postalCode= model.address_parts.PostalCode,
                 cityName = model.address_parts.City,
@@ -271,6 +271,15 @@ namespace PrileRex.Services
             string url = base_url +"/api/invoices/create-and-submit";
 
         var payload = await BuildInvoiceAsync(dt_bill, invoice_item_s);
+            if (payload is null)
+            {
+                return new CreateInvoiceResult
+                {
+                    HttpStatusCode = 400,
+                    ValidationStatus = "Invalid invoice",
+                    Errors = new() { "Invalid invoice" },
+                };
+            }
             Console.WriteLine(JsonSerializer.Serialize(payload));
             // This goes through the wrapper, which already tries a token refresh on 401. A 401
             // reaching the block below means the refresh failed, and a full login with the unit's
@@ -307,14 +316,14 @@ namespace PrileRex.Services
             Console.WriteLine($"st={response.IsSuccessStatusCode}:{response.StatusCode}");
             if (!response.IsSuccessStatusCode)
             {
-                var result = JsonSerializer.Deserialize<ApiError>(json);
+                var result = ParseBackendError(json);
 
                 var error_result = new CreateInvoiceResult
                 {
-                    HttpStatusCode = result.status,
+                    HttpStatusCode = result?.status ?? (int)response.StatusCode,
                     ValidationStatus = JsonSerializer.Serialize(json),
                 };
-                if (result.errors != null)
+                if (result?.errors != null)
                 {
                     // The error dictionary is flattened. {"vat":["bad","missing"]} becomes "vat:
                     // bad" and "vat: missing".
@@ -451,6 +460,7 @@ namespace PrileRex.Services
 
 
                 Console.WriteLine($"Error:update_bill_info:{ex.Message}:{ex.InnerException}");
+                throw;
             }
         }
         /// <summary>
