@@ -427,7 +427,7 @@ namespace Printer
                         // size. Only the part inside the bitmap is painted.
                         gfx.FillRectangle(tr, new RectangleF(0, 0, targetWidth, targetHeight));
 
-                        gfx.DrawImage(img_org, (int)(targetWidth - newWidth) / 2, (int)(targetHeight - newHeight) / 2, newWidth, newHeight);
+                        gfx.DrawImage(img_org, 0, 0, newWidth, newHeight);
                         gfx.Dispose();
 
                         img.Save(folder_path + "logo.jpg");
@@ -574,7 +574,7 @@ namespace Printer
                 _LineY += thr_empty_line;
 
                 string remark = fn.get_thermal_remarks();
-                if (remark != null || remark.Length>0 )
+                if (remark != null && remark.Length>0 )
                 {
                     _LineY += DrawTextColumns(g, _LineY,
                          new[] { new TextColumn($"{remark}", 1.0f, StringAlignment.Center, fnt_s2) }); //remark
@@ -707,12 +707,12 @@ namespace Printer
                                 {
                                     break;
                                 }
-                                // Every cell is drawn at x = 0. The x value set below is only
-                                // logged.
-                                float _Y = DrawQR_code_(g, 0, (float)_LineY, $"{qr_path.Replace(".png", "_.png")}");
+                                // Each cell is drawn at the current x, which advances by one
+                                // cell width in millimetres and returns to 0 on a new row.
+                                float _Y = DrawQR_code_(g, x, (float)_LineY, $"{qr_path.Replace(".png", "_.png")}");
 
                                 Console.WriteLine($"i={i}:x={x}:y={_LineY}:w={width}:thr_cell_padding={thr_cell_padding}:page_mm={page_w}");
-                                x = targetWidth;
+                                x += targetWidth * 2.539993F / 10 + thr_cell_padding;
                                 // The row advances when i is a multiple of thr_each_row, and i = 0
                                 // is one. So the first cell always moves the cursor down by h_org
                                 // + thr_cell_padding before a second cell is drawn.
