@@ -92,6 +92,7 @@ public class UblInputModel
         {
 
             Console.WriteLine($"Error:create_ubl:{ex.Message}:{ex.InnerException}");
+            throw;
         }
 
     }
