@@ -148,7 +148,7 @@ Write((await Component.InvokeAsync("Breadcrumb")));
                    if (t_date && t_date !== ""%"") $(""#t_date"").dxDateBox(""instance"").option(""value"",new Date(t_date));
 
                    if (cus_id && cus_id !== ""%"") $(""#cusSelector"").dxSelectBox(""instance"").option(""value"", parseInt(cus_id));
-                   if (curr_id!=null && curr_id !== ""%"") $(""#currSelector"").dxSelectBox(""instance"").option(""value"", parseInt(curr_id));
+                   if (curr_id && curr_id !== ""%"") $(""#currSelector"").dxSelectBox(""instance"").option(""value"", parseInt(curr_id));
 
                   if(report_id==3){
                       $(""#cusSelector"").dxSelectBox(""instance"").option(""value"", -3);
@@ -378,7 +378,7 @@ Write((await Component.InvokeAsync("Breadcrumb")));
                 }
              }
              if(curr_id!=null&&$(""#currSelector"").dxSelectBox(""instance"")!=null&&toolbarLabelInstance_cus!=null){
-                 if(toolbarLabelInstance_cus.text()==""""){
+                 if(toolbarLabelInstance_cus.text()==""""&&curr_id!=""""){
                     // alert(curr_id);
                  $(""#currSelector"").dxSelectBox(""instance"")?.option(""value"",parseInt(curr_id));
                  }
