@@ -131,6 +131,16 @@ public class ReportsTests(AppFixture app)
     }
 
     [Fact]
+    public async Task Item_movement_details_report_fills_its_difference_footer()
+    {
+        var c = await Ready();
+        // report 15 (تفاصيل حركة الأصناف) adds an empty summary under المتاح that onContentReady fills with الوارد less المنصرف
+        var page = await c.GetStringAsync("/Reports/LoadReportPartial?id=15&name=x&t=1");
+        Assert.Contains("diffSummary_15", page);
+        Assert.Contains("\"onContentReady\":", page);
+    }
+
+    [Fact]
     public async Task Menu_and_maintenance_actions_answer()
     {
         var c = await Ready();
