@@ -32,11 +32,11 @@ public class BillsTests(AppFixture app)
     }
 
     // A line as the editor's script sends it (bills.js bill_dto).
-    static object Line(int tr, int? item, decimal qty, decimal price, int? no = null) => new
+    static object Line(int tr, int? item, decimal qty, decimal price, int? no = null, string curr = "0", decimal rate = 1m) => new
     {
         no_ = no, item_id = item, unit_id = 1, unit_name = "حبة", qty, item_price = price, item_total = qty * price, tax_id = 1,
-        tr_type = tr, bill_tr_type = tr, bill_date = DateTime.Today.ToString("yyyy-MM-dd"), bill_curr_id = "0", bill_br_id = "1",
-        bill_is_back = 0, bill_b_tr_id = 0, bill_curr_price = 1m, bill_id = 0, bill_adj_id = 0
+        tr_type = tr, bill_tr_type = tr, bill_date = DateTime.Today.ToString("yyyy-MM-dd"), bill_curr_id = curr, bill_br_id = "1",
+        bill_is_back = 0, bill_b_tr_id = 0, bill_curr_price = rate, bill_id = 0, bill_adj_id = 0
     };
 
     static async Task<JsonElement[]> Lines(HttpClient c, int tr)
@@ -108,6 +108,16 @@ public class BillsTests(AppFixture app)
             var r = await c.PostAsJsonAsync("/Bills/InsertItem", Line(t, stocked, 2, 4));
             Assert.True(r.IsSuccessStatusCode, await r.Content.ReadAsStringAsync());
             Assert.Equal(8m, Assert.Single(await Lines(c, t)).GetProperty("item_total").GetDecimal());
+        }
+        // in a currency at rate 2 the cost (4) is 2 in the bill's currency, the price the editor fills in
+        Session.Sql("insert into currency(id,name,curr_type,code_name) values(8,'عملة الفواتير',1,'BLC') on conflict do nothing");
+        Session.Sql("insert into currency_price(curr_id,f_date,price) select 8,'2025-01-01',2 where not exists(select 1 from currency_price where curr_id=8)");
+        foreach (var t in new[] { 11, 3 })
+        {
+            await c.SendAsync(Xhr(HttpMethod.Get, $"/Bills/Edit/0?t={t}"));
+            var r = await c.PostAsJsonAsync("/Bills/InsertItem", Line(t, stocked, 2, 2, curr: "8", rate: 2m));
+            Assert.True(r.IsSuccessStatusCode, await r.Content.ReadAsStringAsync());
+            Assert.Equal(2m, Assert.Single(await Lines(c, t)).GetProperty("item_price").GetDecimal());
         }
     }
 
