@@ -229,7 +229,9 @@ public class OpsTests(AppFixture app)
     [Fact]
     public async Task Deploy_proxy_status_reports_the_deploy_it_relayed()
     {
-        var c = app.Client();
+        // the settings page's update button: a signed-in user starts the deploy, a caller without a session does not
+        Assert.Equal(HttpStatusCode.Unauthorized, (await app.Client().PostAsync("/api/DeployProxy/Deploy", null)).StatusCode);
+        var c = await Session.SignIn(app);
         var before = Json(await c.GetStringAsync("/api/DeployProxy/Status")).GetProperty("requests").GetInt32();
         var deploy = await c.PostAsync("/api/DeployProxy/Deploy", null);
         Assert.Equal(HttpStatusCode.OK, deploy.StatusCode);
