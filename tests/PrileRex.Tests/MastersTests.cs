@@ -79,7 +79,8 @@ public class MastersTests(AppFixture app)
         Assert.Equal(0L, Session.Sql("select count(*) from customers where id=@p0", acc));
         Assert.Equal(0L, Session.Sql("select count(*) from account_tree where id=@p0", grp));
 
-        // cost centres: a root group, then a centre under it numbered by get_acc_no_cc
+        // cost centres: a root group, then a centre under it numbered by get_acc_no_cc (after a centre kept with its own id, so their ids are not their id_no)
+        Session.Sql("insert into cc_customers(id, comp_id, name) values (999002, 1, 'قسم برقمه')");
         Assert.Contains("masters_company_screen", await Page(c, "/AccountsTree/load?t=2"));
         await c.PostAsync("/AccountsTree/InsertItem", Form(("values", "{\"table_id\":2,\"comp_id\":1,\"acc_type\":0,\"parent_id\":0,\"acc_name\":\"مراكز الاختبار\"}")));
         var ccg = Convert.ToInt64(Session.Sql("select id from cc_account_tree where name='مراكز الاختبار'"));
@@ -94,6 +95,13 @@ public class MastersTests(AppFixture app)
         var sent = Node(await c.GetStringAsync("/js/masters.js"), $"accounts_tree('#t', 1, 2, {{}}); var e = {{ oldData: {root}, newData: {{ acc_name: 'مراكز معدلة' }} }}; o.onRowUpdating(e); console.log(JSON.stringify(e.newData));");
         Assert.Equal(HttpStatusCode.OK, (await c.PostAsync("/AccountsTree/UpdateItem", Form(("key", "0"), ("values", sent)))).StatusCode);
         Assert.Equal("مراكز معدلة", Session.Sql("select name from cc_account_tree where id=@p0", ccg));
+
+        // a centre renamed as the tree sends it: by its id
+        var centre = cc.EnumerateArray().Single(r => r.GetProperty("acc_name").GetString() == "مركز 1").GetRawText();
+        sent = Node(await c.GetStringAsync("/js/masters.js"), $"accounts_tree('#t', 1, 2, {{}}); var e = {{ oldData: {centre}, newData: {{ acc_name: 'مركز معدل' }} }}; o.onRowUpdating(e); console.log(JSON.stringify(e.newData));");
+        Assert.Equal(HttpStatusCode.OK, (await c.PostAsync("/AccountsTree/UpdateItem", Form(("key", "0"), ("values", sent)))).StatusCode);
+        Assert.Equal("مركز معدل,مركز 2", Session.Sql("select string_agg(name, ',' order by acc_no) from cc_customers where acc_p_id=@p0", ccg));
+        Session.Sql("delete from cc_customers where id=999002");
     }
 
     // Runs a screen's script in node, with jQuery and DevExpress stood in for by stubs that keep a widget's options in o.
