@@ -135,4 +135,21 @@ public class ShellTests(AppFixture app)
         // the default currency (id 0) is never deleted
         Assert.Equal(HttpStatusCode.NotFound, (await c.DeleteAsync("/Currency/DeleteCurrency?key=0")).StatusCode);
     }
+
+    [Fact]
+    public async Task A_currency_or_price_edit_that_posts_only_the_changed_field_keeps_the_others()
+    {
+        var c = await Ready();
+        Session.Sql("delete from currency_price where curr_id in (select id from currency where code_name='QQP')");
+        Session.Sql("delete from currency where code_name='QQP'");
+        FormUrlEncodedContent Values(string json, int key) => new(new Dictionary<string, string> { ["key"] = key.ToString(), ["values"] = json });
+        var id = Convert.ToInt32(Session.Sql("insert into currency(name,code_name,fils_name) values('جنيه','QQP','قرش') returning id"));
+        var price = Convert.ToInt32(Session.Sql("insert into currency_price(curr_id,price,f_date) values(@p0,2,'2025-01-01') returning id", id));
+
+        // a DevExtreme grid posts the key and the changed fields only
+        Assert.True((await c.PutAsync("/Currency/UpdateCurrency", Values("{\"fils_name\":\"مليم\"}", id))).IsSuccessStatusCode);
+        Assert.Equal("جنيه,QQP,مليم", Session.Sql("select concat_ws(',',name,code_name,fils_name) from currency where id=@p0", id));
+        Assert.True((await c.PutAsync("/Currency/UpdateDetails", Values("{\"price\":2.5}", price))).IsSuccessStatusCode);
+        Assert.Equal("2.5,2025-01-01", Session.Sql("select concat_ws(',',price::float8,f_date) from currency_price where id=@p0", price));
+    }
 }
