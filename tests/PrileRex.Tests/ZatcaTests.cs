@@ -152,6 +152,12 @@ public class ZatcaTests(AppFixture app)
             Assert.Equal(0, Session.Sql("select z_status from bills where id=@p0", other));
         }
         finally { Session.Sql("update companies set tax_no=@p0 where id=1", Vat); }
+        // from another browser (a device without the branch's unit) the invoice cannot be built: refused, nothing sent
+        var elsewhere = Bill(3);
+        var refusedHere = await (await Ready()).PostAsJsonAsync("/Bills/zatca_submit", elsewhere);
+        Assert.Equal(HttpStatusCode.BadRequest, refusedHere.StatusCode);
+        Assert.Contains("Invalid invoice", await refusedHere.Content.ReadAsStringAsync());
+        Assert.Null(Session.Sql("select z_reply from bills where id=@p0", elsewhere));
     }
 
     [Fact]
