@@ -122,6 +122,17 @@ public class BillsTests(AppFixture app)
     }
 
     [Fact]
+    public async Task A_line_being_entered_stays_when_another_user_opens_the_sign_in_page()
+    {
+        var c = await Ready();
+        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=2"));
+        Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/InsertItem", Line(2, itemA, 1, 10))).StatusCode);
+        await app.Client().GetAsync("/Account/Login");   // runs fun.update_db in the background
+        await Task.Delay(2000);
+        Assert.Single(await Lines(c, 2));
+    }
+
+    [Fact]
     public async Task The_actions_refuse_a_line_without_item_or_quantity_or_beyond_the_stock()
     {
         var c = await Ready();
