@@ -177,4 +177,24 @@ public class ReportsTests(AppFixture app)
             Data = new[] { new Dictionary<string, object> { ["a"] = "12345" } }, Footer = new[] { "12345" } });
         Assert.Contains("12,345", PdfText(await grid.Content.ReadAsByteArrayAsync()));   // numbers print with thousands separators
     }
+
+    [Fact]
+    public async Task A_bill_prints_the_company_png_logo()
+    {
+        var c = await Ready();
+        // a 20x10 PNG logo titled "BM Trading" (so its bytes hold "BM", the bitmap signature, after the PNG one)
+        Session.Sql("update companies set logo=@p0 where id=1", Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAABQAAAAKCAIAAAA7N+mxAAAAEHRFWHRUaXRsZQBCTSBUcmFkaW5nNMj/GwAAABVJREFUeJxjOCEnRzZiGNU8qpkQAgCWgMshkzL6ZQAAAABJRU5ErkJggg=="));
+        try
+        {
+            var r = await c.GetAsync($"/Pdf/GenerateInvoice?p_tr_id={sale}&comp_id=1&user_id=1&tr_type=1&bill_no2=1");
+            var f = Path.GetTempFileName();
+            File.WriteAllBytes(f, await r.Content.ReadAsByteArrayAsync());
+            var p = Process.Start(new ProcessStartInfo("pdfimages", $"-list {f}") { RedirectStandardOutput = true })!;
+            var list = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            Assert.Matches(@"image\s+20\s+10\s", list);
+        }
+        finally { Session.Sql("update companies set logo=null where id=1"); }
+    }
 }
