@@ -131,6 +131,16 @@ public class ReportsTests(AppFixture app)
     }
 
     [Fact]
+    public async Task Item_movement_details_report_fills_its_difference_footer()
+    {
+        var c = await Ready();
+        // report 15 (تفاصيل حركة الأصناف) adds an empty summary under المتاح that onContentReady fills with الوارد less المنصرف
+        var page = await c.GetStringAsync("/Reports/LoadReportPartial?id=15&name=x&t=1");
+        Assert.Contains("diffSummary_15", page);
+        Assert.Contains("\"onContentReady\":", page);
+    }
+
+    [Fact]
     public async Task Menu_and_maintenance_actions_answer()
     {
         var c = await Ready();
@@ -166,5 +176,25 @@ public class ReportsTests(AppFixture app)
         var grid = await c.PostAsJsonAsync("/Pdf/ExportRawDataPdf", new { GridTable = "تصدير", Headers = new[] { new { DataField = "a", Caption = "الحساب", Visible = true } },
             Data = new[] { new Dictionary<string, object> { ["a"] = "12345" } }, Footer = new[] { "12345" } });
         Assert.Contains("12,345", PdfText(await grid.Content.ReadAsByteArrayAsync()));   // numbers print with thousands separators
+    }
+
+    [Fact]
+    public async Task A_bill_prints_the_company_png_logo()
+    {
+        var c = await Ready();
+        // a 20x10 PNG logo titled "BM Trading" (so its bytes hold "BM", the bitmap signature, after the PNG one)
+        Session.Sql("update companies set logo=@p0 where id=1", Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAABQAAAAKCAIAAAA7N+mxAAAAEHRFWHRUaXRsZQBCTSBUcmFkaW5nNMj/GwAAABVJREFUeJxjOCEnRzZiGNU8qpkQAgCWgMshkzL6ZQAAAABJRU5ErkJggg=="));
+        try
+        {
+            var r = await c.GetAsync($"/Pdf/GenerateInvoice?p_tr_id={sale}&comp_id=1&user_id=1&tr_type=1&bill_no2=1");
+            var f = Path.GetTempFileName();
+            File.WriteAllBytes(f, await r.Content.ReadAsByteArrayAsync());
+            var p = Process.Start(new ProcessStartInfo("pdfimages", $"-list {f}") { RedirectStandardOutput = true })!;
+            var list = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            Assert.Matches(@"image\s+20\s+10\s", list);
+        }
+        finally { Session.Sql("update companies set logo=null where id=1"); }
     }
 }
