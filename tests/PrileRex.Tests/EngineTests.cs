@@ -45,7 +45,7 @@ public class EngineTests(AppFixture app)
 
     static decimal N(string sql, params object[] args) => Math.Round(Convert.ToDecimal(Q(sql, args) ?? 0m), 4);
 
-    // A bill as BillsController.9 saves it: the header (amount: the net with tax), then its lines (prices per base unit,
+    // A bill as BillsController.Save saves it: the header (amount: the net with tax), then its lines (prices per base unit,
     // u_val 1), then the no-op update.
     static int Bill(int tr, int back, int br, int? cus, int type, string date, int item, decimal qty, decimal price, decimal tax = 0,
         int? toBr = null, int origin = 0, int? adj = null)
@@ -154,7 +154,7 @@ public class EngineTests(AppFixture app)
     public async Task A_journal_entry_written_as_daily_save_writes_it_lists_among_the_journal_entries()
     {
         var c = await Session.SignIn(app);
-        // DocsController.6 daily_save's insert names no tr_type: Docs/Get and Docs/Edit take a journal entry's as 0
+        // DocsController.SaveAndInsert daily_save's insert names no tr_type: Docs/Get and Docs/Edit take a journal entry's as 0
         Session.Sql(@"insert into transactions(p_id,p_amount,p_ref_no,cus_id,out,""in"",curr_id,p_curr_id,bill_id,date_,p_date,curr_price,p_curr_price,user_id,r_user_id,comp_id)
             values(9701,50,97,2,50,1,0,0,-2,current_date,current_date,1,1,0,0,1),(9701,50,97,3,50,-1,0,0,-2,current_date,current_date,1,1,0,0,1)");
         Assert.Contains(Session.Rows(await c.GetStringAsync("/Docs/Get?tr_type=-2")), r => r.GetProperty("p_id").GetInt32() == 9701);

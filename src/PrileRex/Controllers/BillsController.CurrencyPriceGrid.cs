@@ -98,7 +98,7 @@ namespace PrileRex.Controllers
             }
             return Json(DataSourceLoader.Load(data, loadOptions));
         }
-#if OTHER_PRODUCT // SQL Server code of another product; Bills/UpdateCurrPrice is CurrPriceShow in BillsController.12.cs
+#if OTHER_PRODUCT // SQL Server code of another product; Bills/UpdateCurrPrice is CurrPriceShow in BillsController.Selects.cs
         [HttpPost]
         public async Task<IActionResult> UpdateCurrPrice([FromBody] Payload_curr_price request)
         {
@@ -248,7 +248,7 @@ namespace PrileRex.Controllers
             }
             return null;
         }
-#if OTHER_PRODUCT // SQL Server code of another product; LoadCustomersByType is cust_select in BillsController.12.cs
+#if OTHER_PRODUCT // SQL Server code of another product; LoadCustomersByType is cust_select in BillsController.Selects.cs
         [HttpGet]
         public async Task<object> LoadCustomersByType(DataSourceLoadOptions loadOptions ,int tr_type)
         {

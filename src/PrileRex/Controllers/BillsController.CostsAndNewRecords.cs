@@ -29,7 +29,7 @@ namespace PrileRex.Controllers{
 public partial class BillsController : mohaseb.ControlBase
     {
     
-#if UNUSED // unused: the bill's XML is written by save_xml in BillsController.9.cs
+#if UNUSED // unused: the bill's XML is written by save_xml in BillsController.Save.cs
   public async Task save_xml2(bill billEntity, DB.fun f)
     {
         try
