@@ -4,7 +4,7 @@ using System.Text.Json;
 
 namespace PrileRex.Tests;
 
-// Bills, Bills2 and Bills3 (issue 8), signed in, through the program's routes: the lists, the line entry in items_temp
+// Bills, Bills2 and Bills3, signed in, through the program's routes: the lists, the line entry in items_temp
 // with the totals and tax the actions compute, the lines the actions refuse, a lookup with a search, and the save that
 // the licence gate stops.
 [Collection("app")]

@@ -5,7 +5,7 @@ using System.Text.Json;
 
 namespace PrileRex.Tests;
 
-// Master data and vouchers (issue 6), signed in, through the program's routes: accounts tree and cost centres, items,
+// Master data and vouchers, signed in, through the program's routes: accounts tree and cost centres, items,
 // item prices, opening balances, receipts/payments/journal entries.
 [Collection("app")]
 public class MastersTests(AppFixture app)

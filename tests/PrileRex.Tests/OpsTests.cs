@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace PrileRex.Tests;
 
-// Excel import, backup and restore, update check, deploy proxy and session status (issue 10), through the program's routes.
+// Excel import, backup and restore, update check, deploy proxy and session status, through the program's routes.
 // The update server and deploy agent are the stand-ins (stubs/StandIns) that scripts/test.sh starts on 127.0.0.1:5190,
 // where AppSettings:update_url and deploy_url point.
 [Collection("app")]

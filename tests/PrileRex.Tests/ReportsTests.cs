@@ -4,7 +4,7 @@ using System.Text.Json;
 
 namespace PrileRex.Tests;
 
-// Reports and PDF printing (issue 9), signed in, through the program's routes. The item with its opening stock, the bills and the
+// Reports and PDF printing, signed in, through the program's routes. The item with its opening stock, the bills and the
 // receipt voucher (whose saves the licence gate stops) are written as their saves write them.
 [Collection("app")]
 public class ReportsTests(AppFixture app)

@@ -8,7 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace PrileRex.Tests;
 
-// The page shell, the compiled views, the data loader behind the grids, and the Currency screen (issue 4), signed in.
+// The page shell, the compiled views, the data loader behind the grids, and the Currency screen, signed in.
 [Collection("app")]
 public class ShellTests(AppFixture app)
 {

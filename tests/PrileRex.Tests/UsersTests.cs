@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 
 namespace PrileRex.Tests;
 
-// Sign in, users, roles and permissions, companies and branches, settings and the licence screen (issue 5), through the
+// Sign in, users, roles and permissions, companies and branches, settings and the licence screen, through the
 // program's routes. Users made here have their own names, so admin's password (the other tests sign in with it) stays.
 [Collection("app")]
 public class UsersTests(AppFixture app)

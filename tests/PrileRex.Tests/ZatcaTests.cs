@@ -5,7 +5,7 @@ using System.Text.Json;
 
 namespace PrileRex.Tests;
 
-// E-invoicing (issue 11), signed in, through the program's routes, against the gateway and Google sign-in stand-ins
+// E-invoicing, signed in, through the program's routes, against the gateway and Google sign-in stand-ins
 // (scripts/test.sh starts them on 127.0.0.1:5190). Bills are written as their save writes them (the licence gate stops
 // the save itself).
 [Collection("app")]
