@@ -226,7 +226,7 @@ and name!='{1}' order by name", comp_id, (fund_name ?? "").Replace("'", "''")));
             var comp_id = PrileRex.Services.SessionHelper.GetSessionValue("comp_id") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("comp_id").ToString());
             // Reads the bill id from the session key named by the session_tr_name parameter; a
             // missing value gives -1 and no rows.
-            var  server_date = PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name) == null ? -1 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name).ToString());
+            var  bill_id = PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name) == null ? -1 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name).ToString());
             var  tr_type = PrileRex.Services.SessionHelper.GetSessionValue("tr_type") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("tr_type").ToString());
             var dbf = mohaseb.ControlBase.define_db2();
             // b_id and cus_name fall back to param2 when the bill has no matching customer.
@@ -242,7 +242,7 @@ c.name curr_name,a.bill_no2,a.bill_no2 p_ref_no,a.tr_type,a.is_back,a.bill_type,
 from bills a,currency c,companies d 
 where  a.comp_id=d.id
 and a.curr_id=c.id
-and d.id={0} and a.id={1} and a.tr_type={2}",comp_id,server_date,tr_type));
+and d.id={0} and a.id={1} and a.tr_type={2}",comp_id,bill_id,tr_type));
 
 
             return dt;
