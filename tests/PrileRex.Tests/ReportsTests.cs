@@ -20,7 +20,6 @@ public class ReportsTests(AppFixture app)
         Session.Sql("delete from bills where cus_id in (@p0,@p1)", Cus, Sup);
         Session.Sql("delete from items where name='قلم التقارير'");
         Session.Sql("insert into customers(id,comp_id,name,acc_p_id,is_active) values(@p0,1,'عميل التقارير',123,1),(@p1,1,'مورد التقارير',22,1) on conflict do nothing", Cus, Sup);
-        // (Items/InsertItem refuses here until the items screen's model validation is mended: its nullable fields count as required)
         Session.Sql("insert into items(name,comp_id,unit_id,is_active,o_qty,o_cost,o_br_id,o_date,barcode) values('قلم التقارير',1,1,1,10,2,1,'2025-01-01','900100')");
         item = Convert.ToInt32(Session.Sql("select id from items where name='قلم التقارير'"));
         purchase = Bill(2, Sup, "2025-02-01", 20, 5);
