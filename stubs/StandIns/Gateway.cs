@@ -1,5 +1,5 @@
 // Stands in for the e-invoicing gateway at ZatcaService.base_url (`AppSettings:zatca_url`, once https://zatca-gateway.example:5002),
-// which ZatcaService and AuthClientService call (notes F-zatca 4a). Everything is computed from the request: onboarding checks
+// which ZatcaService and AuthClientService call. Everything is computed from the request: onboarding checks
 // the VAT number, CRN and OTP and issues a P-256 key, CSR and self-issued certificate per unit; login/refresh issue tokens;
 // create-and-submit checks the totals, builds the UBL XML, counts the ICV and chains the PIH per unit, hashes, signs and
 // builds the TLV QR. Units (ids, keys, counters) are kept in a JSON file (Gateway:StateFile); tokens live in memory.
