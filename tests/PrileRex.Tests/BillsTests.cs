@@ -24,13 +24,6 @@ public class BillsTests(AppFixture app)
         return c;
     });
 
-    static HttpRequestMessage Xhr(HttpMethod m, string url, HttpContent? body = null)
-    {
-        var r = new HttpRequestMessage(m, url) { Content = body };
-        r.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        return r;
-    }
-
     // A line as the editor's script sends it (bills.js bill_dto).
     static object Line(int tr, int? item, decimal qty, decimal price, int? no = null, string curr = "0", decimal rate = 1m) => new
     {
@@ -51,14 +44,14 @@ public class BillsTests(AppFixture app)
         var c = await Ready();
         foreach (var (ctrl, t) in new[] { ("Bills", 1), ("Bills", 2), ("Bills2", 7), ("Bills3", 41), ("Bills3", 42) })
         {
-            var page = await c.SendAsync(Xhr(HttpMethod.Get, $"/{ctrl}/Load?t={t}"));
+            var page = await c.SendAsync(Session.Ajax(HttpMethod.Get, $"/{ctrl}/Load?t={t}"));
             var html = await page.Content.ReadAsStringAsync();
             Assert.Equal(HttpStatusCode.OK, page.StatusCode);
             Assert.Contains("bills_list", html);
             Assert.Contains($"/{ctrl}/Edit/0?t={t}", html);
             var data = await c.GetFromJsonAsync<JsonElement>($"/{ctrl}/Get?tr_type={t}");
             Assert.True(data.TryGetProperty("data", out _));
-            var edit = await c.SendAsync(Xhr(HttpMethod.Get, $"/{ctrl}/Edit/0?t={t}"));
+            var edit = await c.SendAsync(Session.Ajax(HttpMethod.Get, $"/{ctrl}/Edit/0?t={t}"));
             Assert.Equal(HttpStatusCode.OK, edit.StatusCode);
             Assert.Contains("billForm", await edit.Content.ReadAsStringAsync());
         }
@@ -74,7 +67,7 @@ public class BillsTests(AppFixture app)
     public async Task Lines_are_added_changed_and_removed_with_their_totals_and_tax()
     {
         var c = await Ready();
-        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=2"));
+        await c.SendAsync(Session.Ajax(HttpMethod.Get, "/Bills/Edit/0?t=2"));
         Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/InsertItem", Line(2, itemA, 3, 10))).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/InsertItem", Line(2, itemB, 2, 5))).StatusCode);
         var rows = await Lines(c, 2);
@@ -104,7 +97,7 @@ public class BillsTests(AppFixture app)
         Session.Sql("select recreate_items_cost_calc_optimized2()");
         foreach (var t in new[] { 11, 3 })
         {
-            await c.SendAsync(Xhr(HttpMethod.Get, $"/Bills/Edit/0?t={t}"));
+            await c.SendAsync(Session.Ajax(HttpMethod.Get, $"/Bills/Edit/0?t={t}"));
             var r = await c.PostAsJsonAsync("/Bills/InsertItem", Line(t, stocked, 2, 4));
             Assert.True(r.IsSuccessStatusCode, await r.Content.ReadAsStringAsync());
             Assert.Equal(8m, Assert.Single(await Lines(c, t)).GetProperty("item_total").GetDecimal());
@@ -114,7 +107,7 @@ public class BillsTests(AppFixture app)
         Session.Sql("insert into currency_price(curr_id,f_date,price) select 8,'2025-01-01',2 where not exists(select 1 from currency_price where curr_id=8)");
         foreach (var t in new[] { 11, 3 })
         {
-            await c.SendAsync(Xhr(HttpMethod.Get, $"/Bills/Edit/0?t={t}"));
+            await c.SendAsync(Session.Ajax(HttpMethod.Get, $"/Bills/Edit/0?t={t}"));
             var r = await c.PostAsJsonAsync("/Bills/InsertItem", Line(t, stocked, 2, 2, curr: "8", rate: 2m));
             Assert.True(r.IsSuccessStatusCode, await r.Content.ReadAsStringAsync());
             Assert.Equal(2m, Assert.Single(await Lines(c, t)).GetProperty("item_price").GetDecimal());
@@ -125,7 +118,7 @@ public class BillsTests(AppFixture app)
     public async Task A_line_being_entered_stays_when_another_user_opens_the_sign_in_page()
     {
         var c = await Ready();
-        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=2"));
+        await c.SendAsync(Session.Ajax(HttpMethod.Get, "/Bills/Edit/0?t=2"));
         Assert.Equal(HttpStatusCode.OK, (await c.PostAsJsonAsync("/Bills/InsertItem", Line(2, itemA, 1, 10))).StatusCode);
         await app.Client().GetAsync("/Account/Login");   // runs fun.update_db in the background
         await Task.Delay(2000);
@@ -136,7 +129,7 @@ public class BillsTests(AppFixture app)
     public async Task The_actions_refuse_a_line_without_item_or_quantity_or_beyond_the_stock()
     {
         var c = await Ready();
-        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=1"));
+        await c.SendAsync(Session.Ajax(HttpMethod.Get, "/Bills/Edit/0?t=1"));
         async Task<string> Refused(object line)
         {
             var r = await c.PostAsJsonAsync("/Bills/InsertItem", line);
@@ -166,7 +159,7 @@ public class BillsTests(AppFixture app)
     public async Task A_save_ends_on_the_activation_screen()
     {
         var c = await Ready();
-        await c.SendAsync(Xhr(HttpMethod.Get, "/Bills/Edit/0?t=2"));
+        await c.SendAsync(Session.Ajax(HttpMethod.Get, "/Bills/Edit/0?t=2"));
         var form = new Dictionary<string, string>
         {
             ["id"] = "0", ["tr_type"] = "2", ["comp_id"] = "1", ["user_id"] = "1", ["bill_no2"] = "1", ["date_"] = DateTime.Today.ToString("yyyy-MM-dd"),
@@ -176,7 +169,7 @@ public class BillsTests(AppFixture app)
         foreach (var ctrl in new[] { "Bills", "Bills2", "Bills3" })
         {
             form["tr_type"] = ctrl == "Bills" ? "2" : ctrl == "Bills2" ? "7" : "41";
-            var r = await c.SendAsync(Xhr(HttpMethod.Post, $"/{ctrl}/Edit", new FormUrlEncodedContent(form)));
+            var r = await c.SendAsync(Session.Ajax(HttpMethod.Post, $"/{ctrl}/Edit", new FormUrlEncodedContent(form)));
             Assert.Equal(HttpStatusCode.Redirect, r.StatusCode);
             Assert.Equal("/Users/activation", r.Headers.Location!.OriginalString);
         }
@@ -197,7 +190,7 @@ public class BillsTests(AppFixture app)
         Session.Sql(@"insert into bill_transactions(bill_id,item_id,unit_id,qty,qty_pr,qty_t,u_val,sls_u_price,cost_price,tax_id,tax_type_id,t_val,d_val,u_cost2,tax_per)
             values(@p0,@p1,1,2,2,2,1,0,10,2,0,0,0,0,0)", id, itemA);
         Session.Sql("update bills set id=id where id=@p0", id);
-        var edit = await (await c.SendAsync(Xhr(HttpMethod.Get, $"/Bills/Edit/{id}?t=2"))).Content.ReadAsStringAsync();
+        var edit = await (await c.SendAsync(Session.Ajax(HttpMethod.Get, $"/Bills/Edit/{id}?t=2"))).Content.ReadAsStringAsync();
         foreach (var b in new[] { "delete_bill()", "print_bill()", "showBillTransactionsPopup()", "show_Popup_Curr_Price()" }) Assert.Contains(b, edit);
 
         // القيود: the purchase's postings balance

@@ -263,9 +263,7 @@ public class EngineTests(AppFixture app)
         Assert.Equal(1.5m, j.GetProperty("factor_qty").GetDecimal());
         Assert.Equal(9m, j.GetProperty("cost_t").GetDecimal());
 
-        var req = new HttpRequestMessage(HttpMethod.Get, $"/Bills3/Edit/{order}?t=42");
-        req.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        var page = await c.SendAsync(req);
+        var page = await c.SendAsync(Session.Ajax(HttpMethod.Get, $"/Bills3/Edit/{order}?t=42"));
         Assert.Equal(HttpStatusCode.OK, page.StatusCode);
         Assert.Contains("billForm", await page.Content.ReadAsStringAsync());
         var lines = (await c.GetFromJsonAsync<JsonElement>("/Bills/GetItems?tr_type=42&curr_price=0&bill_id=0&b_tr_id=0")).GetProperty("data").EnumerateArray().ToArray();

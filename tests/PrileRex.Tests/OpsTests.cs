@@ -79,18 +79,11 @@ public class OpsTests(AppFixture app)
     static async Task<JsonElement[]> Errors(HttpClient c, int table_id) =>
         Json(await c.GetStringAsync($"/Excel/GetErrors?table_id={table_id}")).GetProperty("data").EnumerateArray().ToArray();
 
-    static HttpRequestMessage Partial(string url)
-    {
-        var m = new HttpRequestMessage(HttpMethod.Get, url);
-        m.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        return m;
-    }
-
     [Fact]
     public async Task Excel_import_of_items_imports_the_good_rows_and_shows_the_bad_one()
     {
         var c = await Session.SignIn(app);
-        var page = await c.SendAsync(Partial("/excel/load?t=1"));
+        var page = await c.SendAsync(Session.Ajax(HttpMethod.Get, "/excel/load?t=1"));
         Assert.Equal(HttpStatusCode.OK, page.StatusCode);
         Assert.Contains("id=\"excelFile\"", await page.Content.ReadAsStringAsync());
 
@@ -132,7 +125,7 @@ public class OpsTests(AppFixture app)
     public async Task Excel_import_of_opening_balances_and_of_the_chart_of_accounts()
     {
         var c = await Session.SignIn(app);
-        Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(Partial("/excel/load?t=3"))).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await c.SendAsync(Session.Ajax(HttpMethod.Get, "/excel/load?t=3"))).StatusCode);
 
         // chart of accounts: a group under 123 (customers), an account under the new group (by name), a bad parent
         var res = await Import(c, 3, Xlsx(
@@ -167,7 +160,7 @@ public class OpsTests(AppFixture app)
     public async Task Backup_then_restore_brings_back_a_deleted_row()
     {
         var c = await Session.SignIn(app);
-        var page = await c.SendAsync(Partial("/backup/load"));
+        var page = await c.SendAsync(Session.Ajax(HttpMethod.Get, "/backup/load"));
         Assert.Equal(HttpStatusCode.OK, page.StatusCode);
         Assert.Contains("id=\"backupFile\"", await page.Content.ReadAsStringAsync());
 
