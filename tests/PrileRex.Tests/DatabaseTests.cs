@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.AspNetCore.Http;
-using Npgsql;
 using PrileRex.Models;
 using PrileRex.Models_db;
 using PrileRex.Services;
@@ -12,29 +11,13 @@ namespace PrileRex.Tests;
 [Collection("app")]
 public class DatabaseTests(AppFixture app)
 {
-    static readonly string Db = AppFixture.Port.ToString();
     static Task? fresh;
-
-    static NpgsqlConnection Open(string db)
-    {
-        var c = new NpgsqlConnection($"Host=127.0.0.1;Port=5432;Username=postgres;Database={db};Pooling=false");
-        c.Open();
-        return c;
-    }
-
-    public static object? Scalar(string sql, params object[] args)
-    {
-        using var c = Open(Db);
-        using var cmd = new NpgsqlCommand(sql, c);
-        for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("p" + i, args[i]);
-        return cmd.ExecuteScalar();
-    }
 
     // The fixture starts on an empty database; the program builds it on a GET of the login page.
     Task Fresh() => fresh ??= Task.Run(async () =>
     {
         await app.Client().GetAsync("/Account/Login");
-        for (int i = 0; i < 120 && Scalar("select to_regclass('app_ver') is not null and exists(select 1 from app_ver)") is not true; i++)
+        for (int i = 0; i < 120 && Session.Sql("select to_regclass('app_ver') is not null and exists(select 1 from app_ver)") is not true; i++)
             await Task.Delay(500);
     });
 
@@ -48,13 +31,13 @@ public class DatabaseTests(AppFixture app)
     public async Task First_run_creates_and_seeds_the_schema_and_admin_signs_in()
     {
         await Fresh();
-        Assert.Equal("1.0001", Scalar("select name from app_ver"));
+        Assert.Equal("1.0001", Session.Sql("select name from app_ver"));
         // upgrade_db logs each failed statement to logs: none of the schema's or the seed's failed
-        Assert.Equal(0L, Scalar("select count(*) from logs where name ~* '(create |insert into|setval)'"));
+        Assert.Equal(0L, Session.Sql("select count(*) from logs where name ~* '(create |insert into|setval)'"));
 
         var client = await SignIn(app.Client(), "admin", "admin");
         // the legacy md5 is upgraded to a PasswordHasher hash, and the session carries the user (a page that needs it answers)
-        Assert.StartsWith("AQAAAA", (string)Scalar("select pw from users where username='admin'")!);
+        Assert.StartsWith("AQAAAA", (string)Session.Sql("select pw from users where username='admin'")!);
         var grid = await client.GetAsync("/Users/LoadPermissions?role_id=1");
         Assert.Equal(System.Net.HttpStatusCode.OK, grid.StatusCode);
         Assert.NotEqual(System.Net.HttpStatusCode.OK, (await app.Client().GetAsync("/Users/LoadPermissions?role_id=1")).StatusCode);
@@ -64,9 +47,9 @@ public class DatabaseTests(AppFixture app)
     public async Task Permissions_grant_the_admin_role_and_refuse_a_role_without_the_page()
     {
         await Fresh();
-        Scalar("insert into roles(id, name) values (2, 'clerk') on conflict do nothing");
-        Scalar("insert into role_privilege(role_id, page_priv_id) select 2, id from page_privilege where page_id = 1 and not exists (select 1 from role_privilege where role_id = 2)");
-        Scalar("insert into users(id, username, pw, is_active, br_id, role_id) values (2, 'clerk', md5('clerk1'), 1, 1, 2) on conflict do nothing");
+        Session.Sql("insert into roles(id, name) values (2, 'clerk') on conflict do nothing");
+        Session.Sql("insert into role_privilege(role_id, page_priv_id) select 2, id from page_privilege where page_id = 1 and not exists (select 1 from role_privilege where role_id = 2)");
+        Session.Sql("insert into users(id, username, pw, is_active, br_id, role_id) values (2, 'clerk', md5('clerk1'), 1, 1, 2) on conflict do nothing");
 
         var clerk = await SignIn(app.Client(), "clerk", "clerk1");
         var res = await clerk.GetAsync("/Users/LoadPermissions?role_id=1");
@@ -78,18 +61,18 @@ public class DatabaseTests(AppFixture app)
     public async Task Small_functions_follow_their_rules()
     {
         await Fresh();
-        Assert.Equal(1, Scalar("select get_page_priv(22, 4, 0)"));      // granted
-        Assert.Equal(0, Scalar("select get_page_priv(22, 4, 99)"));     // page has it, role lacks it
-        Assert.Equal(-1, Scalar("select get_page_priv(999, 1, 0)"));    // page lacks the privilege
-        Assert.Equal(true, Scalar("select check_user(7, 0)"));          // admin sees everyone's rows
-        Assert.Equal(false, Scalar("select check_user(7, 99)"));        // others only their own
-        Assert.Equal("1.5", Scalar("select trim_zero(1.500)"));
-        Assert.Equal(20m, Scalar("select get_disc_value(0, 10, 200)")); // percentage
-        Assert.Equal(7m, Scalar("select get_disc_value(1, 7, 200)"));   // fixed
-        Assert.Equal(15m, Scalar("select get_tax_value(1, 100)"));
-        Assert.Equal(1210002L, Scalar("select get_acc_no(121, 1)"));    // next number under the cash parent
-        Assert.Equal("قيد يومية", Scalar("select get_doc_type(-2, 1)"));
-        Assert.Equal("فاتورة مبيعات", Scalar("select get_doc_type(5, 1)"));
+        Assert.Equal(1, Session.Sql("select get_page_priv(22, 4, 0)"));      // granted
+        Assert.Equal(0, Session.Sql("select get_page_priv(22, 4, 99)"));     // page has it, role lacks it
+        Assert.Equal(-1, Session.Sql("select get_page_priv(999, 1, 0)"));    // page lacks the privilege
+        Assert.Equal(true, Session.Sql("select check_user(7, 0)"));          // admin sees everyone's rows
+        Assert.Equal(false, Session.Sql("select check_user(7, 99)"));        // others only their own
+        Assert.Equal("1.5", Session.Sql("select trim_zero(1.500)"));
+        Assert.Equal(20m, Session.Sql("select get_disc_value(0, 10, 200)")); // percentage
+        Assert.Equal(7m, Session.Sql("select get_disc_value(1, 7, 200)"));   // fixed
+        Assert.Equal(15m, Session.Sql("select get_tax_value(1, 100)"));
+        Assert.Equal(1210002L, Session.Sql("select get_acc_no(121, 1)"));    // next number under the cash parent
+        Assert.Equal("قيد يومية", Session.Sql("select get_doc_type(-2, 1)"));
+        Assert.Equal("فاتورة مبيعات", Session.Sql("select get_doc_type(5, 1)"));
     }
 
     // A request-like context for code that reads the port and the session through SessionHelper.
