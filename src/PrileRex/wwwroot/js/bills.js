@@ -20,7 +20,6 @@
     }
     function bill_num(v) { var n = parseFloat(v); return isNaN(n) ? 0 : n; }
     function bill_round(v) { return Math.round(v * 100000) / 100000; }
-    var bill_xhr_error = xhr_message;
     function bill_post(url, body) {
         return $.ajax({ url: url, method: "POST", contentType: "application/json", data: JSON.stringify(body) });
     }
@@ -72,20 +71,20 @@
             var d = bill_data();
             return $.getJSON("/Bills/GetItems", { tr_type: bill_tr_type(), curr_price: bill_num(d.curr_price), bill_id: d.id || 0, b_tr_id: d.b_tr_id || 0 })
                 .then(function (r) { return r && r.data ? r.data : (Array.isArray(r) ? r : []); },
-                      function (xhr) { return $.Deferred().reject(bill_xhr_error(xhr)).promise(); });
+                      function (xhr) { return $.Deferred().reject(xhr_message(xhr)).promise(); });
         },
         insert: function (values) {
             return bill_post("/Bills/InsertItem", bill_dto(values))
-                .then(null, function (xhr) { var m = bill_xhr_error(xhr); display_error(m); return $.Deferred().reject(m).promise(); });
+                .then(null, function (xhr) { var m = xhr_message(xhr); display_error(m); return $.Deferred().reject(m).promise(); });
         },
         update: function (key, values) {
             return bill_post("/Bills/UpdateItem", bill_dto($.extend({}, values, { no_: key })))
-                .then(null, function (xhr) { var m = bill_xhr_error(xhr); display_error(m); return $.Deferred().reject(m).promise(); });
+                .then(null, function (xhr) { var m = xhr_message(xhr); display_error(m); return $.Deferred().reject(m).promise(); });
         },
         remove: function (key) {
             var d = bill_data();
             return bill_post("/Bills/DeleteItem", { id: key, tr_type: bill_tr_type(), p_id: d.id || 0 })
-                .then(null, function (xhr) { var m = bill_xhr_error(xhr); display_error(m); return $.Deferred().reject(m).promise(); });
+                .then(null, function (xhr) { var m = xhr_message(xhr); display_error(m); return $.Deferred().reject(m).promise(); });
         }
     });
 
@@ -186,7 +185,7 @@
                 bill_set(ctx, "unit_id", parseInt(r[4], 10));
                 bill_fill_price(ctx, r[0], r[5]);
             })
-            .fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+            .fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
 
     window.onItem_dateChanged = function (args) {
@@ -266,7 +265,7 @@
         $.get("/Bills/AddNewItem", { name: e.text, parent_id: 0 }).done(function (html) {
             bill_popup_host().html(html);
             $("#itemPopup").dxPopup("instance").show();
-        }).fail(function (xhr) { dfd.reject(); display_error(bill_xhr_error(xhr)); });
+        }).fail(function (xhr) { dfd.reject(); display_error(xhr_message(xhr)); });
     };
 
     function bill_popup_host() {
@@ -351,7 +350,7 @@
         var parent = bill_tr_type() === 2 ? 221 : 123;
         $.get("/Bills/AddCustomer", { name: e.text, parent_id: parent }).done(function (html) {
             bill_popup_host().html(html);
-        }).fail(function (xhr) { dfd.reject(); display_error(bill_xhr_error(xhr)); });
+        }).fail(function (xhr) { dfd.reject(); display_error(xhr_message(xhr)); });
     };
 
     // Currency or date changed: the rate of that day (Bills/get_curr_price, which also rescales the lines).
@@ -360,7 +359,7 @@
         if (!f || !d.curr_id || !d.date_) return;
         bill_post("/Bills/get_curr_price", { tr_type: bill_tr_type(), curr_id: d.curr_id, date_: bill_date_str(d.date_), p_id: d.id || 0 })
             .done(function (rate) { d.curr_price = rate; var g = bill_grid(); if (g) g.refresh(); })
-            .fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+            .fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
 
     // Store changed: the stock balances of that store (Bills/UpdateItemsQty) and, for a new sale or purchase, its next number.
@@ -430,7 +429,7 @@
             if (!ok) return;
             bill_post("/" + bill_ctrl() + "/Delete", d.id).done(function (r) {
                 loadPartial(r && r.redirectUrl ? r.redirectUrl : "/" + bill_ctrl() + "/Load?t=" + bill_tr_type());
-            }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+            }).fail(function (xhr) { display_error(xhr_message(xhr)); });
         });
     };
 
@@ -466,18 +465,18 @@
             else if (r > 0) bill_post("/Bills3/LoadPopupAlert", { tr_type: bill_tr_type(), title: "بدء الإنتاج", message: "لم يتم توريد كل المواد (" + r + ")" })
                 .done(function (html) { bill_popup_host().html(html); });
             else display_error("لا يمكن بدء الأمر");
-        }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+        }).fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
     window.finish_bill = function () {
         bill_post("/Bills3/finish_bill", bill3_request()).done(function (r) {
             if (r === 0) bill_reload(); else display_error("لا يمكن إنهاء الأمر");
-        }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+        }).fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
     window.refresh_cost = function () {
         bill_post("/Bills3/refresh_cost", bill3_request()).done(function (r) {
             if (r === 0) { DevExpress.ui.notify({ message: "تم تحديث التكلفة", type: "success", displayTime: 2000 }); var g = bill_grid(); if (g) g.refresh(); }
             else display_error("فشل تحديث التكلفة");
-        }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+        }).fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
 
     // Production order header: the factor and costs of the design for the product, unit and quantity (Bills3/get_bills3_factor_qty).
@@ -487,7 +486,7 @@
         bill_post("/Bills3/get_bills3_factor_qty", bill3_request()).done(function (r) {
             if (r) f.updateData({ factor_qty: r.factor_qty, cost1: r.cost1, cost2: r.cost2, cost3: r.cost3, cost_t: r.cost_t });
             var g = bill_grid(); if (g) g.refresh();
-        }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+        }).fail(function (xhr) { display_error(xhr_message(xhr)); });
     }
     window.onItemChanged_form = function (e) {
         var f = bill_form();
@@ -510,7 +509,7 @@
         var br = f && f.getEditor("br_id");
         bill_post("/Bills2/add_inv_items", { tr_type: bill_tr_type(), tr_id: d.id || 0, br_name: br ? br.option("text") : "", date_: bill_date_str(d.date_), br_id: d.br_id || 0 })
             .done(function () { var g = bill_grid(); if (g) g.refresh(); })
-            .fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+            .fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
     // Count differences (71): the two count sheets chosen fill the differences.
     window.onINVChanged = function () {
@@ -518,7 +517,7 @@
         if (bill_tr_type() !== 71 || !d.f_inv_no || !d.t_inv_no || !d.br_id || d.id) return;
         bill_post("/Bills2/add_inv_post_items", { tr_type: 71, br_id: d.br_id, f_inv_no: d.f_inv_no, t_inv_no: d.t_inv_no })
             .done(function () { var g = bill_grid(); if (g) g.refresh(); })
-            .fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+            .fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
     // Count differences (71): post them as stock adjustments (bills of type 4).
     window.post_inv = function () {
@@ -526,7 +525,7 @@
         var br = f && f.getEditor("br_id");
         bill_post("/Bills2/post_inv", { tr_type: 71, tr_id: d.id || 0, br_name: br ? br.option("text") : "", date_: bill_date_str(d.date_), br_id: d.br_id || 0, f_inv_no: d.f_inv_no || 0, t_inv_no: d.t_inv_no || 0 })
             .done(function (r) { if (r && r.redirectUrl) loadPartial(r.redirectUrl); })
-            .fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+            .fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
 
     // The bill's postings (Bills/GetTransactions) in a popup.
@@ -539,7 +538,7 @@
                 title: "القيود", showTitle: true, width: "70%", height: "auto", rtlEnabled: true, visible: true, showCloseButton: true,
                 contentTemplate: function () { return $("<div>").dxDataGrid({ dataSource: Array.isArray(data) ? data : [], columnAutoWidth: true, showBorders: true, rtlEnabled: true }); }
             });
-        }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+        }).fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
 
     // Currency rates of the bill (Bills/LoadCurrPriceGrid → _CurrPricePopup, whose rows save through Bills/UpdateCurrPrice).
@@ -550,7 +549,7 @@
             .done(function (html) {
                 bill_popup_host().html(html);
                 $(function () { $("#popup_curr_list").dxPopup("instance").show(); });
-            }).fail(function (xhr) { display_error(bill_xhr_error(xhr)); });
+            }).fail(function (xhr) { display_error(xhr_message(xhr)); });
     };
     window.curr_price_refresh = function () { var g = bill_grid(); if (g) g.refresh(); };
 
