@@ -52,8 +52,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_cash")
             {
@@ -67,8 +66,7 @@ namespace PrileRex.Services
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_cash_only")
             {
@@ -82,8 +80,7 @@ namespace PrileRex.Services
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_bank_only")
             {
@@ -97,8 +94,7 @@ namespace PrileRex.Services
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_fund")
             {
@@ -112,8 +108,7 @@ namespace PrileRex.Services
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "cc_customers")
             {
@@ -125,8 +120,7 @@ namespace PrileRex.Services
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "items")
             {
@@ -138,8 +132,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "item_type")
             {
@@ -151,8 +144,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "branches")
             {
@@ -164,8 +156,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "branches_order")
             {
@@ -177,8 +168,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "bill_type")
             {
@@ -190,8 +180,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "doc_type")
             {
@@ -203,8 +192,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "pay_type")
             {
@@ -215,8 +203,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "adj_type")
             {
@@ -228,8 +215,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "adj_type_manu")
             {
@@ -241,8 +227,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "currency")
             {
@@ -253,8 +238,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "companies")
             {
@@ -266,8 +250,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "discount_type")
             {
@@ -278,8 +261,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "tax")
             {
@@ -291,8 +273,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "units")
             {
@@ -303,8 +284,7 @@ namespace PrileRex.Services
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "bills3")
             {
@@ -316,8 +296,7 @@ namespace PrileRex.Services
                    name = i.bill_no2
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else
             {
