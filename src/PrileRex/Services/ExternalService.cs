@@ -307,8 +307,7 @@ namespace PrileRex.Services
 
         public static tran_type get_tr_type(dbcontext _context, int tr_type)
         {
-            var tran_ = _context.tran_types.Where(b => b.id == tr_type).FirstOrDefault();
-            return tran_;
+            return _context.tran_types.Where(b => b.id == tr_type).FirstOrDefault();
         }
         public static int get_z_unit_id(dbcontext _context, int? br_id)
         {
@@ -365,8 +364,7 @@ namespace PrileRex.Services
 
         public static tran_type get_tr_type(dbcontext _context, string tr_type)
         {
-            var tran_ = _context.tran_types.Where(b => b.id.ToString() == tr_type).FirstOrDefault();
-            return tran_;
+            return _context.tran_types.Where(b => b.id.ToString() == tr_type).FirstOrDefault();
         }
 
        
@@ -396,15 +394,13 @@ namespace PrileRex.Services
             }
             DateTime selectedDate1;
             DateTime.TryParse(obj, out selectedDate1);
-            DateOnly dateOnly = DateOnly.FromDateTime(selectedDate1);
-            return dateOnly;
+            return DateOnly.FromDateTime(selectedDate1);
 
         }
 
         public static string convert_date_format(DateOnly date_)
         {
-            string result = $"{date_.Year:D4}-{date_.Month:D2}-{date_.Day:D2}"; ;
-            return result;
+            return $"{date_.Year:D4}-{date_.Month:D2}-{date_.Day:D2}";
         }
         public static string date_query(string col_name, string f_date, string t_date)
         {
@@ -1028,8 +1024,7 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
         public static bool IsNumeric(object value_)
         {
             var type = InferType(value_);
-            var isNumeric = type == typeof(sbyte) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort) || type == typeof(int) || type == typeof(uint) || type == typeof(long) || type == typeof(ulong) || type == typeof(float) || type == typeof(double) || type == typeof(decimal);
-            return isNumeric;
+            return type == typeof(sbyte) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort) || type == typeof(int) || type == typeof(uint) || type == typeof(long) || type == typeof(ulong) || type == typeof(float) || type == typeof(double) || type == typeof(decimal);
         }
         private static Type InferType(object value)
         {

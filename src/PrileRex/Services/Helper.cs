@@ -120,8 +120,7 @@ namespace PrileRex.Services
         {
             var bytes_base64 = Convert.FromBase64String(base64);
 
-            var result = Encoding.UTF8.GetString(bytes_base64);
-            return result;
+            return Encoding.UTF8.GetString(bytes_base64);
         }
     }
     public class KsaAddressValidationResult
