@@ -1163,11 +1163,11 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             }
             else if (new[] { 211, 31 }.Contains(b.tr_type ?? 0))
             {
-                string qty_cnt = f.excute_query($"select bill_no2 from bills3 where id={b.order_id} and tr_type=42");
+                string order_no = f.excute_query($"select bill_no2 from bills3 where id={b.order_id} and tr_type=42");
                
 
-                var t1 = f.excute_query(q_);
-                string result = t1 + " [أمر إنتاج # " + qty_cnt + "]";
+                var tr_name = f.excute_query(q_);
+                string result = tr_name + " [أمر إنتاج # " + order_no + "]";
                 return result;
             }
             else if (new[] { 4 }.Contains(b.tr_type ?? 0))
