@@ -184,10 +184,10 @@ namespace PrileRex.Models_web
             }
 
             decimal store_val = 0;
-            string xx = "";
+            string barcode = "";
             store_val = f.get_item_price(item_id_, curr_name_, (is_back_ ? 1 : 2), is_back_, is_back_ ? b_tr_id : "0", 2, unit_name_,branch_id_);
             store_val = Math.Round(decimal.Parse(store_val.ToString()), round_);
-            xx = f.excute_query("select COALESCE(a.barcode,'') barcode from unit_item a,units b  where a.unit_id=b.id and a.item_id=" + SqlInt(item_id_) + " and b.name='" + SqlText(unit_name_) + "'");
+            barcode = f.excute_query("select COALESCE(a.barcode,'') barcode from unit_item a,units b  where a.unit_id=b.id and a.item_id=" + SqlInt(item_id_) + " and b.name='" + SqlText(unit_name_) + "'");
 
 
             decimal sale_val = 0;
@@ -209,7 +209,7 @@ namespace PrileRex.Models_web
                disc_id = discountType;
             }
 
-            return new string[] { cost.ToString(), store_qty_.ToString(), store_val.ToString(), !tax_id.HasValue ? null : tax_id.ToString(), temp_qty0.ToString(), last_exp_date1, last_exp_date2, xx, bill_date_, item_qty_, sale_val.ToString(), !disc_id.HasValue ? null : disc_id.ToString() };
+            return new string[] { cost.ToString(), store_qty_.ToString(), store_val.ToString(), !tax_id.HasValue ? null : tax_id.ToString(), temp_qty0.ToString(), last_exp_date1, last_exp_date2, barcode, bill_date_, item_qty_, sale_val.ToString(), !disc_id.HasValue ? null : disc_id.ToString() };
         }
 
         public static string[] get_qty2(string item_id_, string unit_name_, string curr_name_, string tr_type_, bool is_back_, string branch_id_, string b_tr_id, string item_date_, bool end_date_flag)
@@ -262,11 +262,11 @@ namespace PrileRex.Models_web
             }
 
 
-            string xx = "";
-            xx = f.excute_query("select COALESCE(a.barcode,'') barcode from unit_item a,units b  where a.unit_id=b.id and a.item_id=" + SqlInt(item_id_) + " and b.name='" + SqlText(unit_name_) + "'");
+            string barcode = "";
+            barcode = f.excute_query("select COALESCE(a.barcode,'') barcode from unit_item a,units b  where a.unit_id=b.id and a.item_id=" + SqlInt(item_id_) + " and b.name='" + SqlText(unit_name_) + "'");
 
 
-            return new string[] { cost.ToString(), store_qty.ToString(), temp_qty0.ToString(), last_exp_date1, last_exp_date2, xx };
+            return new string[] { cost.ToString(), store_qty.ToString(), temp_qty0.ToString(), last_exp_date1, last_exp_date2, barcode };
         }
 
         public static string[] add_account(string item_name_, string item_type_, fun f)
