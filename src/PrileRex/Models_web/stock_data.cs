@@ -65,13 +65,13 @@ namespace PrileRex.Models_web
 
         }
 
-        public static IEnumerable GetCities(int countryID)
+        public static IEnumerable GetItemUnits(int item_id)
         {
-            if (countryID == 0)
+            if (item_id == 0)
                 return null;
 
             fun f2 = ControlBase.define_db2();
-            DataTable dt_ = f2.Get_Data("select unit_id,(select name from units where id=unit_id) as name,item_id from unit_item where item_id='" + countryID.ToString() + "'");
+            DataTable dt_ = f2.Get_Data("select unit_id,(select name from units where id=unit_id) as name,item_id from unit_item where item_id='" + item_id.ToString() + "'");
             List<Unit> ret = new List<Unit>();
             foreach (DataRow dr_ in dt_.Rows)
             {
