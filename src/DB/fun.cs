@@ -1850,14 +1850,12 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
         public int get_inv_check_cnt(string cond_, string br_id)
         {
             int round_ = int.Parse(get_web_conf("round"));
-            int ret_ = int.Parse(excute_query("SELECT count(*) as _id from inv_check_v_" + br_id.Replace("-", "_") + " where round(diff_qty::numeric," + round_.ToString() + ") " + cond_));
-            return ret_;
+            return int.Parse(excute_query("SELECT count(*) as _id from inv_check_v_" + br_id.Replace("-", "_") + " where round(diff_qty::numeric," + round_.ToString() + ") " + cond_));
         }
 
         public int get_bill_tr_id()
         {
-            int ret_ = int.Parse(excute_query(@"select nextval(pg_get_serial_sequence('bills','id'))"));
-            return ret_;
+            return int.Parse(excute_query(@"select nextval(pg_get_serial_sequence('bills','id'))"));
         }
 
 
@@ -1870,8 +1868,7 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
         }
         public DataTable header_info(string comp_id)
         {
-            DataTable dr_ret_ = Get_Data("select name,gsm,address,tax_no,logo from companies where id='" + comp_id + "'");
-            return dr_ret_;
+            return Get_Data("select name,gsm,address,tax_no,logo from companies where id='" + comp_id + "'");
         }
 
         public DataTable get_bill_info(string tr_id_)
@@ -1896,8 +1893,7 @@ select c.id , b.name as _id,c.name as f1, b.id f2,
 and a.id ={0} ";
 
             string sql_ = string.Format(str_sql, tr_id_);
-            DataTable dr_ret_ = Get_Data(sql_);
-            return dr_ret_;
+            return Get_Data(sql_);
         }
 
         public DataTable get_bill_info2(string tr_id_)
@@ -1906,8 +1902,7 @@ and a.id ={0} ";
 and a.id ={0} ";
 
             string sql_ = string.Format(str_sql, tr_id_);
-            DataTable dr_ret_ = Get_Data(sql_);
-            return dr_ret_;
+            return Get_Data(sql_);
         }
 
         
@@ -1924,20 +1919,17 @@ and a.id ={0} ";
         public string get_sys_conf(string conf_id)
         {
             string sql_ = string.Format(@"select value_ from sys_conf where id='{0}' ", conf_id);
-            string ret_ = excute_query(sql_);
-            return ret_;
+            return excute_query(sql_);
         }
         public string get_sys_conf2(string conf_id)
         {
             string sql_ = string.Format(@"select value_ from sys_conf where id='{0}' ", conf_id);
-            string ret_ = excute_query2(sql_);
-            return ret_;
+            return excute_query2(sql_);
         }
         public string get_def_tax()
         {
             string sql_ = string.Format(@"select id from tax where is_default=1 order by id desc limit 1 ");
-            string ret_ = excute_query(sql_);
-            return ret_;
+            return excute_query(sql_);
         }
 
         public async Task check_mac(string mac, string code)
@@ -2509,8 +2501,7 @@ and b.id!=a.fund_id
 and b.comp_id=d.id and a.comp_id=d.id
 and a.bill_id=-1 
 and a.curr_id=c.id  and b.comp_id=" + comp_id + " and a.id in(select tr_id from cc_transactions bb where bb.comp_id=b.comp_id and bb.id=" + tr_id + ")";
-            DataTable dr_ret_ = Get_Data(str_sql);
-            return dr_ret_;
+            return Get_Data(str_sql);
         }
         public DataTable get_open_tr(string tr_id, string comp_id)
         {
@@ -2527,8 +2518,7 @@ and b.id!=a.fund_id
 and b.comp_id=d.id and a.comp_id=d.id
 and a.bill_id=-1 
 and a.curr_id=c.id  and b.comp_id=" + comp_id + " and a.id =" + tr_id;
-            DataTable dr_ret_ = Get_Data(str_sql);
-            return dr_ret_;
+            return Get_Data(str_sql);
         }
         public string hash_pwd(string pwd_)
         {
