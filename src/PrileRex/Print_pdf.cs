@@ -1464,10 +1464,10 @@ and a.item_id=b.id and a.unit_id=c.id
 				iTextSharp.text.Font arabicFont_test1 = new iTextSharp.text.Font(baseFont, 9, 1);
 				if (offer_flag == 41 || offer_flag == 42)
 				{
-					AddSummaryRow(itemTable, "الإجمالي", (object)sum_br, arabicFont2, false, 3, 1);
+					AddSummaryRow(itemTable, "الإجمالي", sum_br, arabicFont2, false, 3, 1);
 					// The second span is the column count minus 4, so this row fills exactly: 3 +
 					// 1 + 2 = 6 for the six-column table.
-					AddSummaryRow(itemTable, "", (object)sum_all, arabicFont2, false, 1, itemTable.NumberOfColumns - 4);
+					AddSummaryRow(itemTable, "", sum_all, arabicFont2, false, 1, itemTable.NumberOfColumns - 4);
 				}
 			}
 
