@@ -59,10 +59,10 @@ public class HomeController : ControlBase
         bool x = _context.sys_confs.Any(x => x.id == 18 && x.value_ == "1");
         if (x)
         {
-            bool x2 = _context.users.Any(x => x.id.ToString() == SessionHelper.GetSessionValue("user_id") && x.pw == Encrypt.HashPassword_md5("admin"));
-            if (x2)
+            bool default_password = _context.users.Any(x => x.id.ToString() == SessionHelper.GetSessionValue("user_id") && x.pw == Encrypt.HashPassword_md5("admin"));
+            if (default_password)
             {
-                System.Console.WriteLine($"user_id={x2}");
+                System.Console.WriteLine($"user_id={default_password}");
                 return redirect_login();
             }
         }
