@@ -116,7 +116,7 @@ namespace PrileRex.App_Code.zacat
             {
                 CryptoConfig.AddAlgorithm(typeof(XmlDsigC14NTransform), c14n11_URI); // ensure c14n 1.1 name is mapped
             }
-            var exc = (Transform)CryptoConfig.CreateFromName(c14n11_URI);
+            var c14n11 = (Transform)CryptoConfig.CreateFromName(c14n11_URI);
             
             // -------- Invoice part: DOC minus UBLExtensions / Signature / QR ----------
             var docRef = new Reference { Uri = "", DigestMethod = SignedXml.XmlDsigSHA256Url, Id = "invoiceSignedData" };
@@ -131,7 +131,7 @@ namespace PrileRex.App_Code.zacat
                         "ancestor-or-self::cac:AdditionalDocumentReference[cbc:ID='QR'])",
                 ("ext", EXT_NS), ("cac", CAC_NS), ("cbc", CBC_NS)
             ));
-            docRef.AddTransform(exc);
+            docRef.AddTransform(c14n11);
             signedXml.AddReference(docRef);
 
             // Signature properties part
@@ -143,7 +143,7 @@ namespace PrileRex.App_Code.zacat
                 Type = "http://www.w3.org/2000/09/xmldsig#SignatureProperties",
                 DigestMethod = SignedXml.XmlDsigSHA256Url
             };
-            refProps.AddTransform(exc);
+            refProps.AddTransform(c14n11);
             signedXml.AddReference(refProps);
 
             // -------- XAdES (namespaced: xades) ----------
