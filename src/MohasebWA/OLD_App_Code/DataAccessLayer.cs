@@ -109,7 +109,7 @@ from items where comp_id={0} and is_active=1 order by name", comp_id));
             // -1, so the query returns no rows.
             var comp_id = PrileRex.Services.SessionHelper.GetSessionValue("comp_id") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("comp_id").ToString());
             var user_id = PrileRex.Services.SessionHelper.GetSessionValue("user_id") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("user_id").ToString());
-            var bill_no = long.TryParse(bill_id, out var parsed_bill_id) ? parsed_bill_id : -1;
+            var bill_id_num = long.TryParse(bill_id, out var parsed_bill_id) ? parsed_bill_id : -1;
             var dbf = mohaseb.ControlBase.define_db2();
             // Only bills owned by the current user and carrying a positive currency id are
             // returned.
@@ -117,7 +117,7 @@ from items where comp_id={0} and is_active=1 order by name", comp_id));
           ,a.curr_price price from bills a,currency b 
                          where a.id={0} and a.curr_id=b.id and a.curr_id>0
                     and user_id={1} 
-                         order by 1 desc", bill_no, user_id));
+                         order by 1 desc", bill_id_num, user_id));
 
 
             return dt;
