@@ -3596,29 +3596,29 @@ and a.p_id={2}
 			{
 				if (dt_.Rows[0]["tr_type"].ToString() == "6")
 				{
-					var ok = new Phrase();
-					ok.Add(new Chunk("أمين الصندوق: ", arabicFont));
+					var label = new Phrase();
+					label.Add(new Chunk("أمين الصندوق: ", arabicFont));
 
-					var ok1 = new Phrase();
-					ok1.Add(new Chunk("..........................", arabicFont));
-					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, ok, doc.PageSize.Width - 40, 50, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
-					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, ok1, doc.PageSize.Width - 40, 20, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
+					var signature_line = new Phrase();
+					signature_line.Add(new Chunk("..........................", arabicFont));
+					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, label, doc.PageSize.Width - 40, 50, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
+					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, signature_line, doc.PageSize.Width - 40, 20, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
 
 				}
 				else if (dt_.Rows[0]["tr_type"].ToString() == "5")
 				{
-					var ok = new Phrase();
-					ok.Add(new Chunk("أمين الصندوق: ", arabicFont));
+					var label = new Phrase();
+					label.Add(new Chunk("أمين الصندوق: ", arabicFont));
 
-					var ok1 = new Phrase();
-					ok1.Add(new Chunk("..........................", arabicFont));
-					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_CENTER, ok, doc.PageSize.Width / 2, 50, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
-					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_CENTER, ok1, doc.PageSize.Width / 2, 20, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
+					var signature_line = new Phrase();
+					signature_line.Add(new Chunk("..........................", arabicFont));
+					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_CENTER, label, doc.PageSize.Width / 2, 50, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
+					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_CENTER, signature_line, doc.PageSize.Width / 2, 20, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
 
-					ok = new Phrase();
-					ok.Add(new Chunk("المستلم : ", arabicFont));
-					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, ok, doc.PageSize.Width - 40, 50, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
-					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, ok1, doc.PageSize.Width - 40, 20, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
+					label = new Phrase();
+					label.Add(new Chunk("المستلم : ", arabicFont));
+					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, label, doc.PageSize.Width - 40, 50, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
+					ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_RIGHT, signature_line, doc.PageSize.Width - 40, 20, 0, PdfWriter.RUN_DIRECTION_RTL, 0);
 
 				}
 			}
