@@ -313,11 +313,11 @@ namespace PrileRex.Services
         {
             try
             {
-                bool cu = _context.z_units.Any(x => x.br_id == br_id&& x.is_active==1) ;
-                if (cu)
+                bool has_unit = _context.z_units.Any(x => x.br_id == br_id&& x.is_active==1) ;
+                if (has_unit)
                 {
-                    var cu_ = _context.z_units.Where(x => x.br_id == br_id && x.is_active == 1).First();
-                    return cu_.id;
+                    var unit = _context.z_units.Where(x => x.br_id == br_id && x.is_active == 1).First();
+                    return unit.id;
                 }
             }
             catch (Exception ex)
@@ -1196,12 +1196,12 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             using (var conn = new NpgsqlConnection(f.conn_string))
             {
                 await conn.OpenAsync();
-                var ss_ = get_user_info();
+                var user_ = get_user_info();
                 using (var cmd = new NpgsqlCommand("CALL update_items_temp(@user_id, @comp_id, @bill_id,@tr_type,@session_id)", conn))
                 {
                  
-                    cmd.Parameters.AddWithValue("user_id", ss_.user_id);
-                    cmd.Parameters.AddWithValue("comp_id", ss_.comp_id);
+                    cmd.Parameters.AddWithValue("user_id", user_.user_id);
+                    cmd.Parameters.AddWithValue("comp_id", user_.comp_id);
                     cmd.Parameters.AddWithValue("tr_type", tr_type);
                     cmd.Parameters.AddWithValue("bill_id",bill_id);
                     cmd.Parameters.AddWithValue("session_id", SessionHelper.GetSessionId());
@@ -1214,12 +1214,12 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             using (var conn = new NpgsqlConnection(f.conn_string))
             {
                 await conn.OpenAsync();
-                var ss_ = get_user_info();
+                var user_ = get_user_info();
                 using (var cmd = new NpgsqlCommand("CALL update_tr_p_temps(@user_id, @comp_id, @bill_id,@p_id,@tr_type,@session_id)", conn))
                 {
 
-                    cmd.Parameters.AddWithValue("user_id", ss_.user_id);
-                    cmd.Parameters.AddWithValue("comp_id", ss_.comp_id);
+                    cmd.Parameters.AddWithValue("user_id", user_.user_id);
+                    cmd.Parameters.AddWithValue("comp_id", user_.comp_id);
                     cmd.Parameters.AddWithValue("tr_type", tr_type);
                     cmd.Parameters.AddWithValue("bill_id", bill_id);
                     cmd.Parameters.AddWithValue("p_id", p_id);
@@ -1233,12 +1233,12 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             using (var conn = new NpgsqlConnection(f.conn_string))
             {
                 conn.Open();
-                var ss_ = get_user_info();
+                var user_ = get_user_info();
                 using (var cmd = new NpgsqlCommand(@"select * from get_bills3_42_factor_qty(@session_id,@user_id, @comp_id,@item_id,@unit_id, @bill_no2,@qty,@status,@round) ", conn))
                 {
 
-                    cmd.Parameters.AddWithValue("user_id", ss_.user_id);
-                    cmd.Parameters.AddWithValue("comp_id", ss_.comp_id);
+                    cmd.Parameters.AddWithValue("user_id", user_.user_id);
+                    cmd.Parameters.AddWithValue("comp_id", user_.comp_id);
                     cmd.Parameters.AddWithValue("item_id", item_id);
                     cmd.Parameters.AddWithValue("unit_id", unit_id);
                     cmd.Parameters.AddWithValue("bill_no2", bill_no2);
