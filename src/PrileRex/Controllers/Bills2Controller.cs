@@ -501,7 +501,7 @@ namespace PrileRex.Controllers
                 }
                 var items = JsonSerializer.Deserialize<List<Items_TempDto>>(BillTransactionsJson);
 
-                int round_ = (int)fun.get_web_conf2("round");
+                int round_ = fun.get_web_conf2("round");
                 var billTransactions = items
                      .Select(temp => new bill_transactions2
                      {
@@ -612,7 +612,7 @@ namespace PrileRex.Controllers
 
             f.recreate_items_calc();
 
-            int round_ = (int)fun.get_web_conf2("round");
+            int round_ = fun.get_web_conf2("round");
 
             string date_sql = date_?.Replace("'", "''");
             string br_name_sql = br_name?.Replace("'", "''");
@@ -739,7 +739,7 @@ and session_id='{1}' and round(qty,{2})<0 ", user_.user_id, SessionHelper.GetSes
                 + (int)request.t_inv_no + ")" + " and " + " GREATEST("
                  + (int)request.f_inv_no + " , "
                   + (int)request.t_inv_no + " ) ");
-            int round_ = (int)fun.get_web_conf2("round");
+            int round_ = fun.get_web_conf2("round");
             object[] _qty = {
 
                 (int)request.br_id,
@@ -817,7 +817,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
             }
             var user_ = ExternalService.get_user_info();
             var f = define_db();
-            int round_ = (int)fun.get_web_conf2("round");
+            int round_ = fun.get_web_conf2("round");
             string date_sql = date_?.Replace("'", "''");
             if (f.create_inv_check_view(br_id.ToString(), f_inv_no_.ToString(), t_inv_no_.ToString(), date_sql)==0)
             {
@@ -861,7 +861,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
             string date_sql = date_?.Replace("'", "''");
             string f_bill_no2_ = f.excute_query("select bill_no2 from bills2 where tr_type=7 and id=" + f_bill_no);
             string t_bill_no2_ = f.excute_query("select bill_no2 from bills2 where tr_type=7 and id=" + t_bill_no);
-            if (f.get_inv_check_cnt((string)cond, (string)br_id.ToString()) != 0)
+            if (f.get_inv_check_cnt(cond, br_id.ToString()) != 0)
             {
                 int _bill_id = f.get_bill_tr_id();
                 int calc_b_tr_id = f.get_bill_tr_id(4, 0, br_id.ToString());
