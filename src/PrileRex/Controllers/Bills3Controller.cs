@@ -95,9 +95,7 @@ namespace PrileRex.Controllers
 
         public static bills3 get_design_info(dbcontext _context, bills3 b)
         {
-            DbSet<bills3> context_data = _context.bills3s;
-            bills3 tmp = context_data.Include(b => b.unit).Where(c => c.tr_type == 41 && c.id == b.order_id).FirstOrDefault();
-            return tmp;
+            return _context.bills3s.Include(b => b.unit).Where(c => c.tr_type == 41 && c.id == b.order_id).FirstOrDefault();
 
         }
 
@@ -149,8 +147,7 @@ namespace PrileRex.Controllers
             }
             if (tr_type == 42 && id > 0)
             {
-                var b_1 = await get_edit_model(f, id, tr_type);
-                var b_42 = b_1;
+                var b_42 = await get_edit_model(f, id, tr_type);
                 if (b_42.status == 0)
                 {
                     var user_ = ExternalService.get_user_info();
@@ -166,8 +163,7 @@ namespace PrileRex.Controllers
                 x => x.value_
             );
             ViewBag.sys_conf = systemValues;
-            var bill_ = await get_edit_model(f, id, tr_type);
-            var bill = bill_;
+            var bill = await get_edit_model(f, id, tr_type);
             if (id != 0 && bill.id == 0)
             {
                 return redirect_forbid();
@@ -361,11 +357,9 @@ namespace PrileRex.Controllers
         [HttpPost("Bills3/Delete")]
         public async Task<IActionResult> Delete([FromBody] int id)
         {
-            var context_data = await _context.bills3s.FindAsync(id);
-            var bill = context_data;
+            var bill = await _context.bills3s.FindAsync(id);
 
-            var context_data_2 = await _context.bill_transactions3s.Where(c => c.bill_id == id).ToListAsync();
-            var billTransactions = context_data_2;
+            var billTransactions = await _context.bill_transactions3s.Where(c => c.bill_id == id).ToListAsync();
 
             if (bill == null || billTransactions == null)
             {
@@ -546,9 +540,8 @@ namespace PrileRex.Controllers
                 }
                 else // تحديث فاتورة موجودة
                 {
-                    var context_data_3 = await _context.bills3s.Include(b => b.bill_transactions3s)
+                    var existingBill = await _context.bills3s.Include(b => b.bill_transactions3s)
                         .FirstOrDefaultAsync(b => b.id == model.id);
-                    var existingBill = context_data_3;
 
                     if (existingBill == null)
                         return NotFound();
@@ -604,9 +597,7 @@ namespace PrileRex.Controllers
             var f = define_db();
             var user_ = ExternalService.get_user_info();
             f.update_cost_order(request.bill_no2_.ToString(), f.get_br_id_param1("-1", user_.comp_id.ToString()), request.tr_type_);
-            object result;
-            result = ExternalService.get_bills3_42_factor_qty(f, request.item_id_, request.unit_id_, request.bill_no2_, request.qty_, request.status_);
-            return Json(result);
+            return Json(ExternalService.get_bills3_42_factor_qty(f, request.item_id_, request.unit_id_, request.bill_no2_, request.qty_, request.status_));
 
         }
 
@@ -817,8 +808,7 @@ namespace PrileRex.Controllers
         private DataTable get_item_order_balance(DB.fun f, int tr_id_, string br_id_, string comp_id_)
         {
             var query = ExternalService.get_item_order_balance_query(tr_id_.ToString(), br_id_, comp_id_);
-            var item_order_balance = f.Get_Data(query);
-            return item_order_balance;
+            return f.Get_Data(query);
 
         }
 
