@@ -245,7 +245,7 @@ namespace PrileRex.Controllers
                     qty_t = b.qty_t,
                     no_211 = b.no_211,
                     no_4 = b.no_4,
-                    factor_qty = b.tr_type == 41 ? 1 : ExternalService.get_bills3_42_factor_qty(f, (int)b.item_id.GetValueOrDefault(), (int)b.unit_id.GetValueOrDefault(), (int)b.order_id.GetValueOrDefault(), b.qty.GetValueOrDefault(1), (int)b.status.GetValueOrDefault()).factor_qty,
+                    factor_qty = b.tr_type == 41 ? 1 : ExternalService.get_bills3_42_factor_qty(f, b.item_id.GetValueOrDefault(), b.unit_id.GetValueOrDefault(), b.order_id.GetValueOrDefault(), b.qty.GetValueOrDefault(1), b.status.GetValueOrDefault()).factor_qty,
                     orders_cnt = tr_type == 41 ? _context.bills3s.Where(c => c.tr_type == 42 && c.order_id == b.id).Count() : 0
                 }).ToList();
                 // حفظ بيانات الفاتورة في ViewBag
@@ -346,7 +346,7 @@ namespace PrileRex.Controllers
                     factor_qty=(decimal)0,
                     orders_cnt =0
                 };
-                return (BillViewModel)bill;
+                return bill;
             }
         }
 
