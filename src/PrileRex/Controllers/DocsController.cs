@@ -57,7 +57,7 @@ namespace PrileRex.Controllers
             // after it and only for this tr_type.
             ExternalService.update_tr_type_permission(_permissionService, tr_type, true);
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
             // A direct browser request is sent to the Home shell, which loads /docs/load with the
@@ -91,7 +91,7 @@ namespace PrileRex.Controllers
 
             ExternalService.update_tr_type_permission(_permissionService, int.Parse(t.Replace("-", "")) * sign, true);
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
             return PartialView("Index");
@@ -110,7 +110,7 @@ namespace PrileRex.Controllers
 
             ExternalService.update_tr_type_permission(_permissionService, int.Parse(tr_type_cleaned, provider_En()), true);
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
 
@@ -261,7 +261,7 @@ ORDER BY
                 return BadRequest(new { e = $"{HttpContext.Request.Query["t"]}:{tr_type}:{id}" });
         }
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
 
