@@ -188,8 +188,7 @@ namespace PrileRex.Controllers
                    .Include(b => b.t_inv)
                    .Where(b => b.id == id && check_user(b.r_user_id ?? user_.user_id, user_.user_id) && b.comp_id == user_.comp_id)
                    .ToListAsync();
-                List<bills2> bills_ = bill;
-                var billViewModel = bills_
+                var billViewModel = bill
                     .AsEnumerable()
                      .Select(b => new BillViewModel
                      {

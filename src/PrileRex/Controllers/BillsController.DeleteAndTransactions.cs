@@ -114,14 +114,13 @@ namespace PrileRex.Controllers
         }
         private Models.BillViewModel get_empty_bill()
         {
-            int tr_type_;
-            int.TryParse(HttpContext.Request.Query["t"], out tr_type_);
+            int tr_type;
+            int.TryParse(HttpContext.Request.Query["t"], out tr_type);
             Models.UserInfoDto userInfo = ExternalService.get_user_info();
             var comp_id = userInfo.comp_id;
             var user_id = userInfo.user_id;
             var br_id = userInfo.br_id;
 
-            var tr_type = tr_type_;
             DB.fun fn = define_db();
 
             var empty_bill = new Models.BillViewModel

@@ -117,8 +117,7 @@ namespace PrileRex.Controllers
                 }
                 else
                 {
-                    var row_ = row.bill_tran_id;
-                    if (row_ == null)
+                    if (row.bill_tran_id == null)
                     {
                         b_qty = Convert.ToDouble(row.qty);
                         if (row.unit_id != dto.unit_id)
