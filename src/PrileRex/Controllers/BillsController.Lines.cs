@@ -65,24 +65,24 @@ namespace PrileRex.Controllers
                 {
                     cash_id_ = dto.cus_id;
                 }
-                curr_amount = (decimal)(sign_2 * curr_amount);
+                curr_amount = sign_2 * curr_amount;
                 all_bal = f.get_account_bal((cash_id_).ToString(), user_info.comp_id.ToString(), dto.curr_id.ToString());
                 doc_out_ = 0;
                 doc_out_ = f.get_doc_account_pending_doc_out_bill(session_id, user_info.user_id.ToString(), dto.id.ToString(), user_info.comp_id.ToString(), cash_id_!.ToString());
                 decimal curr_price = f.get_currency_price(dto.curr_id.ToString(), ExternalService.convert_date_format(dto.date_!.Value));
                 if (curr_price > 0)
                 {
-                    all_bal *= (decimal)curr_price;
+                    all_bal *= curr_price;
                 }
                 if (curr_price > 0)
                 {
-                    curr_amount *= (decimal)curr_price;
+                    curr_amount *= curr_price;
                 }
-                avilable_bal = (decimal)Math.Round(all_bal - doc_out_ - curr_amount, round_);
+                avilable_bal = Math.Round(all_bal - doc_out_ - curr_amount, round_);
                 Console.WriteLine($"{ExternalService.format_number2(all_bal)}:pending_amount={ExternalService.format_number2(doc_out_)}:avilable_bal_={ExternalService.format_number2(avilable_bal)}:curr_amount={ExternalService.format_number2(curr_amount)}");
                 if (avilable_bal < 0)
                 {
-                    error = "رصيد [" + _context.customers.Where(c => c.comp_id == user_info.comp_id && c.id == cash_id_).FirstOrDefault()!.name + "] المتبقي: " + ExternalService.format_number2(curr_price > 0 ? all_bal / (decimal)curr_price : all_bal);
+                    error = "رصيد [" + _context.customers.Where(c => c.comp_id == user_info.comp_id && c.id == cash_id_).FirstOrDefault()!.name + "] المتبقي: " + ExternalService.format_number2(curr_price > 0 ? all_bal / curr_price : all_bal);
                 }
             }
             return error;
