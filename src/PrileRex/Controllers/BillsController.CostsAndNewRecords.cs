@@ -500,7 +500,7 @@ var res_back = k.excute_query_row(query3);
             ExternalService.VerifyPermission(_permissionService, 0, 9);
             if (!_permissionService.GetResult().CanAdd)
                 return redirect_forbid();
-            var customer = new item()
+            var new_item = new item()
             {
                 name = dto.name,
                 item_type_id = dto.parent_id,
@@ -508,10 +508,10 @@ var res_back = k.excute_query_row(query3);
                 o_br_id = int.Parse(SessionHelper.GetSessionValue("br_id"))
 
             };
-            _context.items.Add(customer);
+            _context.items.Add(new_item);
             _context.SaveChanges();
 
-            return Json(new { Id = customer.id, Name = customer.name });
+            return Json(new { Id = new_item.id, Name = new_item.name });
         }
         catch (Exception ex)
         {

@@ -209,10 +209,10 @@ public partial class BillsController : ControlBase
         // The casts below assume every header field is set; a new bill relies on get_empty_bill
         // and any prefill to supply b_tr_id, id, tr_type, is_back, br_id and date_, or the
         // unboxing fails.
-        int bal = (int)ViewBag.bill_hdr.b_tr_id;        
+        int b_tr_id = (int)ViewBag.bill_hdr.b_tr_id;        
         // Quantities are refreshed against the header's branch and date after any prefill, so
         // order or offer values take effect here.
-        ExternalService.update_item_qty(f, (int)ViewBag.bill_hdr.id, bal, (int)ViewBag.bill_hdr.tr_type, (int)ViewBag.bill_hdr.is_back, (int)ViewBag.bill_hdr.br_id, ViewBag.sys_conf[25], ExternalService.convert_date_format((DateOnly)ViewBag.bill_hdr.date_)); 
+        ExternalService.update_item_qty(f, (int)ViewBag.bill_hdr.id, b_tr_id, (int)ViewBag.bill_hdr.tr_type, (int)ViewBag.bill_hdr.is_back, (int)ViewBag.bill_hdr.br_id, ViewBag.sys_conf[25], ExternalService.convert_date_format((DateOnly)ViewBag.bill_hdr.date_)); 
         update_items_calc_thread(f);     
         return PartialView(ViewBag.bill_hdr as BillViewModel);
 

@@ -207,12 +207,12 @@ namespace PrileRex.Controllers
                 return BadRequest(ModelState);
             }
 
-            string b_ = "";
+            string row_error = "";
 
-            b_ = check_validation_row(dto);
-            if (b_.Length > 0)
+            row_error = check_validation_row(dto);
+            if (row_error.Length > 0)
             {
-                return BadRequest(new { error_mess = b_ });
+                return BadRequest(new { error_mess = row_error });
             }
             var user_ = ExternalService.get_user_info();
 
@@ -306,11 +306,11 @@ namespace PrileRex.Controllers
                 return BadRequest(ModelState);
             }
 
-            string b_ = "";
-            b_ = check_validation_row(dto);
-            if (b_.Length > 0)
+            string row_error = "";
+            row_error = check_validation_row(dto);
+            if (row_error.Length > 0)
             {
-                return BadRequest(new { error_mess = b_ });
+                return BadRequest(new { error_mess = row_error });
             }
 
             var entity = await this._context.items_temps.FindAsync(dto.no_);

@@ -266,11 +266,11 @@ namespace PrileRex.Controllers
             if (reset_sessions_info()) {return redirect_login();}
             int comp_id_ = int.Parse(SessionHelper.GetSessionValue("comp_id"));
 
-            var unit_ = _context.bills3s
+            var design_ = _context.bills3s
                     .Where(u => u.id == id && u.comp_id == comp_id_ && u.tr_type == 41)
                     .Select(u => new { id = u.id, name = u.bill_no2 })
                     .FirstOrDefault();
-            return Json(unit_);
+            return Json(design_);
         }
         [HttpGet]
         public JsonResult LoadItemsByBill(int billId, int br_id, int r_billId)

@@ -98,10 +98,10 @@ namespace PrileRex.Controllers
                 }
                 if (model.is_back == 1)
                 {
-                    var (back_msg, curr_t_qty, curr_qty, back_qty, it2, items14, tr_type2) = check_c_cost(false, model);
+                    var (back_msg, back_flag, cost_calc, disc_calc, org_discount_id, org_d_val, disc_flag) = check_c_cost(false, model);
                     if (back_msg.Length > 0)
                     {
-                        return BadRequest(new { message = back_msg, flag = curr_t_qty, qty = curr_qty, back_qty = back_qty, it2 = it2, items14 = items14, tr_type = tr_type2 });
+                        return BadRequest(new { message = back_msg, flag = back_flag, qty = cost_calc, back_qty = disc_calc, it2 = org_discount_id, items14 = org_d_val, tr_type = disc_flag });
                     }
                 }
                 //define model values

@@ -127,8 +127,8 @@ namespace PrileRex.Controllers
                     var totals = get_back_bill_cost_discount(bill_no_.ToString());
                     decimal cost2_back = totals.Item1;
                     decimal discount_back = totals.Item2;
-                    int currency_id_back = totals.Item3;
-                    decimal conv_rate_back = totals.Item4;
+                    int discount_id_back = totals.Item3;
+                    decimal d_val_back = totals.Item4;
                     new_cost2_ = Math.Round(cost2_back * per, round).ToString();
 
                     if (Convert.ToDecimal(new_cost2_) > Convert.ToDecimal(cost2_back))

@@ -374,8 +374,8 @@ namespace PrileRex.Controllers
 
             fun f = define_db(); 
 
-            double u_val = 0; string item_ = "";
-            item_ = ExternalService.get_sys_conf(this._context, 13);
+            double u_val = 0; string sell_below_cost = "";
+            sell_below_cost = ExternalService.get_sys_conf(this._context, 13);
             //التحقق من الأرصدة
 
             if ((new[] { 1, 11, 3, 4 }.Contains(tr_type) && new[] { 1, 3, 0 }.Contains(dto.bill_adj_id ?? 0))
@@ -518,7 +518,7 @@ namespace PrileRex.Controllers
                         // System setting 13 equal to "1" lets purchases (type 1) go below cost.
                         // The message is cleared, but the method still returns here, so the tax
                         // check below is skipped.
-                        if (item_ != null && item_=="1" && tr_type== 1)
+                        if (sell_below_cost != null && sell_below_cost=="1" && tr_type== 1)
                         {
                             msg = "";
                         }
