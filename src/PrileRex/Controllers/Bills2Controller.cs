@@ -733,16 +733,16 @@ and session_id='{1}' and round(qty,{2})<0 ", user_.user_id, SessionHelper.GetSes
             var f = define_db();
 
             f.recreate_items_calc();
-            string _qty2 = f.excute_query(string.Format(@"select max(date_)::text from bills2  where tr_type=7 and br_id= {0} and id between  ", (int)request.br_id)
+            string last_inv_date = f.excute_query(string.Format(@"select max(date_)::text from bills2  where tr_type=7 and br_id= {0} and id between  ", (int)request.br_id)
                 + " LEAST(" + (int)request.f_inv_no + " , "
                 + (int)request.t_inv_no + ")" + " and " + " GREATEST("
                  + (int)request.f_inv_no + " , "
                   + (int)request.t_inv_no + " ) ");
             int round_ = fun.get_web_conf2("round");
-            object[] _qty = {
+            object[] inv_check_args = {
 
                 (int)request.br_id,
-                _qty2,
+                last_inv_date,
                 (int)request.f_inv_no,
                 (int)request.t_inv_no,
                 round_,
@@ -753,7 +753,7 @@ and session_id='{1}' and round(qty,{2})<0 ", user_.user_id, SessionHelper.GetSes
             f.recreate_items_calc();
 
 
-            f.create_inv_check_view(_qty[0].ToString(), _qty[2].ToString(), _qty[3].ToString(), _qty[1].ToString());
+            f.create_inv_check_view(inv_check_args[0].ToString(), inv_check_args[2].ToString(), inv_check_args[3].ToString(), inv_check_args[1].ToString());
 
             string query3 = string.Format(@"delete from items_temp where check_user(user_id,{0}) and session_id='{1}' ", user_.user_id, SessionHelper.GetSessionId());
 
@@ -773,7 +773,7 @@ select a.item_id,(select item_type_id from items where id=a.item_id) item_type_i
 ,( ROW_NUMBER () OVER (order by a._id)) r_num
 from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  ",
 
-  _qty[0], _qty[4], user_.user_id, SessionHelper.GetSessionId(), _qty[5]);
+  inv_check_args[0], inv_check_args[4], user_.user_id, SessionHelper.GetSessionId(), inv_check_args[5]);
 
 
 
@@ -786,7 +786,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
 
 
 
-            return Json(_qty2);
+            return Json(last_inv_date);
 
 
         }
@@ -824,18 +824,18 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
  
 
             }
-            bool out__ = false;
+            bool adj_posted = false;
             if (inv_adj_bill(" <0 ",1, tr_id, f_inv_no_, t_inv_no_, br_id, date_, user_.comp_id)!=0)
             {
 
-                out__ = true;
+                adj_posted = true;
 
             }
 
             if (inv_adj_bill(" >0 ",2, tr_id, f_inv_no_, t_inv_no_, br_id, date_, user_.comp_id)!=0)
             {
 
-                out__ = true;
+                adj_posted = true;
 
             }
             
@@ -843,7 +843,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
 
             f.excute_query("update bills2 set tran_status=1 where tr_type=71 and id=" + tr_id);
             
-           if (out__==true)
+           if (adj_posted==true)
             { return Json(new{ redirectUrl= Url.Action("load", _permissionService.GetResult().CanView==true?"bills":"bills2", new { t=_permissionService.GetResult().CanView==true? 4:71})}); }
 
             return StatusCode(500, " 1-2*** فشلت العملية");
