@@ -31,12 +31,12 @@ namespace PrileRex.Controllers
 
         DocViewModel get_empty_bill()
         {
-            // A failed parse leaves tr_tpe at 0, so a blank voucher is still built and numbered
+            // A failed parse leaves tr_type_ at 0, so a blank voucher is still built and numbered
             // with type 0.
-            int.TryParse(HttpContext.Request.Query["t"], out int tr_tpe);
+            int.TryParse(HttpContext.Request.Query["t"], out int tr_type_);
             // Query value -2 selects bill id -2; every other value, including a missing or
             // non-numeric "t" (parsed as 0), selects -3.
-            var bill_id = tr_tpe == -2 ? -2 : -3;
+            var bill_id = tr_type_ == -2 ? -2 : -3;
             var user_info = ExternalService.get_user_info();
 
 
@@ -51,8 +51,8 @@ namespace PrileRex.Controllers
                 p_curr_id = 0,
                 r_user_id = user_info.user_id,
                 p_date = DateOnly.FromDateTime(DateTime.Now), 
-                p_ref_no = int.Parse(ExternalService.get_doc_no_Docs(db, user_info.comp_id, tr_tpe, bill_id, int.Parse(ViewBag.sys_conf[1]))),
-                tr_type = tr_tpe == -2 ? 0 : tr_tpe,
+                p_ref_no = int.Parse(ExternalService.get_doc_no_Docs(db, user_info.comp_id, tr_type_, bill_id, int.Parse(ViewBag.sys_conf[1]))),
+                tr_type = tr_type_ == -2 ? 0 : tr_type_,
                 bill_id = bill_id,
                 pay_id = 0
             };

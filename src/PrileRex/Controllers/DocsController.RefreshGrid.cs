@@ -19,7 +19,7 @@ namespace PrileRex.Controllers
         {
             fun db = define_db();
             UserInfoDto inf = ExternalService.get_user_info();
-            String del_query = String.Format("update tr_p_temps set "
+            String update_query = String.Format("update tr_p_temps set "
                 + "curr_price=0,"
                 + "p_date=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + "'),"
                 + "date_=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + "'),"
@@ -29,7 +29,7 @@ namespace PrileRex.Controllers
                 ,
                 SessionHelper.GetSessionId(),
                 inf.user_id);
-            int res = db.excute_query_update_del(del_query);
+            int res = db.excute_query_update_del(update_query);
         }
         [HttpPost]
         public IActionResult refresh_doc_grid([FromBody]dynamic request)
@@ -54,15 +54,15 @@ namespace PrileRex.Controllers
             {
                 return redirect_forbid();
             }
-            int final_answer = p_id;
+            int doc_p_id = p_id;
             if (bill_id == -2)
             {
                 update_daily_total(request);
             }else if (bill_id == -3)
             {
-                final_answer = update_doc_total(request);
+                doc_p_id = update_doc_total(request);
             }
-            return Json(new bb<int>(final_answer));
+            return Json(new bb<int>(doc_p_id));
         }
     }
 }

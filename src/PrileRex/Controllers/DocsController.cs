@@ -265,14 +265,14 @@ ORDER BY
                 return redirect_forbid();
 
 
-            var cc = define_db();
+            var db = define_db();
             int bill_id_ = tr_type == -2 ? -2 : -3;
             var user_info = ExternalService.get_user_info();
 
 
             // The temp header table is filled for this id before it is read below, so this call
             // must come first.
-            await PrileRex.Services.ExternalService.Update_tr_p_tempProcedureAsync(cc, id, bill_id_, tr_type);
+            await PrileRex.Services.ExternalService.Update_tr_p_tempProcedureAsync(db, id, bill_id_, tr_type);
 
             if (id != 0)
             {
