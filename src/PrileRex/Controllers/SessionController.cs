@@ -53,15 +53,15 @@ namespace PrileRex.Controllers
             var stream = new FileStream(path, FileMode.Open, FileAccess.Read);
             var mimeType = "application/octet-stream";
 
-            var oBack = defind_db();
-            oBack.excute_query_update_del("update sys_conf set value_=to_char(now(),'yyyy-mm-dd') where id=22");
+            var db = define_db();
+            db.excute_query_update_del("update sys_conf set value_=to_char(now(),'yyyy-mm-dd') where id=22");
             return File(stream, mimeType, Path.GetFileName(path));
         }
 
-        private DB.fun defind_db()
+        private DB.fun define_db()
         {
-            var oBack = new DB.fun { db_ = get_db_name(), conn_string = get_conn_string() };
-            return oBack;
+            var db = new DB.fun { db_ = get_db_name(), conn_string = get_conn_string() };
+            return db;
         }
 
         private string get_conn_string()
