@@ -46,7 +46,7 @@ namespace PrileRex.Controllers
 
                 int comp_id_ = int.Parse(SessionHelper.GetSessionValue("comp_id"));
 
-                    var data_ = DataSourceLoader.Load(
+                    return DataSourceLoader.Load(
                         from item in _context.items
                         join qty_item in _context.qty_items on item.id equals qty_item.item_id into qty_item
                         from qty_item_ in qty_item.DefaultIfEmpty()
@@ -57,7 +57,6 @@ namespace PrileRex.Controllers
                             name = item.name,
                             item_qty = qty_item_.item_qty
                         }, loadOptions);
-                    return data_;
 
                 }
             catch (Exception ex)
@@ -87,7 +86,7 @@ namespace PrileRex.Controllers
             {
 
                 int comp_id_ = int.Parse(SessionHelper.GetSessionValue("comp_id"));
-                    var data_ = DataSourceLoader.Load(
+                    return DataSourceLoader.Load(
                         from unit_item in _context.unit_items
                         where unit_item.item_id == item_id
                         select new
@@ -95,7 +94,6 @@ namespace PrileRex.Controllers
                             id = unit_item.unit_id,
                             name = unit_item.unit.name
                         }, loadOptions);
-                    return data_;
 
                 }
             catch (Exception ex)
@@ -301,8 +299,7 @@ namespace PrileRex.Controllers
         public JsonResult GetAvailableQty(string item_id_, string unit_name_, string curr_name_, string tr_type_, int is_back_, string branch_id_, string b_tr_id, string bill_date_,bool end_date_flag,string tr_id_,string item_qty_)
         {
             if (reset_sessions_info()) { return Json("Not_Allowed"); }
-            string[] qty_ = DataProvider.get_qty(item_id_, unit_name_, curr_name_, tr_type_, is_back_ == 1, branch_id_, b_tr_id, bill_date_,end_date_flag,tr_id_,item_qty_);
-            return Json(qty_);
+            return Json(DataProvider.get_qty(item_id_, unit_name_, curr_name_, tr_type_, is_back_ == 1, branch_id_, b_tr_id, bill_date_,end_date_flag,tr_id_,item_qty_));
         }
     }
 }

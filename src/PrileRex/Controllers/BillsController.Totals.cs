@@ -36,8 +36,7 @@ namespace PrileRex.Controllers
             string barcode_ = (string)request.barcode;
             string comp_id_ = (string)request.comp_id;
 
-            var ret = db.get_item_id(barcode_, comp_id_);
-            return Json(ret);
+            return Json(db.get_item_id(barcode_, comp_id_));
         }
 
         public IActionResult RefreshTopButton([FromBody] BillViewModel request)

@@ -60,8 +60,7 @@ namespace PrileRex.Controllers
 
         private DB.fun define_db()
         {
-            var db = new DB.fun { db_ = get_db_name(), conn_string = get_conn_string() };
-            return db;
+            return new DB.fun { db_ = get_db_name(), conn_string = get_conn_string() };
         }
 
         private string get_conn_string()
