@@ -50,7 +50,7 @@ namespace PrileRex.Controllers
 
         public IActionResult Index()
         {
-            var user = check_priv(); if (user != null) return user;
+            var denied = check_priv(); if (denied != null) return denied;
 
             if (Request.Headers["X-Requested-With"] == "XMLHttpRequest")
             {
@@ -62,7 +62,7 @@ namespace PrileRex.Controllers
 
         public IActionResult Load()
         {
-            var user = check_priv(); if (user != null) return user;
+            var denied = check_priv(); if (denied != null) return denied;
 
             return PartialView("Index");
         }
@@ -97,7 +97,7 @@ namespace PrileRex.Controllers
             [FromBody] ZatcaConnectionConfigVm model,
             CancellationToken ct = default)
         {
-            var user = check_priv(); if (user != null) return Forbid();
+            var denied = check_priv(); if (denied != null) return Forbid();
 
             string deviceId = DeviceHelper.GetOrCreateDeviceId(SessionHelper._httpContextAccessor.HttpContext);
 
@@ -187,7 +187,7 @@ namespace PrileRex.Controllers
 
                 await tx.CommitAsync(ct);
 
-                var resul = new ZatcaUnitDto
+                var unit_dto = new ZatcaUnitDto
                 {
                     Id = unit.id,
                     UnitName = model.BrName ?? "",
@@ -200,7 +200,7 @@ namespace PrileRex.Controllers
                 {
                     success = true,
                     message = "Device registered successfully",
-                    data = resul
+                    data = unit_dto
                 });
             }
             catch (Exception ex)
@@ -222,7 +222,7 @@ namespace PrileRex.Controllers
         public async Task<IActionResult> RenewOtp(
             [FromBody] RenewOtpRequest req, CancellationToken ct)
         {
-            var user = check_priv(); if (user != null) return Forbid();
+            var denied = check_priv(); if (denied != null) return Forbid();
             await using var tx = await _db.Database.BeginTransactionAsync(ct);
 
             try
@@ -292,7 +292,7 @@ namespace PrileRex.Controllers
                 await _db.SaveChangesAsync(ct);
                 await tx.CommitAsync(ct);
 
-                var resul = new ZatcaUnitDto
+                var unit_dto = new ZatcaUnitDto
                 {
                     Id = unit.id,
                     EnvironmentType = unit.env_type ?? 0,
@@ -304,7 +304,7 @@ namespace PrileRex.Controllers
                 {
                     success = true,
                     message = "Device[Renew] registered successfully",
-                    data = resul
+                    data = unit_dto
                 });
             }
             catch (Exception ex)
@@ -322,7 +322,7 @@ namespace PrileRex.Controllers
         [HttpPost]
         public async Task<IActionResult> StopOtp(long unitId, CancellationToken ct)
         {
-            var user = check_priv(); if (user != null) return Forbid();
+            var denied = check_priv(); if (denied != null) return Forbid();
             await using var tx = await _db.Database.BeginTransactionAsync(ct);
 
             try
@@ -374,7 +374,7 @@ namespace PrileRex.Controllers
                 await _db.SaveChangesAsync(ct);
                 await tx.CommitAsync(ct);
 
-                var resul = new ZatcaUnitDto
+                var unit_dto = new ZatcaUnitDto
                 {
                     Id = unit.id,
                     EnvironmentType = unit.env_type ?? 0,
@@ -386,7 +386,7 @@ namespace PrileRex.Controllers
                 {
                     success = true,
                     message = "Device[Stop] registered successfully",
-                    data = resul
+                    data = unit_dto
                 });
             }
             catch (Exception ex)
@@ -427,7 +427,7 @@ namespace PrileRex.Controllers
         [HttpGet]
         public async Task<IActionResult> GetDevice(long branchId, int environment_type)
         {
-            var user = check_priv(); if (user != null) return user;
+            var denied = check_priv(); if (denied != null) return denied;
             var deviceId = DeviceHelper.GetOrCreateDeviceId(SessionHelper._httpContextAccessor.HttpContext);
 
             var deviceInfo = _db.z_units
@@ -467,7 +467,7 @@ namespace PrileRex.Controllers
         [HttpGet]
         public async Task<IActionResult> GetBranchRegistrationData(int branchId)
         {
-            var user = check_priv(); if (user != null) return user;
+            var denied = check_priv(); if (denied != null) return denied;
 
             var data = _db.branches
                         .Where(x => x.id == branchId)
@@ -491,14 +491,14 @@ namespace PrileRex.Controllers
 
         public async Task<object> GetBranches(DataSourceLoadOptions loadOptions)
         {
-            var user = check_priv(); if (user != null) return user;
+            var denied = check_priv(); if (denied != null) return denied;
 
             return ExternalService.get_data(_db, loadOptions, "branches");
         }
 
         public async Task<object> GetUsers(DataSourceLoadOptions loadOptions, int? br_id)
         {
-            var user = check_priv(); if (user != null) return user;
+            var denied = check_priv(); if (denied != null) return denied;
 
             var usersQuery = _db.users.AsQueryable();
 
@@ -512,7 +512,7 @@ namespace PrileRex.Controllers
         [HttpPost]
         public async Task<IActionResult> UpdateAutoSendToZatca([FromBody] UpdateAutoSendToZatcaDto model)
         {
-            var user = check_priv(); if (user != null) return user;
+            var denied = check_priv(); if (denied != null) return denied;
 
             var unit = await _db.z_units
                 .FirstOrDefaultAsync(x => x.id == model.UnitId);
