@@ -253,9 +253,9 @@ values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
             UserInfoDto user_ = ExternalService.get_user_info();
 
             fun f = define_db();
-            string cus_table_nmae= report_id == 2 ?  "cc_customers":"customers";
+            string cus_table_name= report_id == 2 ?  "cc_customers":"customers";
             string safe_cus_id = (cus_details_id ?? "").Replace("'", "''");
-            string cust_name = f.excute_query($"select name from {cus_table_nmae} where comp_id={user_.comp_id} and id='{safe_cus_id}'");
+            string cust_name = f.excute_query($"select name from {cus_table_name} where comp_id={user_.comp_id} and id='{safe_cus_id}'");
             byte[] pdfData = new Print_pdf(get_conn_string()).GenerateAccount(cus_details_id, user_.comp_id.ToString(), cust_name,  f_date,  t_date, (curr_id == "-1" || curr_id == "NaN" ? "" : curr_id), report_id == 2);
             if (pdfData == null || pdfData.Length == 0)
             {
@@ -287,7 +287,7 @@ values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
             fun f = define_db();
 
            string sql_select = ReportsController.get_sql_select("1", f_date, t_date);
-            string sql_selct2= ReportsController.get_sql_select("2",f_date,t_date);
+            string sql_select2= ReportsController.get_sql_select("2",f_date,t_date);
 
             string s1 = $@"WITH first_query AS (
    select *,ROW_NUMBER() OVER () AS rn from(
@@ -296,7 +296,7 @@ values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
 ),
 second_query AS (
      select *,ROW_NUMBER() OVER () AS rn from(
-	{sql_selct2}
+	{sql_select2}
 	   ) a 
 )
 SELECT 
@@ -315,7 +315,7 @@ WITH first_query AS (
 ),
 second_query AS (
      select *,ROW_NUMBER() OVER () AS rn from(
-	{sql_selct2}
+	{sql_select2}
 	   ) a where f3=1
 )
 SELECT 
