@@ -105,9 +105,9 @@ namespace PrileRex.Controllers
 		and a.is_active=1 and a.comp_id={comp_id}
          order by d.date_ desc,row_number() over() desc";
 
-            IQueryable<itemPriceViewModel> tracks = _context.Set<itemPriceViewModel>().FromSqlRaw(sql);
+            IQueryable<itemPriceViewModel> prices = _context.Set<itemPriceViewModel>().FromSqlRaw(sql);
 
-            return Json(DataSourceLoader.Load(tracks, loadOptions));
+            return Json(DataSourceLoader.Load(prices, loadOptions));
         }
 
         [HttpGet]

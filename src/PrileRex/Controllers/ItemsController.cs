@@ -360,7 +360,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
             if (reset_sessions_info())
                 return redirect_login();
 
-            var unitItems = _context.item_types
+            var itemTypes = _context.item_types
                 .Where(c => c.comp_id == comp_id)
                 .Select(c => new
                 {
@@ -368,7 +368,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
                     name = c.name
                 });
 
-            return Json(DataSourceLoader.Load(unitItems, loadOptions));
+            return Json(DataSourceLoader.Load(itemTypes, loadOptions));
         }
         [HttpGet]
         public object LoadItemsByComp(DataSourceLoadOptions loadOptions, int comp_id)
@@ -376,7 +376,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
             if (reset_sessions_info())
                 return redirect_login();
 
-            var unitItems = _context.items
+            var items = _context.items
                 .Where(c => c.comp_id == comp_id)
                 .Select(c => new
                 {
@@ -384,7 +384,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
                     name = c.name
                 });
 
-            return Json(DataSourceLoader.Load(unitItems, loadOptions));
+            return Json(DataSourceLoader.Load(items, loadOptions));
         }
 
 
