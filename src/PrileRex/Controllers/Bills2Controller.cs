@@ -172,7 +172,7 @@ namespace PrileRex.Controllers
             }
 
 
-            var context_ = define_db();
+            var db = define_db();
             Dictionary<int, string> system_configs;
 
 
@@ -241,7 +241,7 @@ namespace PrileRex.Controllers
             }
 
 
-            await ExternalService.Update_Items_tempProcedureAsync(context_, id, tr_type);
+            await ExternalService.Update_Items_tempProcedureAsync(db, id, tr_type);
 
             system_configs = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
             ViewBag.sys_conf = system_configs;
@@ -252,9 +252,9 @@ namespace PrileRex.Controllers
             int b_tr_id = (int)ViewBag.bill_hdr.b_tr_id;
             int tr_type_ = (int)ViewBag.bill_hdr.tr_type;
             int br_id_ = (int)ViewBag.bill_hdr.br_id;
-            ExternalService.update_item_qty(context_, id_, b_tr_id, tr_type_, 0, br_id_, ViewBag.sys_conf[25], ExternalService.convert_date_format((DateOnly)ViewBag.bill_hdr.date_));
+            ExternalService.update_item_qty(db, id_, b_tr_id, tr_type_, 0, br_id_, ViewBag.sys_conf[25], ExternalService.convert_date_format((DateOnly)ViewBag.bill_hdr.date_));
 
-            context_.recreate_items_calc();
+            db.recreate_items_calc();
 
             return PartialView(ViewBag.bill_hdr as BillViewModel);
         }
@@ -270,7 +270,7 @@ namespace PrileRex.Controllers
             int.TryParse(SessionHelper.GetSessionValue("user_id"), out user_id_);
 
 
-            var context_ = define_db();
+            var db = define_db();
             var new_bill = new BillViewModel
             {
                 id = 0,
@@ -293,7 +293,7 @@ namespace PrileRex.Controllers
                 discount_id = 1,
 
                 paid_amount = 0.00M,
-                bill_no2 = int.Parse(ExternalService.get_doc_no_bills(context_, comp_id_, tr_type_, br_id_, 0)),
+                bill_no2 = int.Parse(ExternalService.get_doc_no_bills(db, comp_id_, tr_type_, br_id_, 0)),
                 cost2 = 0.00M,
                 b_tr_id = 0,
                 def_tax_id = ExternalService.get_def_tax_id(_context),

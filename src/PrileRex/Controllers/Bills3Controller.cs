@@ -299,7 +299,7 @@ namespace PrileRex.Controllers
                 int.TryParse(SessionHelper.GetSessionValue("br_id"), out br_id);
                 int user_id;
                 int.TryParse(SessionHelper.GetSessionValue("user_id"), out user_id);
-                var context_data = define_db();
+                var db = define_db();
                 // إنشاء نموذج فارغ لفاتورة جديدة
                 var bill = new BillViewModel
                 {
@@ -320,7 +320,7 @@ namespace PrileRex.Controllers
                     is_back = 0,
                     discount_id=1,
                     paid_amount = (decimal)0,
-                    bill_no2 = int.Parse(ExternalService.get_doc_no_bills(context_data, comp_id, tr_type_, br_id, 0)),
+                    bill_no2 = int.Parse(ExternalService.get_doc_no_bills(db, comp_id, tr_type_, br_id, 0)),
                     b_tr_id = 0,
                     def_tax_id = ExternalService.get_def_tax_id(_context),
                     adj_id = 0,

@@ -260,7 +260,7 @@ public partial class BillsController : mohaseb.ControlBase
     public decimal get_back_bill_per(
                string org_bill_id)
     {
-        var k = define_db3();
+        var db = define_db3();
         var round = get_web_conf("round");
         decimal res = 0;
         var u_info = ExternalService.get_user_info();
@@ -279,7 +279,7 @@ public partial class BillsController : mohaseb.ControlBase
                 org_bill_id,
                 u_info.user_id);
 
-            var res_back = k.excute_query(query3);
+            var res_back = db.excute_query(query3);
             if (res_back != null && res_back != "")
             {
                 res = Convert.ToDecimal(res_back);
@@ -299,7 +299,7 @@ public partial class BillsController : mohaseb.ControlBase
     public (decimal,decimal,int,decimal) get_back_bill_cost_discount(
                 string org_bill_id)
     {
-        var k = define_db3();
+        var db = define_db3();
         var round = get_web_conf("round");
         decimal res = 0;
         decimal res1 = 0;
@@ -321,7 +321,7 @@ FROM bills
 WHERE id={1}
 ",  round, org_bill_id, u_info.user_id);
 
-var res_back = k.excute_query_row(query3);
+var res_back = db.excute_query_row(query3);
  
 
 
@@ -350,7 +350,7 @@ var res_back = k.excute_query_row(query3);
     /// </summary>
     public decimal get_back_bill_diff(string _bill_id, string col_)
     {
-        var k = define_db3();
+        var db = define_db3();
         var round = get_web_conf("round");
         decimal res = 0;
         try
@@ -366,7 +366,7 @@ var res_back = k.excute_query_row(query3);
                 {
                     query3 = string.Format(@"select round(( select  sum((d.u_cost2 /c.c_val)*c.qty_pr*c.u_val)  from bill_transactions d,bill_transactions_v c where d.bill_id=a.bill_no and c.bill_id=a.id  and (d.sls_u_price+d.cost_price)=(c.sls_u_price+c.cost_price) and d.qty_pr*d.u_val>=c.qty_pr*c.u_val and d.item_id=c.item_id  ),{0}) as _id from bills a,bills b where a.tr_type =b.tr_type and a.is_back =1  and b.is_back=0 and b.id=a.bill_no and b.cost2!=0 and a.id=" + _bill_id + @" and round(( select  sum((d.u_cost2 /c.c_val)*c.qty_pr*c.u_val)  from bill_transactions d,bill_transactions_v c where d.bill_id=a.bill_no and c.bill_id=a.id  and (d.sls_u_price+d.cost_price)=(c.sls_u_price+c.cost_price) and d.qty_pr*d.u_val>=c.qty_pr*c.u_val and d.item_id=c.item_id  ),{0})<=b.cost2", round);
                 }
-                var res_back = k.excute_query(query3);
+                var res_back = db.excute_query(query3);
                 if (res_back != null && res_back != "")
                 {
                     res = Convert.ToDecimal(res_back);
