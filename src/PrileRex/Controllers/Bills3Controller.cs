@@ -183,7 +183,7 @@ namespace PrileRex.Controllers
             if (id != 0)
             {
                 var user_ = ExternalService.get_user_info();
-                var context_data = await _context.bills3s
+                var bills = await _context.bills3s
     .Include(b => b.tr_typeNavigation)
     .Include(b => b.curr)
     .Include(b => b.br)
@@ -192,7 +192,7 @@ namespace PrileRex.Controllers
     .Include(b => b.br_id3Navigation)
     .Include(b => b.customer3)
     .Where(b => b.id == id && PgFuncs.check_user(b.r_user_id ?? user_.user_id, user_.user_id) && b.comp_id == user_.comp_id).ToListAsync();
-                List<BillViewModel> bill_list = context_data.AsEnumerable().Select(b => new BillViewModel
+                List<BillViewModel> bill_list = bills.AsEnumerable().Select(b => new BillViewModel
                 {
                     id = b.id,
                     comp_id = b.comp_id,
@@ -263,21 +263,21 @@ namespace PrileRex.Controllers
                 int.TryParse(HttpContext.Request.Query["r"], out design_id); // design_id
                 if (design_id > 0)
                 {
-                    var item_type = ViewBag.bill_hdr as BillViewModel;
+                    var hdr = ViewBag.bill_hdr as BillViewModel;
                     var design_ = _context.bills3s.Where(c => c.tr_type == 41 && c.id == design_id && c.comp_id == int.Parse(SessionHelper.GetSessionValue("comp_id"))).FirstOrDefault();
-                    item_type.item_id = design_.item_id;
-                    item_type.unit_id = design_.unit_id;
-                    item_type.base_unit = design_.base_unit;
-                    item_type.qty = design_.qty;
-                    item_type.order_id = design_id;
-                    item_type.cost1 = design_.cost1;
-                    item_type.cost2 = design_.cost2;
-                    item_type.cost3 = design_.cost3;
-                    item_type.cost_t = design_.cost_t;
-                    item_type.br_id1 = design_.br_id1;
-                    item_type.br_id2 = design_.br_id2;
-                    item_type.br_id3 = design_.br_id3;
-                    ViewBag.bill_hdr = item_type;
+                    hdr.item_id = design_.item_id;
+                    hdr.unit_id = design_.unit_id;
+                    hdr.base_unit = design_.base_unit;
+                    hdr.qty = design_.qty;
+                    hdr.order_id = design_id;
+                    hdr.cost1 = design_.cost1;
+                    hdr.cost2 = design_.cost2;
+                    hdr.cost3 = design_.cost3;
+                    hdr.cost_t = design_.cost_t;
+                    hdr.br_id1 = design_.br_id1;
+                    hdr.br_id2 = design_.br_id2;
+                    hdr.br_id3 = design_.br_id3;
+                    ViewBag.bill_hdr = hdr;
                 }
             }
             return ViewBag.bill_hdr as BillViewModel;
