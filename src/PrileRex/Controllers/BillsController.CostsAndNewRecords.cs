@@ -14,6 +14,7 @@ using PrileRex.App_Code.zacat;
 using PrileRex.Controllers;
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_db.Enums;
 using PrileRex.Services;
 using Newtonsoft.Json;
 using QRCoder;
@@ -478,7 +479,7 @@ var res_back = db.excute_query_row(query3);
     {
 
         if (reset_sessions_info()) { return redirect_login(); }
-        ExternalService.VerifyPermission(_permissionService, 0, 9);
+        ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
         if (!_permissionService.GetResult().CanAdd)
             return redirect_forbid();
         if (string.IsNullOrWhiteSpace(name))
@@ -497,7 +498,7 @@ var res_back = db.excute_query_row(query3);
             if (string.IsNullOrWhiteSpace(dto.name))
                 return BadRequest("Invalid name");
             if (reset_sessions_info()) { return redirect_login(); }
-            ExternalService.VerifyPermission(_permissionService, 0, 9);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
             if (!_permissionService.GetResult().CanAdd)
                 return redirect_forbid();
             var new_item = new item()

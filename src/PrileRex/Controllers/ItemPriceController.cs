@@ -1,5 +1,6 @@
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_db.Enums;
 using PrileRex.Services;
 using DevExtreme.AspNet.Data;
 using DevExtreme.AspNet.Mvc;
@@ -74,7 +75,7 @@ namespace PrileRex.Controllers
                 return redirect_login();
             // This grid shell checks a different permission code than the data endpoints, which
             // use 10.
-            ExternalService.VerifyPermission(_permissionService, 0, 9);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
             if (!_permissionService.GetResult().CanView)
                 return redirect_forbid();
             CompRequestViewModel filterdata = new CompRequestViewModel();

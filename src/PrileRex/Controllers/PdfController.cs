@@ -7,6 +7,7 @@ using Microsoft.Extensions.Caching.Memory;
 using mohaseb;
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_db.Enums;
 using PrileRex.Services;
 using Newtonsoft.Json;
 using SkiaSharp;
@@ -367,7 +368,7 @@ full outer JOIN
             }
 
 
-            ExternalService.VerifyPermission(_permissionService, 0, 9);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
             if (!_permissionService.GetResult().CanView)
             {
                 return redirect_login();
@@ -482,7 +483,7 @@ full outer JOIN
             }
 
 
-            ExternalService.VerifyPermission(_permissionService, 0, 9);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
             if (!_permissionService.GetResult().CanView)
             {
                 return redirect_login();

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using PrileRex.Controllers;
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_db.Enums;
 using PrileRex.Services;
 using System;
 using System.Collections.Generic;
@@ -457,7 +458,7 @@ namespace PrileRex.Controllers
                 return redirect_login();
             }
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanView) return 
                 redirect_forbid();
 
@@ -473,7 +474,7 @@ namespace PrileRex.Controllers
                 return Json("Not_Allowed");
             }
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanAdd) return 
                 Json("Not_Allowed");
 
@@ -679,7 +680,7 @@ namespace PrileRex.Controllers
             }
             JObject? dict = JObject.Parse(values);
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanEdit) return 
                 redirect_forbid();
 
@@ -762,7 +763,7 @@ namespace PrileRex.Controllers
                 return redirect_login();
             }
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanAdd) return 
                 redirect_forbid();
 
