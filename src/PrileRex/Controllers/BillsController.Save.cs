@@ -41,11 +41,11 @@ namespace PrileRex.Controllers
         [HttpPost]
         public async Task<IActionResult> Edit([FromForm] Models.BillViewModel model, string BillTransactionsJson, string r)
         {
-            int fin_qy = 1;
+            int default_curr_price = 1;
             int unit_id_int;
             List<Items_TempDto> BillTransactions;
             string str_qry;
-            int z_status_;
+            int redirect_tr_type;
             try
             {
                 if (reset_sessions_info())
@@ -155,7 +155,7 @@ namespace PrileRex.Controllers
                     DtItem.bill_adj_id = model.adj_id;
                     DtItem.bill_br_id = model.br_id?.ToString();
                     DtItem.bill_curr_id = model.curr_id?.ToString();
-                    DtItem.bill_curr_price = (model.curr_price == 0) ? fin_qy : model.curr_price;
+                    DtItem.bill_curr_price = (model.curr_price == 0) ? default_curr_price : model.curr_price;
                     DtItem.bill_date = model.date_.ToString();
                     DtItem.bill_id = model.id;
                     DtItem.bill_is_back = model.is_back;
@@ -250,13 +250,13 @@ namespace PrileRex.Controllers
 
                 //End Model Entity obj 
                 unit_id_int = 0;
-                z_status_ = model.tr_type ?? 0;
+                redirect_tr_type = model.tr_type ?? 0;
                 str_qry = "Bills";
-                if (r != null && z_status_ == 21 && Convert.ToInt32(r.Trim('"')) > 0)
+                if (r != null && redirect_tr_type == 21 && Convert.ToInt32(r.Trim('"')) > 0)
                 {
                     unit_id_int = Convert.ToInt32(r.Trim('"'));
                     str_qry = "Bills3";
-                    z_status_ = 42;
+                    redirect_tr_type = 42;
                 }
                 if (billEntity.z_status != null)
                 {
@@ -267,7 +267,7 @@ namespace PrileRex.Controllers
                 }
                 return Json(new
                 {
-                    url = Url.Action("edit", str_qry, new { id = unit_id_int, t = z_status_ }),
+                    url = Url.Action("edit", str_qry, new { id = unit_id_int, t = redirect_tr_type }),
                     bill_id = model.id == 0 ? billEntity.id : model.id,
                     comp_id = model.comp_id, user_id = model.user_id,
                     tr_type=model.tr_type,
