@@ -41,7 +41,7 @@ namespace PrileRex.Controllers
 
 
             var db = define_db();
-            var d = new DocViewModel
+            var empty_doc = new DocViewModel
             {
                 p_id = 0,
                 new_p_id = 0,
@@ -56,8 +56,8 @@ namespace PrileRex.Controllers
                 bill_id = bill_id,
                 pay_id = 0
             };
-            d.p_remarks = "";
-            return d;
+            empty_doc.p_remarks = "";
+            return empty_doc;
         }
 
         /// <summary>

@@ -20,13 +20,13 @@ namespace PrileRex.Controllers
       int tr_id = model_.p_id;
       DB.fun db = define_db();
       var ui = ExternalService.get_user_info();
-      String mins = "0";
+      String in_sign = "0";
       try
       {
         if (model_.tr_type == 5)
-          mins = "-1";
+          in_sign = "-1";
         else
-          mins = "1";
+          in_sign = "1";
       }
       catch { }
       String sql = "";
@@ -43,7 +43,7 @@ namespace PrileRex.Controllers
           tr_id = int.Parse(ExternalService.get_doc_tr_id2(db));
         }
 
-        sql = string.Format(@"update tr_p_temps set curr_price=0,p_date=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + @"'),date_=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + @"'),p_curr_id='" + sql_text(model_.p_curr_id) + @"'" + @",p_curr_price=0,curr_mod=0" + @",cash_id='" + sql_text(model_.cash_id) + @"'" + @"   , p_id="+ tr_id+  @",tr_type="+ (int)model_.tr_type +  @",in_="+ mins +
+        sql = string.Format(@"update tr_p_temps set curr_price=0,p_date=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + @"'),date_=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + @"'),p_curr_id='" + sql_text(model_.p_curr_id) + @"'" + @",p_curr_price=0,curr_mod=0" + @",cash_id='" + sql_text(model_.cash_id) + @"'" + @"   , p_id="+ tr_id+  @",tr_type="+ (int)model_.tr_type +  @",in_="+ in_sign +
            @" where session_id='{0}' and user_id={1}", SessionHelper.GetSessionId(), ui.user_id);
 
       }

@@ -18,7 +18,7 @@ namespace PrileRex.Controllers
         void update_daily_total(dynamic model_)
         {
             fun db = define_db();
-            UserInfoDto inf = ExternalService.get_user_info();
+            UserInfoDto user_info = ExternalService.get_user_info();
             String update_query = String.Format("update tr_p_temps set "
                 + "curr_price=0,"
                 + "p_date=date('" + ExternalService.convert_date_format((DateOnly)model_.p_date) + "'),"
@@ -28,7 +28,7 @@ namespace PrileRex.Controllers
                 + "   where p_id=" + (int)model_.p_id + " and session_id='{0}' and user_id={1}"
                 ,
                 SessionHelper.GetSessionId(),
-                inf.user_id);
+                user_info.user_id);
             int res = db.excute_query_update_del(update_query);
         }
         [HttpPost]
