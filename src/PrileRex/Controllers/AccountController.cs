@@ -146,11 +146,11 @@ namespace PrileRex.Controllers
 
             // 4. Save
             _context.Update(user_);
-            int result__ = await _context.SaveChangesAsync();
+            int saved_count = await _context.SaveChangesAsync();
 
             set_privileges();
 
-            if (result__ == 1)
+            if (saved_count == 1)
             {
                 ViewBag.Success = "تم تغيير كلمة المرور بنجاح";
                 try

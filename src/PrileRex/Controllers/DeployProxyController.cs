@@ -75,8 +75,8 @@ namespace PrileRex.Controllers
             req.Headers.TryAddWithoutValidation("X-Deploy-Token", token);
 
             using var resp = await _http.SendAsync(req);
-            var j = await resp.Content.ReadAsStringAsync();
-            return StatusCode((int)resp.StatusCode, j);
+            var body = await resp.Content.ReadAsStringAsync();
+            return StatusCode((int)resp.StatusCode, body);
         }
 
         // اختيارية: فحص حالة الخدمة نفسها
@@ -84,8 +84,8 @@ namespace PrileRex.Controllers
         public async Task<IActionResult> Ping()
         {
             using var resp = await _http.GetAsync(DB.fun.get_web_conf3("deploy_url") + "/health");
-            var j = await resp.Content.ReadAsStringAsync();
-            return StatusCode((int)resp.StatusCode, j);
+            var body = await resp.Content.ReadAsStringAsync();
+            return StatusCode((int)resp.StatusCode, body);
         }
     }
 }

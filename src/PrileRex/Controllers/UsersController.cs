@@ -50,8 +50,8 @@ namespace PrileRex.Controllers
             if (!_permissionService.GetResult().CanAdd) return 
                 redirect_forbid();
 
-            bool res = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
-            if (res)
+            bool isAjax = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
+            if (isAjax)
             { return PartialView("Index"); }
             else
             {
@@ -891,8 +891,8 @@ namespace PrileRex.Controllers
             if (!_permissionService.GetResult().CanAdd) return 
                 redirect_forbid();
 
-            bool res = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
-            if (res)
+            bool isAjax = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
+            if (isAjax)
             {
                 var viewModel = update_cnf_params();
                 return PartialView("settings", viewModel);
@@ -1002,10 +1002,10 @@ namespace PrileRex.Controllers
             foreach (var setting in updatedSettings)
             {
                 // `Key` is the primary key of the sys_conf table
-                var ss = _context.sys_confs.FirstOrDefault(x => x.id == setting.Key);
-                if (ss != null)
+                var conf = _context.sys_confs.FirstOrDefault(x => x.id == setting.Key);
+                if (conf != null)
                 {
-                    ss.value_ = setting.Value;
+                    conf.value_ = setting.Value;
                 }
             }
 
