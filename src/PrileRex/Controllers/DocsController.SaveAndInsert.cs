@@ -22,8 +22,8 @@ namespace PrileRex.Controllers
         string doc_save(bool reset, DocViewModel model_)
         {
 
-            DB.fun t1 = define_db();
-            string m = "";
+            DB.fun db = define_db();
+            string message = "";
             var user_ = ExternalService.get_user_info();
             var cash_name = _context.customers.Where
         (c => c.comp_id == user_.comp_id && c.id == model_.cash_id).FirstOrDefault()?.name;
@@ -31,7 +31,7 @@ namespace PrileRex.Controllers
             {
                 return "الصندوق غير موجود";
             }
-            if (t1.get_doc_tr_id_check3(model_.p_ref_no.ToString(), model_.tr_type.GetValueOrDefault(), model_.p_id.ToString(),
+            if (db.get_doc_tr_id_check3(model_.p_ref_no.ToString(), model_.tr_type.GetValueOrDefault(), model_.p_id.ToString(),
                 cash_name, user_.comp_id.ToString()) > 0)
             {
                 return "رقم السند مستخدم سابقا";
@@ -40,17 +40,17 @@ namespace PrileRex.Controllers
             string p_tr_id = "";
             if (model_.p_id == 0)
             { 
-                p_tr_id= ExternalService.get_doc_tr_id2(t1);
-                if (t1.get_doc_tr_id_check2(model_.p_ref_no.ToString(), model_.tr_type.GetValueOrDefault(), p_tr_id, user_.comp_id.ToString()) > 0)
+                p_tr_id= ExternalService.get_doc_tr_id2(db);
+                if (db.get_doc_tr_id_check2(model_.p_ref_no.ToString(), model_.tr_type.GetValueOrDefault(), p_tr_id, user_.comp_id.ToString()) > 0)
                 {
                     return "رقم السند مستخدم سابقا";
 
                 }
             }
 
-            object[] z = new object[15]
+            object[] args = new object[15]
 {model_.p_id==0? p_tr_id : (object)model_.p_id,
- t1.get_doc_account_pending(SessionHelper.GetSessionId(),
+ db.get_doc_account_pending(SessionHelper.GetSessionId(),
  user_.user_id.ToString(),model_.p_id.ToString(),
  user_.comp_id.ToString()),
  model_.p_remarks!=null? model_.p_remarks.Replace("'", "''") : "",
@@ -70,21 +70,21 @@ namespace PrileRex.Controllers
 
             if (model_.p_id > 0)
             {
-                z[11] = t1.excute_query(String.Format("select distinct r_user_id from transactions where p_id={0} and comp_id={10} \r\n   and bill_id=-3 and p_id<>0", z));
+                args[11] = db.excute_query(String.Format("select distinct r_user_id from transactions where p_id={0} and comp_id={10} \r\n   and bill_id=-3 and p_id<>0", args));
             }
-            if (z[12] == null || z[12].ToString().Length == 0) { z[12] = "null"; }
-            string mm = String.Format("update tr_p_temps set\r\np_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}',tr_type='{6}',\r\ncash_id=(select id from customers where name='{7}' and comp_id='{10}'),pay_id={13}\r\nwhere p_id={14} and session_id='{8}' and user_id='{9}'\r\n", z);
+            if (args[12] == null || args[12].ToString().Length == 0) { args[12] = "null"; }
+            string update_sql = String.Format("update tr_p_temps set\r\np_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}',tr_type='{6}',\r\ncash_id=(select id from customers where name='{7}' and comp_id='{10}'),pay_id={13}\r\nwhere p_id={14} and session_id='{8}' and user_id='{9}'\r\n", args);
             if (model_.p_id == 0)
             {
-                mm = String.Format("update tr_p_temps set\r\np_id={0},p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}',tr_type='{6}',\r\ncash_id=(select id from customers where name='{7}' and comp_id='{10}'),pay_id={13}\r\nwhere p_id=0 and session_id='{8}' and user_id='{9}'\r\n", z);
+                update_sql = String.Format("update tr_p_temps set\r\np_id={0},p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}',tr_type='{6}',\r\ncash_id=(select id from customers where name='{7}' and comp_id='{10}'),pay_id={13}\r\nwhere p_id=0 and session_id='{8}' and user_id='{9}'\r\n", args);
             }
            
 
-            string m21 = String.Format("delete from transactions \r\nwhere p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 ", z);
+            string delete_sql = String.Format("delete from transactions \r\nwhere p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 ", args);
             #region
-            string m2 = String.Format("insert into transactions(p_id,p_amount,p_remarks,p_ref_no\r\n    ,cus_id,t_cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,date_,\r\n    p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod ,param1,param2,user_id,r_user_id,comp_id\r\n,cc_cus_id,pay_id,cheque_no,cheque_date)\r\n\r\n    select p_id,p_amount,p_remarks,p_ref_no\r\n,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,date_,p_date,curr_price,p_curr_price,tr_type,\r\ncash_id,curr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id,pay_id,cheque_no,cheque_date\r\n     from tr_p_temps where p_id={14} and session_id='{8}' and user_id='{9}' ", z);
+            string insert_sql = String.Format("insert into transactions(p_id,p_amount,p_remarks,p_ref_no\r\n    ,cus_id,t_cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,date_,\r\n    p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod ,param1,param2,user_id,r_user_id,comp_id\r\n,cc_cus_id,pay_id,cheque_no,cheque_date)\r\n\r\n    select p_id,p_amount,p_remarks,p_ref_no\r\n,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,date_,p_date,curr_price,p_curr_price,tr_type,\r\ncash_id,curr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id,pay_id,cheque_no,cheque_date\r\n     from tr_p_temps where p_id={14} and session_id='{8}' and user_id='{9}' ", args);
           
-            string m3 = String.Format("insert into transactions(p_id,p_amount,p_remarks,p_ref_no\r\n          ,cus_id,t_cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,date_,\r\n          p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod,param2,user_id,r_user_id,comp_id\r\n,p_cc_cus_id,pay_id)\r\n          select p_id,p_amount,p_remarks,p_ref_no\r\n          ,cash_id,t_cus_id\r\n          ,'{1}',in_*-1,\r\n          p_curr_id, p_curr_id\r\n          , bill_id, \r\n(select name from tran_type where id={6})||\r\n(case when p_remarks=null or p_remarks='' then '' else\r\n'/' || p_remarks end)\r\n          || '#' || p_ref_no,\r\n          date_, p_date,\r\n          p_curr_price, p_curr_price\r\n          , tr_type, cash_id, curr_mod, param2,user_id,{11},{10},{12},{13}\r\n           from tr_p_temps where p_id={14} and session_id='{8}' and user_id='{9}' \r\norder by p_id desc limit 1 ", z);
+            string insert_cash_sql = String.Format("insert into transactions(p_id,p_amount,p_remarks,p_ref_no\r\n          ,cus_id,t_cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,date_,\r\n          p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod,param2,user_id,r_user_id,comp_id\r\n,p_cc_cus_id,pay_id)\r\n          select p_id,p_amount,p_remarks,p_ref_no\r\n          ,cash_id,t_cus_id\r\n          ,'{1}',in_*-1,\r\n          p_curr_id, p_curr_id\r\n          , bill_id, \r\n(select name from tran_type where id={6})||\r\n(case when p_remarks=null or p_remarks='' then '' else\r\n'/' || p_remarks end)\r\n          || '#' || p_ref_no,\r\n          date_, p_date,\r\n          p_curr_price, p_curr_price\r\n          , tr_type, cash_id, curr_mod, param2,user_id,{11},{10},{12},{13}\r\n           from tr_p_temps where p_id={14} and session_id='{8}' and user_id='{9}' \r\norder by p_id desc limit 1 ", args);
             #endregion
 
             ExternalService.update_tr_type_permission(_permissionService, model_.tr_type.GetValueOrDefault(), true);
@@ -94,10 +94,10 @@ namespace PrileRex.Controllers
             if (model_.p_id > 0)
             {
                 if (_permissionService.GetResult().CanEdit)
-                    out_ = t1.ExecuteTransaction(new[] {
-                 mm,
-                m21,
-                m2,m3
+                    out_ = db.ExecuteTransaction(new[] {
+                 update_sql,
+                delete_sql,
+                insert_sql,insert_cash_sql
  },
                  ExternalService.get_user_info());
 
@@ -106,9 +106,9 @@ namespace PrileRex.Controllers
             else
             {
                 if (_permissionService.GetResult().CanAdd)
-                    out_ = t1.ExecuteTransaction(new[] {
-                 mm,
-               m2,m3
+                    out_ = db.ExecuteTransaction(new[] {
+                 update_sql,
+               insert_sql,insert_cash_sql
  },
                         ExternalService.get_user_info());
 
@@ -120,26 +120,26 @@ namespace PrileRex.Controllers
 
             }
 
-            return m;
+            return message;
         }
 
         string daily_save(bool reset, DocViewModel model_)
         {
             int cc1 = 1;
-            DB.fun t1 = define_db();
-            String m = "";
+            DB.fun db = define_db();
+            String message = "";
 
             var user_ = ExternalService.get_user_info();
             string p_tr_id = "";
-            if (t1.get_doc_tr_id_check4(model_.p_ref_no.ToString(), -2, model_.p_id.ToString(), user_.comp_id.ToString()) > 0)
+            if (db.get_doc_tr_id_check4(model_.p_ref_no.ToString(), -2, model_.p_id.ToString(), user_.comp_id.ToString()) > 0)
                 {
                     return "رقم القيد مستخدم سابقا";
 
                 }
             if (model_.p_id == 0)
             {
-                p_tr_id = ExternalService.get_doc_tr_id2(t1);
-                if (t1.get_doc_tr_id_check(model_.p_ref_no.ToString(), -2, p_tr_id, user_.comp_id.ToString()) > 0)
+                p_tr_id = ExternalService.get_doc_tr_id2(db);
+                if (db.get_doc_tr_id_check(model_.p_ref_no.ToString(), -2, p_tr_id, user_.comp_id.ToString()) > 0)
                 {
                     return "رقم القيد مستخدم سابقا";
 
@@ -153,7 +153,7 @@ namespace PrileRex.Controllers
                     "*(case when curr_price=0 then 1 else curr_price end) else 0 end),{0}),{0}) diff_\r\n" +
                     "from tr_p_temps where p_id={1} and user_id={2} and session_id='{3}'  ",
                 round_, model_.p_id, model_.user_id, SessionHelper.GetSessionId());
-                var diff_ = Math.Abs(Convert.ToDecimal(t1.excute_query(q_diff)));
+                var diff_ = Math.Abs(Convert.ToDecimal(db.excute_query(q_diff)));
                 if (model_.p_amount != model_.p_amount2 || diff_>0)
                 {
                     var diff_show = ExternalService.format_number(diff_);
@@ -164,14 +164,14 @@ namespace PrileRex.Controllers
                         {
                             diff_show = ExternalService.format_number(Math.Round((decimal)(diff_ / model_.p_curr_price),round_));
                         }
-                        else { diff_show = diff_show + " " + ExternalService.get_curr_name_by_id(t1, 0); }
+                        else { diff_show = diff_show + " " + ExternalService.get_curr_name_by_id(db, 0); }
                         
                     }
                     return diff_show + ":غير متزن";
                 }
 
 
-                object[] z = new object[12]
+                object[] args = new object[12]
     {model_.p_id==0? p_tr_id : (object)model_.p_id, model_.p_amount,
                     model_.p_remarks!=null? model_.p_remarks.Replace("'", "''") : "",
                     model_.p_ref_no?.ToString().Replace("'", "''"),
@@ -183,36 +183,36 @@ namespace PrileRex.Controllers
                      user_.user_id,user_.comp_id,user_.user_id };
                 if (model_.p_id > 0)
                 {
-                    z[11] = t1.excute_query(String.Format("select distinct r_user_id from transactions where p_id={0} and comp_id={10} \r\n   and bill_id=-2 and p_id<>0", z));
+                    args[11] = db.excute_query(String.Format("select distinct r_user_id from transactions where p_id={0} and comp_id={10} \r\n   and bill_id=-2 and p_id<>0", args));
                 }
-                string mm = String.Format("update tr_p_temps set\r\np_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'\r\nwhere p_id={0} and session_id='{8}' and user_id='{9}'\r\n", z);
+                string update_sql = String.Format("update tr_p_temps set\r\np_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'\r\nwhere p_id={0} and session_id='{8}' and user_id='{9}'\r\n", args);
                 if (model_.p_id == 0)
                 {
-                    mm = String.Format("update tr_p_temps set\r\n                p_id={0} ,p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'\r\n                where p_id=0 and bill_id={5} and session_id='{8}' and user_id='{9}'\r\n                ", z);
+                    update_sql = String.Format("update tr_p_temps set\r\n                p_id={0} ,p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}'\r\n                where p_id=0 and bill_id={5} and session_id='{8}' and user_id='{9}'\r\n                ", args);
                 }
 
 
-                string m21 = String.Format("delete from transactions \r\nwhere p_id={0} and comp_id='{10}' and bill_id=-2 and p_id<>0 \r\n", z);
+                string delete_sql = String.Format("delete from transactions \r\nwhere p_id={0} and comp_id='{10}' and bill_id=-2 and p_id<>0 \r\n", args);
                 #region
-                string m2 = String.Format("insert into transactions(p_id,p_amount,p_remarks,p_ref_no\r\n    ,cus_id,t_cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,date_,\r\n    p_date,curr_price,p_curr_price,curr_mod ,param1,param2,user_id,r_user_id,comp_id,cc_cus_id)\r\n\r\n    select p_id,p_amount,p_remarks,p_ref_no\r\n,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,date_,p_date,curr_price,p_curr_price,\r\ncurr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id\r\n     from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' ", z);
+                string insert_sql = String.Format("insert into transactions(p_id,p_amount,p_remarks,p_ref_no\r\n    ,cus_id,t_cus_id,out,\"in\",curr_id,p_curr_id,bill_id,remarks,date_,\r\n    p_date,curr_price,p_curr_price,curr_mod ,param1,param2,user_id,r_user_id,comp_id,cc_cus_id)\r\n\r\n    select p_id,p_amount,p_remarks,p_ref_no\r\n,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,date_,p_date,curr_price,p_curr_price,\r\ncurr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id\r\n     from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' ", args);
                 #endregion
                 int out_ = 0;
                 if (model_.p_id > 0)
                 {
                     if (_permissionService.GetResult().CanEdit)
-                        out_ = t1.ExecuteTransaction(new[] {
-                 mm,
-                m21,
-                m2
+                        out_ = db.ExecuteTransaction(new[] {
+                 update_sql,
+                delete_sql,
+                insert_sql
  }, ExternalService.get_user_info());
 
                 }
                 else
                 {
                     if (_permissionService.GetResult().CanAdd)
-                        out_ = t1.ExecuteTransaction(new[] {
-                 mm,
-               m2
+                        out_ = db.ExecuteTransaction(new[] {
+                 update_sql,
+               insert_sql
  }, ExternalService.get_user_info());
                 }
 
@@ -222,7 +222,7 @@ namespace PrileRex.Controllers
                     }
 
            
-                return m;
+                return message;
         }
 
         [HttpPost]
@@ -233,11 +233,11 @@ namespace PrileRex.Controllers
                 #region
 
                 if (reset_sessions_info()) { return redirect_login(); }
-                var a = Convert.ToInt32(model.tr_type);
-                var b = Convert.ToInt32(model.bill_id);
-                if (!new int[] { 5, 6 }.Contains(a) && !new int[] { -2, -3 }.Contains(b))
+                var tr_type = Convert.ToInt32(model.tr_type);
+                var bill_id = Convert.ToInt32(model.bill_id);
+                if (!new int[] { 5, 6 }.Contains(tr_type) && !new int[] { -2, -3 }.Contains(bill_id))
                 { return redirect_forbid(); }
-                ExternalService.update_tr_type_permission(_permissionService, b == -2 ? -2 : a, true);
+                ExternalService.update_tr_type_permission(_permissionService, bill_id == -2 ? -2 : tr_type, true);
                 if (model.p_id == null || model.p_date == null) return NotFound();
                 if (!_permissionService.GetResult().CanEdit && model.p_id > 0) { return redirect_forbid(); }
                 if (!_permissionService.GetResult().CanAdd && model.p_id == 0) { return redirect_forbid(); }
@@ -310,7 +310,7 @@ namespace PrileRex.Controllers
             if (reset_sessions_info()) { return redirect_login(); }
             if (tr_type == 0 || !new int[] { 5, 6, -2 }.Contains(tr_type)) { return redirect_forbid(); }
 
-            int b1 = tr_type == -2 ? -2 : -3;
+            int bill_id = tr_type == -2 ? -2 : -3;
             int round_ = DB.fun.get_web_conf2("round_"); var user_ = ExternalService.get_user_info();
 
             string q = String.Format("select a.no_, b.id cus_id,a.date_,\r\n" +
@@ -351,7 +351,7 @@ namespace PrileRex.Controllers
                 "and a.session_id='{4}' \r\n" +
                 "and (a.tr_type={5} or ({5}=-2 and a.tr_type=0))\r\n\r\n " +
                 " order by a.no_",
-                round_, b1, user_.user_id, user_.comp_id
+                round_, bill_id, user_.user_id, user_.comp_id
                 , SessionHelper.GetSessionId(),tr_type);
 
             var tr_p_temps = _context.Set<tr_p_tempsViewModel>().FromSqlRaw(q, new object[] { });
