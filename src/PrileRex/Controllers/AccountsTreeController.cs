@@ -185,7 +185,7 @@ namespace PrileRex.Controllers
 
                     string q = string.Format("update cc_account_tree set name='{0}' where id={1} and admin<>1\r\n and comp_id={2}"
 
-                                                , SqlText(jObj["acc_name"]), (int)id, SqlNumber(jObj["comp_id"]));
+                                                , SqlText(jObj["acc_name"]), id, SqlNumber(jObj["comp_id"]));
 
                     db.ExecuteTransaction(new string[] { q }, ExternalService.get_user_info());
                    
