@@ -158,11 +158,10 @@ namespace PrileRex.Controllers
             await ExternalService.Update_Items_tempProcedureAsync(f, id, tr_type);
 
             // بيانات النموذج الأساسي
-            var systemValues = _context.sys_confs.ToDictionary(
+            ViewBag.sys_conf = _context.sys_confs.ToDictionary(
                 x => x.id,
                 x => x.value_
             );
-            ViewBag.sys_conf = systemValues;
             var bill = await get_edit_model(f, id, tr_type);
             if (id != 0 && bill.id == 0)
             {

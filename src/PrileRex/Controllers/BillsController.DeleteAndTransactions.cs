@@ -158,9 +158,7 @@ namespace PrileRex.Controllers
         }
         private void update_cnf_params()
         {
-            Dictionary<int, string> dictionary = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
-
-            ViewBag.sys_conf = dictionary;
+            ViewBag.sys_conf = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
         }
         public void update_lookup_list(bool edit_ = false)
         {

@@ -324,13 +324,11 @@ ORDER BY
         {
             // ToDictionary throws on a duplicate id, so the ids in sys_confs and currencies must
             // be unique.
-            var dataDictionary = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
-            ViewBag.sys_conf = dataDictionary;
+            ViewBag.sys_conf = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
         }
         private void update_curr_list()
         {
-            var dataDictionary = _context.currencies.ToDictionary(x => x.id, x => x.name);
-            ViewBag.curr_list = dataDictionary;
+            ViewBag.curr_list = _context.currencies.ToDictionary(x => x.id, x => x.name);
         }
 
     }

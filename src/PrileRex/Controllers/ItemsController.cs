@@ -282,7 +282,7 @@ where a.comp_id={comp_id} order by a.id desc
 
         public string get_cascade_item_query(string p_table, string p_col)
         {
-            string query = $@"
+            return $@"
 and not exists(select * from bill_transactions 
 where bill_transactions.item_id={p_table}.{p_col})
 and not exists(select * from bill_transactions2 
@@ -290,7 +290,6 @@ where bill_transactions2.item_id={p_table}.{p_col})
 and not exists(select * from bill_transactions3 
 where bill_transactions3.item_id={p_table}.{p_col})
 ";
-            return query;
         }
 
         [HttpDelete]
