@@ -287,7 +287,7 @@ namespace PrileRex.Controllers
 
         private BillViewModel get_empty_bill()
         {
-            int id = 1;
+            int base_u_val = 1;
 
             {
                 int tr_type_;
@@ -325,7 +325,7 @@ namespace PrileRex.Controllers
                     adj_id = 0,
                     remarks = "",
                     tran_status = 0,
-                    u_val = id,
+                    u_val = base_u_val,
                     cost1=(decimal)0,
                     cost2=(decimal)0,
                     cost3=(decimal)0,

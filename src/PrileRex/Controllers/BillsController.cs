@@ -178,7 +178,7 @@ namespace PrileRex.Controllers
                 return redirect_login();
             }
 
-            IQueryable<bill> qur = _context.bills.AsNoTracking().AsQueryable();
+            IQueryable<bill> query = _context.bills.AsNoTracking().AsQueryable();
 
             if (tr_type == 0) { return redirect_forbid(); }
 
@@ -189,25 +189,25 @@ namespace PrileRex.Controllers
             // in the same grid.
             if (tr_type ==21 )
             {
-                qur= qur.Where(b=> b.tr_type == 21 || b.tr_type==211);
+                query= query.Where(b=> b.tr_type == 21 || b.tr_type==211);
             }
             else if(tr_type== 3)
             {
-                qur = qur.Where(b => b.tr_type == 3 || b.tr_type == 31);
+                query = query.Where(b => b.tr_type == 3 || b.tr_type == 31);
             }
             else
             {
-                qur = qur.Where(b => b.tr_type == tr_type );
+                query = query.Where(b => b.tr_type == tr_type );
             }
 
             var user_ = ExternalService.get_user_info();
             // A bill without r_user_id is checked against the current user, and rows are limited
             // to the user's company.
-            qur = qur.Where(c => PgFuncs.check_user((c.r_user_id ?? user_.user_id), user_.user_id) && c.comp_id == user_.comp_id);
+            query = query.Where(c => PgFuncs.check_user((c.r_user_id ?? user_.user_id), user_.user_id) && c.comp_id == user_.comp_id);
 
             fun f = this.define_db(); 
 
-            var tasks = qur
+            var bills = query
                .Select(b => new BillViewModel
                {
                    id = b.id,
@@ -257,7 +257,7 @@ namespace PrileRex.Controllers
                    
            ;
 
-            return Json(DataSourceLoader.Load(tasks, loadOptions));
+            return Json(DataSourceLoader.Load(bills, loadOptions));
          
            
         }
