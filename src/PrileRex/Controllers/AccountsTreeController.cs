@@ -116,12 +116,12 @@ namespace PrileRex.Controllers
                 return redirect_forbid();
             }
 
-            var CR = new CompRequestViewModel
+            var comp_request = new CompRequestViewModel
             {
                 comp_id = comp_id,
                 table_id= table_id,
             };
-            return PartialView("_ItemsTree", CR);
+            return PartialView("_ItemsTree", comp_request);
         }
 
 

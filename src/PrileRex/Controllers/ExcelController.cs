@@ -195,8 +195,8 @@ namespace PrileRex.Controllers
 
                 // Counts every excel_log row left for this user after validation, so cnt is the
                 // size of the error grid the client can then request.
-                int c = int.Parse(f.excute_query("select count(*) from excel_log where user_id=" + user_.user_id.ToString()));
-                return Ok(new { master = "Import Excel is done", ret = ret, cnt = c,table_id = table_id, comp_id = comp_id });
+                int log_count = int.Parse(f.excute_query("select count(*) from excel_log where user_id=" + user_.user_id.ToString()));
+                return Ok(new { master = "Import Excel is done", ret = ret, cnt = log_count,table_id = table_id, comp_id = comp_id });
             }
             else
             {

@@ -158,8 +158,8 @@ namespace PrileRex.Controllers
 ) values({itemId},{unitId},abs({price}/(select u_val from unit_item where item_id={itemId} and unit_id={unitId})),date('{date}'),{currId})";
             // A non-positive count is reported as the text "Error" with status 200, not as an HTTP
             // error, so the client must check the body.
-            int cc = db.ExecuteTransaction(new[] { v1, v2 });
-            if (cc > 0)
+            int saved = db.ExecuteTransaction(new[] { v1, v2 });
+            if (saved > 0)
                 return Ok();
 
             return Ok("Error");
@@ -196,8 +196,8 @@ namespace PrileRex.Controllers
             string v1 = $"delete from item_price where item_id={itemId} and unit_id={unitId} and curr_id={currId}";
             string v2 = $@"insert into item_price(item_id,unit_id,sls_u_price,date_,curr_id
 ) values({itemId},{unitId},abs({price}/(select u_val from unit_item where item_id={itemId} and unit_id={unitId})),date('{date}'),{currId})";
-            int cc = db.ExecuteTransaction(new[] { v1, v2 });
-            if (cc > 0)
+            int saved = db.ExecuteTransaction(new[] { v1, v2 });
+            if (saved > 0)
                 return Ok();
 
             return Ok("Error");

@@ -148,8 +148,8 @@ where a.comp_id={comp_id} order by a.id desc
             if (!_permissionService.GetResult().CanView)
                 return redirect_forbid();
 
-            CompRequestViewModel cls = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
-            return PartialView("_ItemsGrid", cls);
+            CompRequestViewModel comp_request = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
+            return PartialView("_ItemsGrid", comp_request);
 
         }
 
@@ -612,8 +612,8 @@ where bill_transactions3.item_id={p_table}.{p_col})
             if (!_permissionService.GetResult().CanView)
                 return redirect_forbid();
 
-            CompRequestViewModel cls = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
-            return PartialView("_BranchesGrid", cls);
+            CompRequestViewModel comp_request = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
+            return PartialView("_BranchesGrid", comp_request);
 
         }
 

@@ -111,8 +111,8 @@ namespace PrileRex.Controllers
                         {
                             SessionHelper.SetSessionValue("qr_code", "0");
                         }
-                        Printer.ReceiptPrint R1 = new Printer.ReceiptPrint();
-                        R1.Print(printerName, p_tr_id, tr_type, user_.comp_id.ToString(), SessionHelper.GetSessionValue("qr_code"), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
+                        Printer.ReceiptPrint printer = new Printer.ReceiptPrint();
+                        printer.Print(printerName, p_tr_id, tr_type, user_.comp_id.ToString(), SessionHelper.GetSessionValue("qr_code"), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
                     }
                     return Json(new bg<int>(0));
                 }
@@ -128,13 +128,13 @@ namespace PrileRex.Controllers
             {
                 SessionHelper.SetSessionValue("qr_code", "0");
             }
-            fun pr_ = define_db();
+            fun db = define_db();
             json_bill bill_ = new json_bill();
 
             try
             {
-                System.Data.DataTable dt_ = pr_.get_bill_info2(p_tr_id);
-                System.Data.DataTable dt2_ = pr_.get_bill_info(p_tr_id);
+                System.Data.DataTable dt_ = db.get_bill_info2(p_tr_id);
+                System.Data.DataTable dt2_ = db.get_bill_info(p_tr_id);
                 if (dt_.Rows.Count > 0)
                 {
                     bill_.bill_no = dt2_.Rows[0]["f2"].ToString();
@@ -143,7 +143,7 @@ namespace PrileRex.Controllers
                     bill_.bill_time = dt_.Rows[0]["time_"].ToString();
                     bill_.bill_pro = (dt_.Rows[0]["f5"].ToString() == "1" ? "مرتجع#" : "") + dt_.Rows[0]["f7"].ToString() + "#" + dt2_.Rows[0]["f11"].ToString();
 
-                    System.Data.DataTable dt3_ = pr_.header_info(comp_id);
+                    System.Data.DataTable dt3_ = db.header_info(comp_id);
                     if (dt3_.Rows.Count > 0)
                     {
                         var logoBytes = dt3_.Rows[0]["logo"] as byte[];
@@ -181,7 +181,7 @@ namespace PrileRex.Controllers
                         bill_.d_amount = dt_.Rows[0]["d_amount"].ToString();
                         bill_.tax_amount = dt_.Rows[0]["tax_amount"].ToString();
                         bill_.total = dt_.Rows[0]["total"].ToString();
-                        bill_.remarks = pr_.get_thermal_remarks();
+                        bill_.remarks = db.get_thermal_remarks();
                     }
                     string json_data = JsonConvert.SerializeObject(bill_);
                     Random r1 = new Random();
@@ -189,9 +189,9 @@ namespace PrileRex.Controllers
                     string safe_user_id = (user_id ?? "").Replace("'", "''");
                     string safe_session_id = (SessionHelper.GetSessionId() ?? "").Replace("'", "''");
                     string safe_json = json_data.Replace("'", "''");
-                    pr_.excute_query_update_del($@"delete from thr_bills 
+                    db.excute_query_update_del($@"delete from thr_bills 
 where user_id='{safe_user_id}' and session_id='{safe_session_id}'");
-                    pr_.excute_query_update_del($@"insert into thr_bills(user_id,session_id,json_,file_name) 
+                    db.excute_query_update_del($@"insert into thr_bills(user_id,session_id,json_,file_name) 
 values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
                     return rv;
                 }
@@ -429,7 +429,7 @@ full outer JOIN
 
             barcodeImage.ScaleToFit(PageSize.A4.Width / (item_cnt) - padding, PageSize.A4.Height / (2 * (cells_cnt / item_cnt)) - padding * 2);
 
-            string in_val = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString()
+            string label_text = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString()
                  + "\n" + price.ToString() + " " +
                  dt.Rows[0]["curr_code"].ToString();
             string t_ = dt.Rows[0]["name"].ToString();
@@ -451,9 +451,9 @@ full outer JOIN
             barcodeImage.Alignment = Element.ALIGN_CENTER;
             cell1.AddElement(barcodeImage);
 
-            Phrase dd = new Phrase(in_val, font);
+            Phrase label_phrase = new Phrase(label_text, font);
             Chunk crunck_space = new Chunk();
-            Paragraph paragraph = new Paragraph(dd);
+            Paragraph paragraph = new Paragraph(label_phrase);
             paragraph.Alignment = Element.ALIGN_CENTER;
             cell1.AddElement(paragraph);
 
@@ -511,7 +511,7 @@ full outer JOIN
                 f.excute_query_update_del($"update items set barcode='{dt.Rows[0]["barcode2"]}' where id={dt.Rows[0]["id"]}");
             }
             decimal price = f.get_item_price(item_id.ToString(), "0", 1, false, "0", 1, dt.Rows[0]["unit_name"].ToString());
-            string in_val = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString() + "\n" + price.ToString() + " " + dt.Rows[0]["curr_code"].ToString();
+            string label_text = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString() + "\n" + price.ToString() + " " + dt.Rows[0]["curr_code"].ToString();
             string t_ = dt.Rows[0]["name"].ToString();
 
 
@@ -578,7 +578,7 @@ full outer JOIN
                         var font = new SKFont(typeface, 8f) { Subpixel = false, Edging = SKFontEdging.Alias }; // Default: equivalent to 8pt
 
                         // Split into 3 lines
-                        string[] lines = in_val.Split('\n');
+                        string[] lines = label_text.Split('\n');
 
                         // Compute vertical layout
                         float lineHeight = font.Size + 4;
@@ -629,9 +629,9 @@ full outer JOIN
                                 {
                                     SessionHelper.SetSessionValue("barcode", "0");
                                 }
-                                Printer.ReceiptPrint R1 = new Printer.ReceiptPrint();
+                                Printer.ReceiptPrint printer = new Printer.ReceiptPrint();
 
-                                R1.Print_barcode(printerName, SessionHelper.GetSessionValue("barcode").ToString(), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
+                                printer.Print_barcode(printerName, SessionHelper.GetSessionValue("barcode").ToString(), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
                             }
                             return Ok();
 
