@@ -126,7 +126,7 @@ namespace PrileRex.Controllers
                 return "Session expired or invalid.";
             }
 
-            var fun = define_db();
+            var db = define_db();
             string str_account_validat = ExternalService.get_sys_conf(_context, 14);
             if (str_account_validat == "1")
             {
@@ -134,7 +134,7 @@ namespace PrileRex.Controllers
                 decimal acc_bal = 0;
                 if (dto.tr_type == 6)
                 { // سند صرف
-                    acc_bal = fun.get_account_bal(dto.cash_id.ToString(),
+                    acc_bal = db.get_account_bal(dto.cash_id.ToString(),
                         user_.comp_id.ToString(),
                         dto.p_curr_id.ToString());
                 }
@@ -142,7 +142,7 @@ namespace PrileRex.Controllers
                 {
                     if (!ExternalService.check_account_cash(_context, dto.cus_id))
                         return res;
-                    acc_bal = fun.get_account_bal(dto.cus_id.ToString(),
+                    acc_bal = db.get_account_bal(dto.cus_id.ToString(),
                         user_.comp_id.ToString(),
                         dto.curr_id.ToString());
                 }
@@ -152,14 +152,14 @@ namespace PrileRex.Controllers
                 decimal amount_pending = 0;
                 if (dto.tr_type == 6)
                 { // سند صرف
-                    amount_pending = fun.get_doc_account_pending_doc_out(
+                    amount_pending = db.get_doc_account_pending_doc_out(
                         sessionId, user_.user_id.ToString(),
                     dto.p_id.ToString(),
                         user_.comp_id.ToString());
                 }
                 else
                 {
-                    amount_pending = fun.get_doc_account_pending_doc_out_daily(
+                    amount_pending = db.get_doc_account_pending_doc_out_daily(
                         sessionId, user_.user_id.ToString(),
                     dto.p_id.ToString(), user_.comp_id.ToString(), dto.cus_id.ToString());
                 }
@@ -172,7 +172,7 @@ namespace PrileRex.Controllers
                     amount_ = dto.db_amount ?? -dto.cr_amount ?? 0;
                 }
 
-                decimal curr_price_doc = fun.get_currency_price(dto.curr_id.ToString(),
+                decimal curr_price_doc = db.get_currency_price(dto.curr_id.ToString(),
                     dto.p_date);
                 if (dto.bill_id == -2)
                 { // سند قيد يومية
@@ -189,14 +189,14 @@ namespace PrileRex.Controllers
                 decimal amount_pending_tr_temp = 0;
                 if (dto.tr_type == 6)
                 { // سند صرف
-                    amount_pending_tr_temp = fun.get_doc_account_pending(
+                    amount_pending_tr_temp = db.get_doc_account_pending(
                         sessionId, user_.user_id.ToString(),
                         dto.p_id.ToString(),
                         user_.comp_id.ToString());
                 }
                 else
                 {
-                    amount_pending_tr_temp = fun.get_doc_account_pending_daily(
+                    amount_pending_tr_temp = db.get_doc_account_pending_daily(
                         sessionId, user_.user_id.ToString(),
                     dto.p_id.ToString(), user_.comp_id.ToString(), dto.cus_id.ToString());
                 }
