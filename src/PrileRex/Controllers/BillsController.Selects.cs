@@ -116,7 +116,7 @@ namespace PrileRex.Controllers
                       (c.acc_p_id.ToString().StartsWith(filter_)  || filter_.Length==0)
 
 
-                      select new z<int,string> { id = c.id, name = c.name };
+                      select new IdName<int,string> { id = c.id, name = c.name };
 
             return Json(DataSourceLoader.Load(src, loadOptions));
 
@@ -126,10 +126,10 @@ namespace PrileRex.Controllers
         {
             if (reset_sessions_info()) return Json("Not_Allowed");
 
-            IQueryable<z<int?, string>> src = from u  in _context.bills3s.AsNoTracking()
+            IQueryable<IdName<int?, string>> src = from u  in _context.bills3s.AsNoTracking()
                         
                         where u.tr_type == 41
-                                select new z<int?, string>(u.item_id,u.item.name)  ;
+                                select new IdName<int?, string>(u.item_id,u.item.name)  ;
             return DataSourceLoader.Load(src.Distinct(), loadOptions);
 
         
@@ -140,11 +140,11 @@ namespace PrileRex.Controllers
         {
             if (reset_sessions_info()) return redirect_login();
 
-            IQueryable<ar<int, string,int>> src = from u in _context.unit_items 
+            IQueryable<IdNameParent<int, string,int>> src = from u in _context.unit_items 
                                                   
                       where u.item_id == item_id
                       
-                      select new ar<int,string,int>(u.unit_id,u.unit.name,u.item_id);
+                      select new IdNameParent<int,string,int>(u.unit_id,u.unit.name,u.item_id);
                 
             return DataSourceLoader.Load(src, loadOptions);
 

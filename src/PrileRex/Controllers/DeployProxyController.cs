@@ -64,7 +64,7 @@ namespace PrileRex.Controllers
                 }
             });
 
-            return Ok(new ay<bool>(true));
+            return Ok(new DataAnswer<bool>(true));
         }
 
         [HttpGet("Status")]

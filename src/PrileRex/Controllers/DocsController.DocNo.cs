@@ -110,7 +110,7 @@ namespace PrileRex.Controllers
                         p_ref_no = ExternalService.get_doc_no_Docs(db,  user_info.comp_id, tr_type_, -3, cash_id_);
                     }
                 }
-                return Json(new ba<bool, string, int>(true, p_ref_no, cash_id_));
+                return Json(new ThreeValues<bool, string, int>(true, p_ref_no, cash_id_));
             }
             catch (Exception e)
             {

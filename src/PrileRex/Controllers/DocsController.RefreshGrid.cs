@@ -62,7 +62,7 @@ namespace PrileRex.Controllers
             {
                 doc_p_id = update_doc_total(request);
             }
-            return Json(new bb<int>(doc_p_id));
+            return Json(new OneValue<int>(doc_p_id));
         }
     }
 }

@@ -100,7 +100,7 @@ namespace PrileRex.Controllers
                 if (get_sys_conf("10") == "2")
                 {
                     int id = fill_bill_json(p_tr_id, tr_type, user_.comp_id.ToString(), user_.user_id.ToString());
-                    return Json(new bg<int>(id));
+                    return Json(new PrintRowId<int>(id));
                 }
                 else if (get_sys_conf("10") == "1")
                 {
@@ -114,10 +114,10 @@ namespace PrileRex.Controllers
                         Printer.ReceiptPrint printer = new Printer.ReceiptPrint();
                         printer.Print(printerName, p_tr_id, tr_type, user_.comp_id.ToString(), SessionHelper.GetSessionValue("qr_code"), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
                     }
-                    return Json(new bg<int>(0));
+                    return Json(new PrintRowId<int>(0));
                 }
 
-                return Json(new bg<int>(0));
+                return Json(new PrintRowId<int>(0));
             }
         }
         

@@ -46,7 +46,7 @@ namespace PrileRex.Services
             {
                 var data = _context.customers.AsNoTracking().AsQueryable()
                .Where(b => b.comp_id == user_.comp_id)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -60,7 +60,7 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "121", "122" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
@@ -74,7 +74,7 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "121" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
@@ -88,7 +88,7 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "122" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
@@ -102,7 +102,7 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "211" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
@@ -114,7 +114,7 @@ namespace PrileRex.Services
             {
                 var data = _context.cc_customers.AsQueryable()
               .Where(b =>b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
@@ -126,7 +126,7 @@ namespace PrileRex.Services
             {
                 var data = _context.items.AsNoTracking().AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.is_active == 1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -138,7 +138,7 @@ namespace PrileRex.Services
             {
                 var data = _context.item_types.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -150,7 +150,7 @@ namespace PrileRex.Services
             {
                 var data = _context.branches.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.is_active == 1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -162,7 +162,7 @@ namespace PrileRex.Services
             {
                 var data = _context.branches.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.is_active == 1&&b.param1!= "-2")
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -174,7 +174,7 @@ namespace PrileRex.Services
             {
                 var data = _context.bill_types.AsQueryable()
                .Where(b => b.id != 0)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -186,7 +186,7 @@ namespace PrileRex.Services
             {
                 var data = _context.tran_types.AsQueryable()
                .Where(b => b.id == 5 || b.id == 6)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -197,7 +197,7 @@ namespace PrileRex.Services
             else if (table_name == "pay_type")
             {
                 var data = _context.pay_types.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -209,7 +209,7 @@ namespace PrileRex.Services
             {
                 var data = _context.adj_types.AsQueryable()
                .Where(b => b.id != -1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -221,7 +221,7 @@ namespace PrileRex.Services
             {
                 var data = _context.adj_types.AsQueryable()
                .Where(b => b.id == -1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -232,7 +232,7 @@ namespace PrileRex.Services
             else if (table_name == "currency")
             {
                 var data = _context.currencies.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -244,7 +244,7 @@ namespace PrileRex.Services
             {
                 var data = _context.companies.AsQueryable()
                .Where(b => b.is_active == 1 && (b.id == user_.comp_id||user_.user_id==0))
-               .OrderBy(i => i.id).Select(i => new z<int, string>()
+               .OrderBy(i => i.id).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -255,7 +255,7 @@ namespace PrileRex.Services
             else if (table_name == "discount_type")
             {
                 var data = _context.discount_types.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -267,7 +267,7 @@ namespace PrileRex.Services
             {
                 var data = _context.taxes.AsQueryable()
                .Where(b=>b.is_active==1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -278,7 +278,7 @@ namespace PrileRex.Services
             else if (table_name == "units")
             {
                 var data = _context.units.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
@@ -290,7 +290,7 @@ namespace PrileRex.Services
             {
                 var data = _context.bills3s.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.tr_type == 41)
-               .OrderBy(i => i.bill_no2).Select(i => new z<int , int?>()
+               .OrderBy(i => i.bill_no2).Select(i => new IdName<int , int?>()
                {
                    id = i.id,
                    name = i.bill_no2
