@@ -1,2 +1,1 @@
 global using PrileRex.Models_web;
-global using PermissionResult = PrileRex.Services.PagePermissionResult;
