@@ -109,7 +109,7 @@ from items where comp_id={0} and is_active=1 order by name", comp_id));
             // -1, so the query returns no rows.
             var comp_id = PrileRex.Services.SessionHelper.GetSessionValue("comp_id") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("comp_id").ToString());
             var user_id = PrileRex.Services.SessionHelper.GetSessionValue("user_id") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("user_id").ToString());
-            var bill_no = long.TryParse(bill_id, out var parsed_bill_id) ? parsed_bill_id : -1;
+            var bill_id_num = long.TryParse(bill_id, out var parsed_bill_id) ? parsed_bill_id : -1;
             var dbf = mohaseb.ControlBase.define_db2();
             // Only bills owned by the current user and carrying a positive currency id are
             // returned.
@@ -117,7 +117,7 @@ from items where comp_id={0} and is_active=1 order by name", comp_id));
           ,a.curr_price price from bills a,currency b 
                          where a.id={0} and a.curr_id=b.id and a.curr_id>0
                     and user_id={1} 
-                         order by 1 desc", bill_no, user_id));
+                         order by 1 desc", bill_id_num, user_id));
 
 
             return dt;
@@ -226,7 +226,7 @@ and name!='{1}' order by name", comp_id, (fund_name ?? "").Replace("'", "''")));
             var comp_id = PrileRex.Services.SessionHelper.GetSessionValue("comp_id") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("comp_id").ToString());
             // Reads the bill id from the session key named by the session_tr_name parameter; a
             // missing value gives -1 and no rows.
-            var  server_date = PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name) == null ? -1 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name).ToString());
+            var  bill_id = PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name) == null ? -1 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue(session_tr_name).ToString());
             var  tr_type = PrileRex.Services.SessionHelper.GetSessionValue("tr_type") == null ? 0 : int.Parse(PrileRex.Services.SessionHelper.GetSessionValue("tr_type").ToString());
             var dbf = mohaseb.ControlBase.define_db2();
             // b_id and cus_name fall back to param2 when the bill has no matching customer.
@@ -242,7 +242,7 @@ c.name curr_name,a.bill_no2,a.bill_no2 p_ref_no,a.tr_type,a.is_back,a.bill_type,
 from bills a,currency c,companies d 
 where  a.comp_id=d.id
 and a.curr_id=c.id
-and d.id={0} and a.id={1} and a.tr_type={2}",comp_id,server_date,tr_type));
+and d.id={0} and a.id={1} and a.tr_type={2}",comp_id,bill_id,tr_type));
 
 
             return dt;

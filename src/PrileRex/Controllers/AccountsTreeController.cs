@@ -116,12 +116,12 @@ namespace PrileRex.Controllers
                 return redirect_forbid();
             }
 
-            var CR = new CompRequestViewModel
+            var comp_request = new CompRequestViewModel
             {
                 comp_id = comp_id,
                 table_id= table_id,
             };
-            return PartialView("_ItemsTree", CR);
+            return PartialView("_ItemsTree", comp_request);
         }
 
 
@@ -185,7 +185,7 @@ namespace PrileRex.Controllers
 
                     string q = string.Format("update cc_account_tree set name='{0}' where id={1} and admin<>1\r\n and comp_id={2}"
 
-                                                , SqlText(jObj["acc_name"]), (int)id, SqlNumber(jObj["comp_id"]));
+                                                , SqlText(jObj["acc_name"]), id, SqlNumber(jObj["comp_id"]));
 
                     db.ExecuteTransaction(new string[] { q }, ExternalService.get_user_info());
                    

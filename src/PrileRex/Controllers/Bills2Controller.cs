@@ -172,7 +172,7 @@ namespace PrileRex.Controllers
             }
 
 
-            var context_ = define_db();
+            var db = define_db();
             Dictionary<int, string> system_configs;
 
 
@@ -188,8 +188,7 @@ namespace PrileRex.Controllers
                    .Include(b => b.t_inv)
                    .Where(b => b.id == id && check_user(b.r_user_id ?? user_.user_id, user_.user_id) && b.comp_id == user_.comp_id)
                    .ToListAsync();
-                List<bills2> bills_ = bill;
-                var billViewModel = bills_
+                var billViewModel = bill
                     .AsEnumerable()
                      .Select(b => new BillViewModel
                      {
@@ -242,7 +241,7 @@ namespace PrileRex.Controllers
             }
 
 
-            await ExternalService.Update_Items_tempProcedureAsync(context_, id, tr_type);
+            await ExternalService.Update_Items_tempProcedureAsync(db, id, tr_type);
 
             system_configs = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
             ViewBag.sys_conf = system_configs;
@@ -253,9 +252,9 @@ namespace PrileRex.Controllers
             int b_tr_id = (int)ViewBag.bill_hdr.b_tr_id;
             int tr_type_ = (int)ViewBag.bill_hdr.tr_type;
             int br_id_ = (int)ViewBag.bill_hdr.br_id;
-            ExternalService.update_item_qty(context_, id_, b_tr_id, tr_type_, 0, br_id_, ViewBag.sys_conf[25], ExternalService.convert_date_format((DateOnly)ViewBag.bill_hdr.date_));
+            ExternalService.update_item_qty(db, id_, b_tr_id, tr_type_, 0, br_id_, ViewBag.sys_conf[25], ExternalService.convert_date_format((DateOnly)ViewBag.bill_hdr.date_));
 
-            context_.recreate_items_calc();
+            db.recreate_items_calc();
 
             return PartialView(ViewBag.bill_hdr as BillViewModel);
         }
@@ -271,7 +270,7 @@ namespace PrileRex.Controllers
             int.TryParse(SessionHelper.GetSessionValue("user_id"), out user_id_);
 
 
-            var context_ = define_db();
+            var db = define_db();
             var new_bill = new BillViewModel
             {
                 id = 0,
@@ -294,7 +293,7 @@ namespace PrileRex.Controllers
                 discount_id = 1,
 
                 paid_amount = 0.00M,
-                bill_no2 = int.Parse(ExternalService.get_doc_no_bills(context_, comp_id_, tr_type_, br_id_, 0)),
+                bill_no2 = int.Parse(ExternalService.get_doc_no_bills(db, comp_id_, tr_type_, br_id_, 0)),
                 cost2 = 0.00M,
                 b_tr_id = 0,
                 def_tax_id = ExternalService.get_def_tax_id(_context),
@@ -501,7 +500,7 @@ namespace PrileRex.Controllers
                 }
                 var items = JsonSerializer.Deserialize<List<Items_TempDto>>(BillTransactionsJson);
 
-                int round_ = (int)fun.get_web_conf2("round");
+                int round_ = fun.get_web_conf2("round");
                 var billTransactions = items
                      .Select(temp => new bill_transactions2
                      {
@@ -612,7 +611,7 @@ namespace PrileRex.Controllers
 
             f.recreate_items_calc();
 
-            int round_ = (int)fun.get_web_conf2("round");
+            int round_ = fun.get_web_conf2("round");
 
             string date_sql = date_?.Replace("'", "''");
             string br_name_sql = br_name?.Replace("'", "''");
@@ -734,16 +733,16 @@ and session_id='{1}' and round(qty,{2})<0 ", user_.user_id, SessionHelper.GetSes
             var f = define_db();
 
             f.recreate_items_calc();
-            string _qty2 = f.excute_query(string.Format(@"select max(date_)::text from bills2  where tr_type=7 and br_id= {0} and id between  ", (int)request.br_id)
+            string last_inv_date = f.excute_query(string.Format(@"select max(date_)::text from bills2  where tr_type=7 and br_id= {0} and id between  ", (int)request.br_id)
                 + " LEAST(" + (int)request.f_inv_no + " , "
                 + (int)request.t_inv_no + ")" + " and " + " GREATEST("
                  + (int)request.f_inv_no + " , "
                   + (int)request.t_inv_no + " ) ");
-            int round_ = (int)fun.get_web_conf2("round");
-            object[] _qty = {
+            int round_ = fun.get_web_conf2("round");
+            object[] inv_check_args = {
 
                 (int)request.br_id,
-                _qty2,
+                last_inv_date,
                 (int)request.f_inv_no,
                 (int)request.t_inv_no,
                 round_,
@@ -754,7 +753,7 @@ and session_id='{1}' and round(qty,{2})<0 ", user_.user_id, SessionHelper.GetSes
             f.recreate_items_calc();
 
 
-            f.create_inv_check_view(_qty[0].ToString(), _qty[2].ToString(), _qty[3].ToString(), _qty[1].ToString());
+            f.create_inv_check_view(inv_check_args[0].ToString(), inv_check_args[2].ToString(), inv_check_args[3].ToString(), inv_check_args[1].ToString());
 
             string query3 = string.Format(@"delete from items_temp where check_user(user_id,{0}) and session_id='{1}' ", user_.user_id, SessionHelper.GetSessionId());
 
@@ -774,7 +773,7 @@ select a.item_id,(select item_type_id from items where id=a.item_id) item_type_i
 ,( ROW_NUMBER () OVER (order by a._id)) r_num
 from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  ",
 
-  _qty[0], _qty[4], user_.user_id, SessionHelper.GetSessionId(), _qty[5]);
+  inv_check_args[0], inv_check_args[4], user_.user_id, SessionHelper.GetSessionId(), inv_check_args[5]);
 
 
 
@@ -787,7 +786,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
 
 
 
-            return Json(_qty2);
+            return Json(last_inv_date);
 
 
         }
@@ -817,7 +816,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
             }
             var user_ = ExternalService.get_user_info();
             var f = define_db();
-            int round_ = (int)fun.get_web_conf2("round");
+            int round_ = fun.get_web_conf2("round");
             string date_sql = date_?.Replace("'", "''");
             if (f.create_inv_check_view(br_id.ToString(), f_inv_no_.ToString(), t_inv_no_.ToString(), date_sql)==0)
             {
@@ -825,18 +824,18 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
  
 
             }
-            bool out__ = false;
+            bool adj_posted = false;
             if (inv_adj_bill(" <0 ",1, tr_id, f_inv_no_, t_inv_no_, br_id, date_, user_.comp_id)!=0)
             {
 
-                out__ = true;
+                adj_posted = true;
 
             }
 
             if (inv_adj_bill(" >0 ",2, tr_id, f_inv_no_, t_inv_no_, br_id, date_, user_.comp_id)!=0)
             {
 
-                out__ = true;
+                adj_posted = true;
 
             }
             
@@ -844,7 +843,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
 
             f.excute_query("update bills2 set tran_status=1 where tr_type=71 and id=" + tr_id);
             
-           if (out__==true)
+           if (adj_posted==true)
             { return Json(new{ redirectUrl= Url.Action("load", _permissionService.GetResult().CanView==true?"bills":"bills2", new { t=_permissionService.GetResult().CanView==true? 4:71})}); }
 
             return StatusCode(500, " 1-2*** فشلت العملية");
@@ -861,7 +860,7 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
             string date_sql = date_?.Replace("'", "''");
             string f_bill_no2_ = f.excute_query("select bill_no2 from bills2 where tr_type=7 and id=" + f_bill_no);
             string t_bill_no2_ = f.excute_query("select bill_no2 from bills2 where tr_type=7 and id=" + t_bill_no);
-            if (f.get_inv_check_cnt((string)cond, (string)br_id.ToString()) != 0)
+            if (f.get_inv_check_cnt(cond, br_id.ToString()) != 0)
             {
                 int _bill_id = f.get_bill_tr_id();
                 int calc_b_tr_id = f.get_bill_tr_id(4, 0, br_id.ToString());

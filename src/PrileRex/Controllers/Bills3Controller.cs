@@ -95,9 +95,7 @@ namespace PrileRex.Controllers
 
         public static bills3 get_design_info(dbcontext _context, bills3 b)
         {
-            DbSet<bills3> context_data = _context.bills3s;
-            bills3 tmp = context_data.Include(b => b.unit).Where(c => c.tr_type == 41 && c.id == b.order_id).FirstOrDefault();
-            return tmp;
+            return _context.bills3s.Include(b => b.unit).Where(c => c.tr_type == 41 && c.id == b.order_id).FirstOrDefault();
 
         }
 
@@ -149,8 +147,7 @@ namespace PrileRex.Controllers
             }
             if (tr_type == 42 && id > 0)
             {
-                var b_1 = await get_edit_model(f, id, tr_type);
-                var b_42 = b_1;
+                var b_42 = await get_edit_model(f, id, tr_type);
                 if (b_42.status == 0)
                 {
                     var user_ = ExternalService.get_user_info();
@@ -161,13 +158,11 @@ namespace PrileRex.Controllers
             await ExternalService.Update_Items_tempProcedureAsync(f, id, tr_type);
 
             // بيانات النموذج الأساسي
-            var systemValues = _context.sys_confs.ToDictionary(
+            ViewBag.sys_conf = _context.sys_confs.ToDictionary(
                 x => x.id,
                 x => x.value_
             );
-            ViewBag.sys_conf = systemValues;
-            var bill_ = await get_edit_model(f, id, tr_type);
-            var bill = bill_;
+            var bill = await get_edit_model(f, id, tr_type);
             if (id != 0 && bill.id == 0)
             {
                 return redirect_forbid();
@@ -187,7 +182,7 @@ namespace PrileRex.Controllers
             if (id != 0)
             {
                 var user_ = ExternalService.get_user_info();
-                var context_data = await _context.bills3s
+                var bills = await _context.bills3s
     .Include(b => b.tr_typeNavigation)
     .Include(b => b.curr)
     .Include(b => b.br)
@@ -196,7 +191,7 @@ namespace PrileRex.Controllers
     .Include(b => b.br_id3Navigation)
     .Include(b => b.customer3)
     .Where(b => b.id == id && PgFuncs.check_user(b.r_user_id ?? user_.user_id, user_.user_id) && b.comp_id == user_.comp_id).ToListAsync();
-                List<BillViewModel> bill_list = context_data.AsEnumerable().Select(b => new BillViewModel
+                List<BillViewModel> bill_list = bills.AsEnumerable().Select(b => new BillViewModel
                 {
                     id = b.id,
                     comp_id = b.comp_id,
@@ -249,7 +244,7 @@ namespace PrileRex.Controllers
                     qty_t = b.qty_t,
                     no_211 = b.no_211,
                     no_4 = b.no_4,
-                    factor_qty = b.tr_type == 41 ? 1 : ExternalService.get_bills3_42_factor_qty(f, (int)b.item_id.GetValueOrDefault(), (int)b.unit_id.GetValueOrDefault(), (int)b.order_id.GetValueOrDefault(), b.qty.GetValueOrDefault(1), (int)b.status.GetValueOrDefault()).factor_qty,
+                    factor_qty = b.tr_type == 41 ? 1 : ExternalService.get_bills3_42_factor_qty(f, b.item_id.GetValueOrDefault(), b.unit_id.GetValueOrDefault(), b.order_id.GetValueOrDefault(), b.qty.GetValueOrDefault(1), b.status.GetValueOrDefault()).factor_qty,
                     orders_cnt = tr_type == 41 ? _context.bills3s.Where(c => c.tr_type == 42 && c.order_id == b.id).Count() : 0
                 }).ToList();
                 // حفظ بيانات الفاتورة في ViewBag
@@ -267,21 +262,21 @@ namespace PrileRex.Controllers
                 int.TryParse(HttpContext.Request.Query["r"], out design_id); // design_id
                 if (design_id > 0)
                 {
-                    var item_type = ViewBag.bill_hdr as BillViewModel;
+                    var hdr = ViewBag.bill_hdr as BillViewModel;
                     var design_ = _context.bills3s.Where(c => c.tr_type == 41 && c.id == design_id && c.comp_id == int.Parse(SessionHelper.GetSessionValue("comp_id"))).FirstOrDefault();
-                    item_type.item_id = design_.item_id;
-                    item_type.unit_id = design_.unit_id;
-                    item_type.base_unit = design_.base_unit;
-                    item_type.qty = design_.qty;
-                    item_type.order_id = design_id;
-                    item_type.cost1 = design_.cost1;
-                    item_type.cost2 = design_.cost2;
-                    item_type.cost3 = design_.cost3;
-                    item_type.cost_t = design_.cost_t;
-                    item_type.br_id1 = design_.br_id1;
-                    item_type.br_id2 = design_.br_id2;
-                    item_type.br_id3 = design_.br_id3;
-                    ViewBag.bill_hdr = item_type;
+                    hdr.item_id = design_.item_id;
+                    hdr.unit_id = design_.unit_id;
+                    hdr.base_unit = design_.base_unit;
+                    hdr.qty = design_.qty;
+                    hdr.order_id = design_id;
+                    hdr.cost1 = design_.cost1;
+                    hdr.cost2 = design_.cost2;
+                    hdr.cost3 = design_.cost3;
+                    hdr.cost_t = design_.cost_t;
+                    hdr.br_id1 = design_.br_id1;
+                    hdr.br_id2 = design_.br_id2;
+                    hdr.br_id3 = design_.br_id3;
+                    ViewBag.bill_hdr = hdr;
                 }
             }
             return ViewBag.bill_hdr as BillViewModel;
@@ -292,7 +287,7 @@ namespace PrileRex.Controllers
 
         private BillViewModel get_empty_bill()
         {
-            int id = 1;
+            int base_u_val = 1;
 
             {
                 int tr_type_;
@@ -303,7 +298,7 @@ namespace PrileRex.Controllers
                 int.TryParse(SessionHelper.GetSessionValue("br_id"), out br_id);
                 int user_id;
                 int.TryParse(SessionHelper.GetSessionValue("user_id"), out user_id);
-                var context_data = define_db();
+                var db = define_db();
                 // إنشاء نموذج فارغ لفاتورة جديدة
                 var bill = new BillViewModel
                 {
@@ -324,13 +319,13 @@ namespace PrileRex.Controllers
                     is_back = 0,
                     discount_id=1,
                     paid_amount = (decimal)0,
-                    bill_no2 = int.Parse(ExternalService.get_doc_no_bills(context_data, comp_id, tr_type_, br_id, 0)),
+                    bill_no2 = int.Parse(ExternalService.get_doc_no_bills(db, comp_id, tr_type_, br_id, 0)),
                     b_tr_id = 0,
                     def_tax_id = ExternalService.get_def_tax_id(_context),
                     adj_id = 0,
                     remarks = "",
                     tran_status = 0,
-                    u_val = id,
+                    u_val = base_u_val,
                     cost1=(decimal)0,
                     cost2=(decimal)0,
                     cost3=(decimal)0,
@@ -350,7 +345,7 @@ namespace PrileRex.Controllers
                     factor_qty=(decimal)0,
                     orders_cnt =0
                 };
-                return (BillViewModel)bill;
+                return bill;
             }
         }
 
@@ -361,11 +356,9 @@ namespace PrileRex.Controllers
         [HttpPost("Bills3/Delete")]
         public async Task<IActionResult> Delete([FromBody] int id)
         {
-            var context_data = await _context.bills3s.FindAsync(id);
-            var bill = context_data;
+            var bill = await _context.bills3s.FindAsync(id);
 
-            var context_data_2 = await _context.bill_transactions3s.Where(c => c.bill_id == id).ToListAsync();
-            var billTransactions = context_data_2;
+            var billTransactions = await _context.bill_transactions3s.Where(c => c.bill_id == id).ToListAsync();
 
             if (bill == null || billTransactions == null)
             {
@@ -546,9 +539,8 @@ namespace PrileRex.Controllers
                 }
                 else // تحديث فاتورة موجودة
                 {
-                    var context_data_3 = await _context.bills3s.Include(b => b.bill_transactions3s)
+                    var existingBill = await _context.bills3s.Include(b => b.bill_transactions3s)
                         .FirstOrDefaultAsync(b => b.id == model.id);
-                    var existingBill = context_data_3;
 
                     if (existingBill == null)
                         return NotFound();
@@ -604,9 +596,7 @@ namespace PrileRex.Controllers
             var f = define_db();
             var user_ = ExternalService.get_user_info();
             f.update_cost_order(request.bill_no2_.ToString(), f.get_br_id_param1("-1", user_.comp_id.ToString()), request.tr_type_);
-            object result;
-            result = ExternalService.get_bills3_42_factor_qty(f, request.item_id_, request.unit_id_, request.bill_no2_, request.qty_, request.status_);
-            return Json(result);
+            return Json(ExternalService.get_bills3_42_factor_qty(f, request.item_id_, request.unit_id_, request.bill_no2_, request.qty_, request.status_));
 
         }
 
@@ -817,8 +807,7 @@ namespace PrileRex.Controllers
         private DataTable get_item_order_balance(DB.fun f, int tr_id_, string br_id_, string comp_id_)
         {
             var query = ExternalService.get_item_order_balance_query(tr_id_.ToString(), br_id_, comp_id_);
-            var item_order_balance = f.Get_Data(query);
-            return item_order_balance;
+            return f.Get_Data(query);
 
         }
 

@@ -57,7 +57,7 @@ namespace PrileRex.Controllers
             // after it and only for this tr_type.
             ExternalService.update_tr_type_permission(_permissionService, tr_type, true);
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
             // A direct browser request is sent to the Home shell, which loads /docs/load with the
@@ -91,7 +91,7 @@ namespace PrileRex.Controllers
 
             ExternalService.update_tr_type_permission(_permissionService, int.Parse(t.Replace("-", "")) * sign, true);
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
             return PartialView("Index");
@@ -110,7 +110,7 @@ namespace PrileRex.Controllers
 
             ExternalService.update_tr_type_permission(_permissionService, int.Parse(tr_type_cleaned, provider_En()), true);
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
 
@@ -261,18 +261,18 @@ ORDER BY
                 return BadRequest(new { e = $"{HttpContext.Request.Query["t"]}:{tr_type}:{id}" });
         }
 
-            if (((PermissionResult)_permissionService.GetResult()).CanView == false)
+            if (_permissionService.GetResult().CanView == false)
                 return redirect_forbid();
 
 
-            var cc = define_db();
+            var db = define_db();
             int bill_id_ = tr_type == -2 ? -2 : -3;
             var user_info = ExternalService.get_user_info();
 
 
             // The temp header table is filled for this id before it is read below, so this call
             // must come first.
-            await PrileRex.Services.ExternalService.Update_tr_p_tempProcedureAsync(cc, id, bill_id_, tr_type);
+            await PrileRex.Services.ExternalService.Update_tr_p_tempProcedureAsync(db, id, bill_id_, tr_type);
 
             if (id != 0)
             {
@@ -324,13 +324,11 @@ ORDER BY
         {
             // ToDictionary throws on a duplicate id, so the ids in sys_confs and currencies must
             // be unique.
-            var dataDictionary = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
-            ViewBag.sys_conf = dataDictionary;
+            ViewBag.sys_conf = _context.sys_confs.ToDictionary(x => x.id, x => x.value_);
         }
         private void update_curr_list()
         {
-            var dataDictionary = _context.currencies.ToDictionary(x => x.id, x => x.name);
-            ViewBag.curr_list = dataDictionary;
+            ViewBag.curr_list = _context.currencies.ToDictionary(x => x.id, x => x.name);
         }
 
     }

@@ -1,5 +1,6 @@
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_db.Enums;
 using PrileRex.Services;
 using DevExtreme.AspNet.Data;
 using DevExtreme.AspNet.Mvc;
@@ -74,7 +75,7 @@ namespace PrileRex.Controllers
                 return redirect_login();
             // This grid shell checks a different permission code than the data endpoints, which
             // use 10.
-            ExternalService.VerifyPermission(_permissionService, 0, 9);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
             if (!_permissionService.GetResult().CanView)
                 return redirect_forbid();
             CompRequestViewModel filterdata = new CompRequestViewModel();
@@ -105,9 +106,9 @@ namespace PrileRex.Controllers
 		and a.is_active=1 and a.comp_id={comp_id}
          order by d.date_ desc,row_number() over() desc";
 
-            IQueryable<itemPriceViewModel> tracks = _context.Set<itemPriceViewModel>().FromSqlRaw(sql);
+            IQueryable<itemPriceViewModel> prices = _context.Set<itemPriceViewModel>().FromSqlRaw(sql);
 
-            return Json(DataSourceLoader.Load(tracks, loadOptions));
+            return Json(DataSourceLoader.Load(prices, loadOptions));
         }
 
         [HttpGet]
@@ -157,8 +158,8 @@ namespace PrileRex.Controllers
 ) values({itemId},{unitId},abs({price}/(select u_val from unit_item where item_id={itemId} and unit_id={unitId})),date('{date}'),{currId})";
             // A non-positive count is reported as the text "Error" with status 200, not as an HTTP
             // error, so the client must check the body.
-            int cc = db.ExecuteTransaction(new[] { v1, v2 });
-            if (cc > 0)
+            int saved = db.ExecuteTransaction(new[] { v1, v2 });
+            if (saved > 0)
                 return Ok();
 
             return Ok("Error");
@@ -195,8 +196,8 @@ namespace PrileRex.Controllers
             string v1 = $"delete from item_price where item_id={itemId} and unit_id={unitId} and curr_id={currId}";
             string v2 = $@"insert into item_price(item_id,unit_id,sls_u_price,date_,curr_id
 ) values({itemId},{unitId},abs({price}/(select u_val from unit_item where item_id={itemId} and unit_id={unitId})),date('{date}'),{currId})";
-            int cc = db.ExecuteTransaction(new[] { v1, v2 });
-            if (cc > 0)
+            int saved = db.ExecuteTransaction(new[] { v1, v2 });
+            if (saved > 0)
                 return Ok();
 
             return Ok("Error");

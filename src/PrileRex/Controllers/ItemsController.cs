@@ -148,8 +148,8 @@ where a.comp_id={comp_id} order by a.id desc
             if (!_permissionService.GetResult().CanView)
                 return redirect_forbid();
 
-            CompRequestViewModel cls = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
-            return PartialView("_ItemsGrid", cls);
+            CompRequestViewModel comp_request = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
+            return PartialView("_ItemsGrid", comp_request);
 
         }
 
@@ -282,7 +282,7 @@ where a.comp_id={comp_id} order by a.id desc
 
         public string get_cascade_item_query(string p_table, string p_col)
         {
-            string query = $@"
+            return $@"
 and not exists(select * from bill_transactions 
 where bill_transactions.item_id={p_table}.{p_col})
 and not exists(select * from bill_transactions2 
@@ -290,7 +290,6 @@ where bill_transactions2.item_id={p_table}.{p_col})
 and not exists(select * from bill_transactions3 
 where bill_transactions3.item_id={p_table}.{p_col})
 ";
-            return query;
         }
 
         [HttpDelete]
@@ -360,7 +359,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
             if (reset_sessions_info())
                 return redirect_login();
 
-            var unitItems = _context.item_types
+            var itemTypes = _context.item_types
                 .Where(c => c.comp_id == comp_id)
                 .Select(c => new
                 {
@@ -368,7 +367,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
                     name = c.name
                 });
 
-            return Json(DataSourceLoader.Load(unitItems, loadOptions));
+            return Json(DataSourceLoader.Load(itemTypes, loadOptions));
         }
         [HttpGet]
         public object LoadItemsByComp(DataSourceLoadOptions loadOptions, int comp_id)
@@ -376,7 +375,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
             if (reset_sessions_info())
                 return redirect_login();
 
-            var unitItems = _context.items
+            var items = _context.items
                 .Where(c => c.comp_id == comp_id)
                 .Select(c => new
                 {
@@ -384,7 +383,7 @@ where bill_transactions3.item_id={p_table}.{p_col})
                     name = c.name
                 });
 
-            return Json(DataSourceLoader.Load(unitItems, loadOptions));
+            return Json(DataSourceLoader.Load(items, loadOptions));
         }
 
 
@@ -613,8 +612,8 @@ where bill_transactions3.item_id={p_table}.{p_col})
             if (!_permissionService.GetResult().CanView)
                 return redirect_forbid();
 
-            CompRequestViewModel cls = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
-            return PartialView("_BranchesGrid", cls);
+            CompRequestViewModel comp_request = new CompRequestViewModel() { comp_id = comp_id, table_id = 1 };
+            return PartialView("_BranchesGrid", comp_request);
 
         }
 

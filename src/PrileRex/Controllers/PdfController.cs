@@ -7,6 +7,7 @@ using Microsoft.Extensions.Caching.Memory;
 using mohaseb;
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_db.Enums;
 using PrileRex.Services;
 using Newtonsoft.Json;
 using SkiaSharp;
@@ -99,7 +100,7 @@ namespace PrileRex.Controllers
                 if (get_sys_conf("10") == "2")
                 {
                     int id = fill_bill_json(p_tr_id, tr_type, user_.comp_id.ToString(), user_.user_id.ToString());
-                    return Json(new bg<int>(id));
+                    return Json(new PrintRowId<int>(id));
                 }
                 else if (get_sys_conf("10") == "1")
                 {
@@ -110,13 +111,13 @@ namespace PrileRex.Controllers
                         {
                             SessionHelper.SetSessionValue("qr_code", "0");
                         }
-                        Printer.ReceiptPrint R1 = new Printer.ReceiptPrint();
-                        R1.Print(printerName, p_tr_id, tr_type, user_.comp_id.ToString(), SessionHelper.GetSessionValue("qr_code"), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
+                        Printer.ReceiptPrint printer = new Printer.ReceiptPrint();
+                        printer.Print(printerName, p_tr_id, tr_type, user_.comp_id.ToString(), SessionHelper.GetSessionValue("qr_code"), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
                     }
-                    return Json(new bg<int>(0));
+                    return Json(new PrintRowId<int>(0));
                 }
 
-                return Json(new bg<int>(0));
+                return Json(new PrintRowId<int>(0));
             }
         }
         
@@ -127,13 +128,13 @@ namespace PrileRex.Controllers
             {
                 SessionHelper.SetSessionValue("qr_code", "0");
             }
-            fun pr_ = define_db();
+            fun db = define_db();
             json_bill bill_ = new json_bill();
 
             try
             {
-                System.Data.DataTable dt_ = pr_.get_bill_info2(p_tr_id);
-                System.Data.DataTable dt2_ = pr_.get_bill_info(p_tr_id);
+                System.Data.DataTable dt_ = db.get_bill_info2(p_tr_id);
+                System.Data.DataTable dt2_ = db.get_bill_info(p_tr_id);
                 if (dt_.Rows.Count > 0)
                 {
                     bill_.bill_no = dt2_.Rows[0]["f2"].ToString();
@@ -142,7 +143,7 @@ namespace PrileRex.Controllers
                     bill_.bill_time = dt_.Rows[0]["time_"].ToString();
                     bill_.bill_pro = (dt_.Rows[0]["f5"].ToString() == "1" ? "مرتجع#" : "") + dt_.Rows[0]["f7"].ToString() + "#" + dt2_.Rows[0]["f11"].ToString();
 
-                    System.Data.DataTable dt3_ = pr_.header_info(comp_id);
+                    System.Data.DataTable dt3_ = db.header_info(comp_id);
                     if (dt3_.Rows.Count > 0)
                     {
                         var logoBytes = dt3_.Rows[0]["logo"] as byte[];
@@ -180,7 +181,7 @@ namespace PrileRex.Controllers
                         bill_.d_amount = dt_.Rows[0]["d_amount"].ToString();
                         bill_.tax_amount = dt_.Rows[0]["tax_amount"].ToString();
                         bill_.total = dt_.Rows[0]["total"].ToString();
-                        bill_.remarks = pr_.get_thermal_remarks();
+                        bill_.remarks = db.get_thermal_remarks();
                     }
                     string json_data = JsonConvert.SerializeObject(bill_);
                     Random r1 = new Random();
@@ -188,9 +189,9 @@ namespace PrileRex.Controllers
                     string safe_user_id = (user_id ?? "").Replace("'", "''");
                     string safe_session_id = (SessionHelper.GetSessionId() ?? "").Replace("'", "''");
                     string safe_json = json_data.Replace("'", "''");
-                    pr_.excute_query_update_del($@"delete from thr_bills 
+                    db.excute_query_update_del($@"delete from thr_bills 
 where user_id='{safe_user_id}' and session_id='{safe_session_id}'");
-                    pr_.excute_query_update_del($@"insert into thr_bills(user_id,session_id,json_,file_name) 
+                    db.excute_query_update_del($@"insert into thr_bills(user_id,session_id,json_,file_name) 
 values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
                     return rv;
                 }
@@ -253,9 +254,9 @@ values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
             UserInfoDto user_ = ExternalService.get_user_info();
 
             fun f = define_db();
-            string cus_table_nmae= report_id == 2 ?  "cc_customers":"customers";
+            string cus_table_name= report_id == 2 ?  "cc_customers":"customers";
             string safe_cus_id = (cus_details_id ?? "").Replace("'", "''");
-            string cust_name = f.excute_query($"select name from {cus_table_nmae} where comp_id={user_.comp_id} and id='{safe_cus_id}'");
+            string cust_name = f.excute_query($"select name from {cus_table_name} where comp_id={user_.comp_id} and id='{safe_cus_id}'");
             byte[] pdfData = new Print_pdf(get_conn_string()).GenerateAccount(cus_details_id, user_.comp_id.ToString(), cust_name,  f_date,  t_date, (curr_id == "-1" || curr_id == "NaN" ? "" : curr_id), report_id == 2);
             if (pdfData == null || pdfData.Length == 0)
             {
@@ -287,7 +288,7 @@ values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
             fun f = define_db();
 
            string sql_select = ReportsController.get_sql_select("1", f_date, t_date);
-            string sql_selct2= ReportsController.get_sql_select("2",f_date,t_date);
+            string sql_select2= ReportsController.get_sql_select("2",f_date,t_date);
 
             string s1 = $@"WITH first_query AS (
    select *,ROW_NUMBER() OVER () AS rn from(
@@ -296,7 +297,7 @@ values('{safe_user_id}','{safe_session_id}','{safe_json}',{rv}) ");
 ),
 second_query AS (
      select *,ROW_NUMBER() OVER () AS rn from(
-	{sql_selct2}
+	{sql_select2}
 	   ) a 
 )
 SELECT 
@@ -315,7 +316,7 @@ WITH first_query AS (
 ),
 second_query AS (
      select *,ROW_NUMBER() OVER () AS rn from(
-	{sql_selct2}
+	{sql_select2}
 	   ) a where f3=1
 )
 SELECT 
@@ -367,7 +368,7 @@ full outer JOIN
             }
 
 
-            ExternalService.VerifyPermission(_permissionService, 0, 9);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
             if (!_permissionService.GetResult().CanView)
             {
                 return redirect_login();
@@ -428,7 +429,7 @@ full outer JOIN
 
             barcodeImage.ScaleToFit(PageSize.A4.Width / (item_cnt) - padding, PageSize.A4.Height / (2 * (cells_cnt / item_cnt)) - padding * 2);
 
-            string in_val = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString()
+            string label_text = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString()
                  + "\n" + price.ToString() + " " +
                  dt.Rows[0]["curr_code"].ToString();
             string t_ = dt.Rows[0]["name"].ToString();
@@ -450,9 +451,9 @@ full outer JOIN
             barcodeImage.Alignment = Element.ALIGN_CENTER;
             cell1.AddElement(barcodeImage);
 
-            Phrase dd = new Phrase(in_val, font);
+            Phrase label_phrase = new Phrase(label_text, font);
             Chunk crunck_space = new Chunk();
-            Paragraph paragraph = new Paragraph(dd);
+            Paragraph paragraph = new Paragraph(label_phrase);
             paragraph.Alignment = Element.ALIGN_CENTER;
             cell1.AddElement(paragraph);
 
@@ -482,7 +483,7 @@ full outer JOIN
             }
 
 
-            ExternalService.VerifyPermission(_permissionService, 0, 9);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Items);
             if (!_permissionService.GetResult().CanView)
             {
                 return redirect_login();
@@ -510,7 +511,7 @@ full outer JOIN
                 f.excute_query_update_del($"update items set barcode='{dt.Rows[0]["barcode2"]}' where id={dt.Rows[0]["id"]}");
             }
             decimal price = f.get_item_price(item_id.ToString(), "0", 1, false, "0", 1, dt.Rows[0]["unit_name"].ToString());
-            string in_val = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString() + "\n" + price.ToString() + " " + dt.Rows[0]["curr_code"].ToString();
+            string label_text = dt.Rows[0]["barcode"].ToString() + "\n" + dt.Rows[0]["name"].ToString() + "\n" + price.ToString() + " " + dt.Rows[0]["curr_code"].ToString();
             string t_ = dt.Rows[0]["name"].ToString();
 
 
@@ -577,7 +578,7 @@ full outer JOIN
                         var font = new SKFont(typeface, 8f) { Subpixel = false, Edging = SKFontEdging.Alias }; // Default: equivalent to 8pt
 
                         // Split into 3 lines
-                        string[] lines = in_val.Split('\n');
+                        string[] lines = label_text.Split('\n');
 
                         // Compute vertical layout
                         float lineHeight = font.Size + 4;
@@ -628,9 +629,9 @@ full outer JOIN
                                 {
                                     SessionHelper.SetSessionValue("barcode", "0");
                                 }
-                                Printer.ReceiptPrint R1 = new Printer.ReceiptPrint();
+                                Printer.ReceiptPrint printer = new Printer.ReceiptPrint();
 
-                                R1.Print_barcode(printerName, SessionHelper.GetSessionValue("barcode").ToString(), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
+                                printer.Print_barcode(printerName, SessionHelper.GetSessionValue("barcode").ToString(), Path.Combine(_env.ContentRootPath, @"UploadFiles\"));
                             }
                             return Ok();
 

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using PrileRex.Controllers;
 using PrileRex.Models;
 using PrileRex.Models_db;
+using PrileRex.Models_db.Enums;
 using PrileRex.Services;
 using System;
 using System.Collections.Generic;
@@ -49,8 +50,8 @@ namespace PrileRex.Controllers
             if (!_permissionService.GetResult().CanAdd) return 
                 redirect_forbid();
 
-            bool res = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
-            if (res)
+            bool isAjax = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
+            if (isAjax)
             { return PartialView("Index"); }
             else
             {
@@ -457,7 +458,7 @@ namespace PrileRex.Controllers
                 return redirect_login();
             }
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanView) return 
                 redirect_forbid();
 
@@ -473,7 +474,7 @@ namespace PrileRex.Controllers
                 return Json("Not_Allowed");
             }
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanAdd) return 
                 Json("Not_Allowed");
 
@@ -679,7 +680,7 @@ namespace PrileRex.Controllers
             }
             JObject? dict = JObject.Parse(values);
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanEdit) return 
                 redirect_forbid();
 
@@ -762,7 +763,7 @@ namespace PrileRex.Controllers
                 return redirect_login();
             }
             // check permissions
-            ExternalService.VerifyPermission(_permissionService, 0, 35);
+            ExternalService.VerifyPermission(_permissionService, (int)Enums.ModuleTypes.Basic_Data, (int)Enums.CodeTypes.Branches);
             if (!_permissionService.GetResult().CanAdd) return 
                 redirect_forbid();
 
@@ -890,8 +891,8 @@ namespace PrileRex.Controllers
             if (!_permissionService.GetResult().CanAdd) return 
                 redirect_forbid();
 
-            bool res = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
-            if (res)
+            bool isAjax = Request.Headers["X-Requested-With"] == "XMLHttpRequest";
+            if (isAjax)
             {
                 var viewModel = update_cnf_params();
                 return PartialView("settings", viewModel);
@@ -1001,10 +1002,10 @@ namespace PrileRex.Controllers
             foreach (var setting in updatedSettings)
             {
                 // `Key` is the primary key of the sys_conf table
-                var ss = _context.sys_confs.FirstOrDefault(x => x.id == setting.Key);
-                if (ss != null)
+                var conf = _context.sys_confs.FirstOrDefault(x => x.id == setting.Key);
+                if (conf != null)
                 {
-                    ss.value_ = setting.Value;
+                    conf.value_ = setting.Value;
                 }
             }
 

@@ -46,14 +46,13 @@ namespace PrileRex.Services
             {
                 var data = _context.customers.AsNoTracking().AsQueryable()
                .Where(b => b.comp_id == user_.comp_id)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_cash")
             {
@@ -61,14 +60,13 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "121", "122" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_cash_only")
             {
@@ -76,14 +74,13 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "121" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_bank_only")
             {
@@ -91,14 +88,13 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "122" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "customers_fund")
             {
@@ -106,218 +102,201 @@ namespace PrileRex.Services
               .Where(b =>
               new string[] { "211" }.Contains(b.acc_p_id.ToString().Substring(0, 3))
               && b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "cc_customers")
             {
                 var data = _context.cc_customers.AsQueryable()
               .Where(b =>b.comp_id == user_.comp_id)
-              .OrderBy(i => i.name).Select(i => new z<int, string>()
+              .OrderBy(i => i.name).Select(i => new IdName<int, string>()
               {
                   id = i.id,
                   name = i.name
               });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "items")
             {
                 var data = _context.items.AsNoTracking().AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.is_active == 1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "item_type")
             {
                 var data = _context.item_types.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "branches")
             {
                 var data = _context.branches.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.is_active == 1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "branches_order")
             {
                 var data = _context.branches.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.is_active == 1&&b.param1!= "-2")
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "bill_type")
             {
                 var data = _context.bill_types.AsQueryable()
                .Where(b => b.id != 0)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "doc_type")
             {
                 var data = _context.tran_types.AsQueryable()
                .Where(b => b.id == 5 || b.id == 6)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "pay_type")
             {
                 var data = _context.pay_types.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "adj_type")
             {
                 var data = _context.adj_types.AsQueryable()
                .Where(b => b.id != -1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "adj_type_manu")
             {
                 var data = _context.adj_types.AsQueryable()
                .Where(b => b.id == -1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "currency")
             {
                 var data = _context.currencies.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "companies")
             {
                 var data = _context.companies.AsQueryable()
                .Where(b => b.is_active == 1 && (b.id == user_.comp_id||user_.user_id==0))
-               .OrderBy(i => i.id).Select(i => new z<int, string>()
+               .OrderBy(i => i.id).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "discount_type")
             {
                 var data = _context.discount_types.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "tax")
             {
                 var data = _context.taxes.AsQueryable()
                .Where(b=>b.is_active==1)
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "units")
             {
                 var data = _context.units.AsQueryable()
-               .OrderBy(i => i.name).Select(i => new z<int, string>()
+               .OrderBy(i => i.name).Select(i => new IdName<int, string>()
                {
                    id = i.id,
                    name = i.name
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else if (table_name == "bills3")
             {
                 var data = _context.bills3s.AsQueryable()
                .Where(b => b.comp_id == user_.comp_id && b.tr_type == 41)
-               .OrderBy(i => i.bill_no2).Select(i => new z<int , int?>()
+               .OrderBy(i => i.bill_no2).Select(i => new IdName<int , int?>()
                {
                    id = i.id,
                    name = i.bill_no2
                });
 
-                var grid = loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
-                return grid;
+                return loadOptions != null ? DataSourceLoader.Load(data, loadOptions) : (object)data;
             }
             else
             {
@@ -328,18 +307,17 @@ namespace PrileRex.Services
 
         public static tran_type get_tr_type(dbcontext _context, int tr_type)
         {
-            var tran_ = _context.tran_types.Where(b => b.id == tr_type).FirstOrDefault();
-            return tran_;
+            return _context.tran_types.Where(b => b.id == tr_type).FirstOrDefault();
         }
         public static int get_z_unit_id(dbcontext _context, int? br_id)
         {
             try
             {
-                bool cu = _context.z_units.Any(x => x.br_id == br_id&& x.is_active==1) ;
-                if (cu)
+                bool has_unit = _context.z_units.Any(x => x.br_id == br_id&& x.is_active==1) ;
+                if (has_unit)
                 {
-                    var cu_ = _context.z_units.Where(x => x.br_id == br_id && x.is_active == 1).First();
-                    return cu_.id;
+                    var unit = _context.z_units.Where(x => x.br_id == br_id && x.is_active == 1).First();
+                    return unit.id;
                 }
             }
             catch (Exception ex)
@@ -386,8 +364,7 @@ namespace PrileRex.Services
 
         public static tran_type get_tr_type(dbcontext _context, string tr_type)
         {
-            var tran_ = _context.tran_types.Where(b => b.id.ToString() == tr_type).FirstOrDefault();
-            return tran_;
+            return _context.tran_types.Where(b => b.id.ToString() == tr_type).FirstOrDefault();
         }
 
        
@@ -417,15 +394,13 @@ namespace PrileRex.Services
             }
             DateTime selectedDate1;
             DateTime.TryParse(obj, out selectedDate1);
-            DateOnly dateOnly = DateOnly.FromDateTime(selectedDate1);
-            return dateOnly;
+            return DateOnly.FromDateTime(selectedDate1);
 
         }
 
         public static string convert_date_format(DateOnly date_)
         {
-            string result = $"{date_.Year:D4}-{date_.Month:D2}-{date_.Day:D2}"; ;
-            return result;
+            return $"{date_.Year:D4}-{date_.Month:D2}-{date_.Day:D2}";
         }
         public static string date_query(string col_name, string f_date, string t_date)
         {
@@ -1049,8 +1024,7 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
         public static bool IsNumeric(object value_)
         {
             var type = InferType(value_);
-            var isNumeric = type == typeof(sbyte) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort) || type == typeof(int) || type == typeof(uint) || type == typeof(long) || type == typeof(ulong) || type == typeof(float) || type == typeof(double) || type == typeof(decimal);
-            return isNumeric;
+            return type == typeof(sbyte) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort) || type == typeof(int) || type == typeof(uint) || type == typeof(long) || type == typeof(ulong) || type == typeof(float) || type == typeof(double) || type == typeof(decimal);
         }
         private static Type InferType(object value)
         {
@@ -1189,11 +1163,11 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             }
             else if (new[] { 211, 31 }.Contains(b.tr_type ?? 0))
             {
-                string qty_cnt = f.excute_query($"select bill_no2 from bills3 where id={b.order_id} and tr_type=42");
+                string order_no = f.excute_query($"select bill_no2 from bills3 where id={b.order_id} and tr_type=42");
                
 
-                var t1 = f.excute_query(q_);
-                string result = t1 + " [أمر إنتاج # " + qty_cnt + "]";
+                var tr_name = f.excute_query(q_);
+                string result = tr_name + " [أمر إنتاج # " + order_no + "]";
                 return result;
             }
             else if (new[] { 4 }.Contains(b.tr_type ?? 0))
@@ -1222,12 +1196,12 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             using (var conn = new NpgsqlConnection(f.conn_string))
             {
                 await conn.OpenAsync();
-                var ss_ = get_user_info();
+                var user_ = get_user_info();
                 using (var cmd = new NpgsqlCommand("CALL update_items_temp(@user_id, @comp_id, @bill_id,@tr_type,@session_id)", conn))
                 {
                  
-                    cmd.Parameters.AddWithValue("user_id", ss_.user_id);
-                    cmd.Parameters.AddWithValue("comp_id", ss_.comp_id);
+                    cmd.Parameters.AddWithValue("user_id", user_.user_id);
+                    cmd.Parameters.AddWithValue("comp_id", user_.comp_id);
                     cmd.Parameters.AddWithValue("tr_type", tr_type);
                     cmd.Parameters.AddWithValue("bill_id",bill_id);
                     cmd.Parameters.AddWithValue("session_id", SessionHelper.GetSessionId());
@@ -1240,12 +1214,12 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             using (var conn = new NpgsqlConnection(f.conn_string))
             {
                 await conn.OpenAsync();
-                var ss_ = get_user_info();
+                var user_ = get_user_info();
                 using (var cmd = new NpgsqlCommand("CALL update_tr_p_temps(@user_id, @comp_id, @bill_id,@p_id,@tr_type,@session_id)", conn))
                 {
 
-                    cmd.Parameters.AddWithValue("user_id", ss_.user_id);
-                    cmd.Parameters.AddWithValue("comp_id", ss_.comp_id);
+                    cmd.Parameters.AddWithValue("user_id", user_.user_id);
+                    cmd.Parameters.AddWithValue("comp_id", user_.comp_id);
                     cmd.Parameters.AddWithValue("tr_type", tr_type);
                     cmd.Parameters.AddWithValue("bill_id", bill_id);
                     cmd.Parameters.AddWithValue("p_id", p_id);
@@ -1259,12 +1233,12 @@ and a.user_id={1} and a.session_id='{2}' and a.tr_type={3}
             using (var conn = new NpgsqlConnection(f.conn_string))
             {
                 conn.Open();
-                var ss_ = get_user_info();
+                var user_ = get_user_info();
                 using (var cmd = new NpgsqlCommand(@"select * from get_bills3_42_factor_qty(@session_id,@user_id, @comp_id,@item_id,@unit_id, @bill_no2,@qty,@status,@round) ", conn))
                 {
 
-                    cmd.Parameters.AddWithValue("user_id", ss_.user_id);
-                    cmd.Parameters.AddWithValue("comp_id", ss_.comp_id);
+                    cmd.Parameters.AddWithValue("user_id", user_.user_id);
+                    cmd.Parameters.AddWithValue("comp_id", user_.comp_id);
                     cmd.Parameters.AddWithValue("item_id", item_id);
                     cmd.Parameters.AddWithValue("unit_id", unit_id);
                     cmd.Parameters.AddWithValue("bill_no2", bill_no2);

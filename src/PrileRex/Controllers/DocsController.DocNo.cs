@@ -31,17 +31,17 @@ namespace PrileRex.Controllers
 
         DocViewModel get_empty_bill()
         {
-            // A failed parse leaves tr_tpe at 0, so a blank voucher is still built and numbered
+            // A failed parse leaves tr_type_ at 0, so a blank voucher is still built and numbered
             // with type 0.
-            int.TryParse(HttpContext.Request.Query["t"], out int tr_tpe);
+            int.TryParse(HttpContext.Request.Query["t"], out int tr_type_);
             // Query value -2 selects bill id -2; every other value, including a missing or
             // non-numeric "t" (parsed as 0), selects -3.
-            var bill_id = tr_tpe == -2 ? -2 : -3;
+            var bill_id = tr_type_ == -2 ? -2 : -3;
             var user_info = ExternalService.get_user_info();
 
 
             var db = define_db();
-            var d = new DocViewModel
+            var empty_doc = new DocViewModel
             {
                 p_id = 0,
                 new_p_id = 0,
@@ -51,13 +51,13 @@ namespace PrileRex.Controllers
                 p_curr_id = 0,
                 r_user_id = user_info.user_id,
                 p_date = DateOnly.FromDateTime(DateTime.Now), 
-                p_ref_no = int.Parse(ExternalService.get_doc_no_Docs(db, user_info.comp_id, tr_tpe, bill_id, int.Parse(ViewBag.sys_conf[1]))),
-                tr_type = tr_tpe == -2 ? 0 : tr_tpe,
+                p_ref_no = int.Parse(ExternalService.get_doc_no_Docs(db, user_info.comp_id, tr_type_, bill_id, int.Parse(ViewBag.sys_conf[1]))),
+                tr_type = tr_type_ == -2 ? 0 : tr_type_,
                 bill_id = bill_id,
                 pay_id = 0
             };
-            d.p_remarks = "";
-            return d;
+            empty_doc.p_remarks = "";
+            return empty_doc;
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace PrileRex.Controllers
                         p_ref_no = ExternalService.get_doc_no_Docs(db,  user_info.comp_id, tr_type_, -3, cash_id_);
                     }
                 }
-                return Json(new ba<bool, string, int>(true, p_ref_no, cash_id_));
+                return Json(new ThreeValues<bool, string, int>(true, p_ref_no, cash_id_));
             }
             catch (Exception e)
             {

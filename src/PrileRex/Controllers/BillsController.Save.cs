@@ -41,11 +41,11 @@ namespace PrileRex.Controllers
         [HttpPost]
         public async Task<IActionResult> Edit([FromForm] Models.BillViewModel model, string BillTransactionsJson, string r)
         {
-            int fin_qy = 1;
+            int default_curr_price = 1;
             int unit_id_int;
             List<Items_TempDto> BillTransactions;
             string str_qry;
-            int z_status_;
+            int redirect_tr_type;
             try
             {
                 if (reset_sessions_info())
@@ -98,10 +98,10 @@ namespace PrileRex.Controllers
                 }
                 if (model.is_back == 1)
                 {
-                    var (back_msg, curr_t_qty, curr_qty, back_qty, it2, items14, tr_type2) = check_c_cost(false, model);
+                    var (back_msg, back_flag, cost_calc, disc_calc, org_discount_id, org_d_val, disc_flag) = check_c_cost(false, model);
                     if (back_msg.Length > 0)
                     {
-                        return BadRequest(new { message = back_msg, flag = curr_t_qty, qty = curr_qty, back_qty = back_qty, it2 = it2, items14 = items14, tr_type = tr_type2 });
+                        return BadRequest(new { message = back_msg, flag = back_flag, qty = cost_calc, back_qty = disc_calc, it2 = org_discount_id, items14 = org_d_val, tr_type = disc_flag });
                     }
                 }
                 //define model values
@@ -155,7 +155,7 @@ namespace PrileRex.Controllers
                     DtItem.bill_adj_id = model.adj_id;
                     DtItem.bill_br_id = model.br_id?.ToString();
                     DtItem.bill_curr_id = model.curr_id?.ToString();
-                    DtItem.bill_curr_price = (model.curr_price == 0) ? fin_qy : model.curr_price;
+                    DtItem.bill_curr_price = (model.curr_price == 0) ? default_curr_price : model.curr_price;
                     DtItem.bill_date = model.date_.ToString();
                     DtItem.bill_id = model.id;
                     DtItem.bill_is_back = model.is_back;
@@ -250,13 +250,13 @@ namespace PrileRex.Controllers
 
                 //End Model Entity obj 
                 unit_id_int = 0;
-                z_status_ = model.tr_type ?? 0;
+                redirect_tr_type = model.tr_type ?? 0;
                 str_qry = "Bills";
-                if (r != null && z_status_ == 21 && Convert.ToInt32(r.Trim('"')) > 0)
+                if (r != null && redirect_tr_type == 21 && Convert.ToInt32(r.Trim('"')) > 0)
                 {
                     unit_id_int = Convert.ToInt32(r.Trim('"'));
                     str_qry = "Bills3";
-                    z_status_ = 42;
+                    redirect_tr_type = 42;
                 }
                 if (billEntity.z_status != null)
                 {
@@ -267,7 +267,7 @@ namespace PrileRex.Controllers
                 }
                 return Json(new
                 {
-                    url = Url.Action("edit", str_qry, new { id = unit_id_int, t = z_status_ }),
+                    url = Url.Action("edit", str_qry, new { id = unit_id_int, t = redirect_tr_type }),
                     bill_id = model.id == 0 ? billEntity.id : model.id,
                     comp_id = model.comp_id, user_id = model.user_id,
                     tr_type=model.tr_type,
