@@ -173,8 +173,11 @@ namespace PrileRex
 					// Among BM, JPEG and PNG the earliest offset wins, then GIF and TIFF are tried
 					// in order.
 					foreach (string block in new[] { BITMAP_ID_BLOCK, JPG_ID_BLOCK, PNG_ID_BLOCK })
-						if (systext.IndexOf(block) != -1 && (startIndex == -1 || systext.IndexOf(block) < startIndex))
-							startIndex = systext.IndexOf(block);
+					{
+						int blockIndex = systext.IndexOf(block);
+						if (blockIndex != -1 && (startIndex == -1 || blockIndex < startIndex))
+							startIndex = blockIndex;
+					}
 					if (startIndex == -1 && systext.IndexOf(GIF_ID_BLOCK) != -1)
 						startIndex = systext.IndexOf(GIF_ID_BLOCK);
 					else if (startIndex == -1 && systext.IndexOf(TIFF_ID_BLOCK) != -1)
