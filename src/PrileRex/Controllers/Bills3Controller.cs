@@ -461,7 +461,7 @@ namespace PrileRex.Controllers
                 // تحديث بيانات الفاتورة
                 bill.bill_no2 = model.bill_no2;  // رقم التسلسلي
                 bill.tr_type = model.tr_type;  // نوع العملية
-                bill.comp_id = int.Parse(SessionHelper.GetSessionValue("comp_id"));  // رقم الشركة
+                bill.comp_id = user_.comp_id;  // رقم الشركة
                 bill.r_user_id = int.Parse(SessionHelper.GetSessionValue("user_id"));
                 bill.date_ = model.date_;  // تاريخ الفاتورة
                 bill.amount = model.amount;  // مبلغ الفاتورة
