@@ -92,13 +92,14 @@ public class MastersTests(AppFixture app)
 
         // the root group renamed as the tree sends it: masters.js's onRowUpdating, run in node on the row as loaded (parent null)
         var root = cc.EnumerateArray().Single(r => r.GetProperty("acc_name").GetString() == "مراكز الاختبار").GetRawText();
-        var sent = Node(await c.GetStringAsync("/js/masters.js"), $"accounts_tree('#t', 1, 2, {{}}); var e = {{ oldData: {root}, newData: {{ acc_name: 'مراكز معدلة' }} }}; o.onRowUpdating(e); console.log(JSON.stringify(e.newData));");
+        var masters = await c.GetStringAsync("/js/masters.js");
+        var sent = Node(masters, $"accounts_tree('#t', 1, 2, {{}}); var e = {{ oldData: {root}, newData: {{ acc_name: 'مراكز معدلة' }} }}; o.onRowUpdating(e); console.log(JSON.stringify(e.newData));");
         Assert.Equal(HttpStatusCode.OK, (await c.PostAsync("/AccountsTree/UpdateItem", Form(("key", "0"), ("values", sent)))).StatusCode);
         Assert.Equal("مراكز معدلة", Session.Sql("select name from cc_account_tree where id=@p0", ccg));
 
         // a centre renamed as the tree sends it: by its id
         var centre = cc.EnumerateArray().Single(r => r.GetProperty("acc_name").GetString() == "مركز 1").GetRawText();
-        sent = Node(await c.GetStringAsync("/js/masters.js"), $"accounts_tree('#t', 1, 2, {{}}); var e = {{ oldData: {centre}, newData: {{ acc_name: 'مركز معدل' }} }}; o.onRowUpdating(e); console.log(JSON.stringify(e.newData));");
+        sent = Node(masters, $"accounts_tree('#t', 1, 2, {{}}); var e = {{ oldData: {centre}, newData: {{ acc_name: 'مركز معدل' }} }}; o.onRowUpdating(e); console.log(JSON.stringify(e.newData));");
         Assert.Equal(HttpStatusCode.OK, (await c.PostAsync("/AccountsTree/UpdateItem", Form(("key", "0"), ("values", sent)))).StatusCode);
         Assert.Equal("مركز معدل,مركز 2", Session.Sql("select string_agg(name, ',' order by acc_no) from cc_customers where acc_p_id=@p0", ccg));
         Session.Sql("delete from cc_customers where id=999002");

@@ -52,22 +52,23 @@ public class ReportsTests(AppFixture app)
         return Session.Rows(s);
     }
 
-    static string PdfText(byte[] pdf)
+    // What a poppler tool prints for the PDF ({0}: its file): by default pdftotext's text.
+    static string PdfText(byte[] pdf, string tool = "pdftotext", string arguments = "-layout {0} -")
     {
         Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
         var f = Path.GetTempFileName();
         File.WriteAllBytes(f, pdf);
-        var p = Process.Start(new ProcessStartInfo("pdftotext", $"-layout {f} -") { RedirectStandardOutput = true })!;
+        var p = Process.Start(new ProcessStartInfo(tool, string.Format(arguments, f)) { RedirectStandardOutput = true })!;
         var text = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
         return text;
     }
 
-    async Task<string> Pdf(string url)
+    async Task<string> Pdf(string url, string tool = "pdftotext", string arguments = "-layout {0} -")
     {
         var r = await (await Ready()).GetAsync(url);
         Assert.True("application/pdf" == r.Content.Headers.ContentType?.MediaType, url + ": " + await r.Content.ReadAsStringAsync());
-        return PdfText(await r.Content.ReadAsByteArrayAsync());
+        return PdfText(await r.Content.ReadAsByteArrayAsync(), tool, arguments);
     }
 
     [Fact]
@@ -180,18 +181,13 @@ public class ReportsTests(AppFixture app)
     [Fact]
     public async Task A_bill_prints_the_company_png_logo()
     {
-        var c = await Ready();
+        await Ready();
         // a 20x10 PNG logo titled "BM Trading" (so its bytes hold "BM", the bitmap signature, after the PNG one)
         Session.Sql("update companies set logo=@p0 where id=1", Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAABQAAAAKCAIAAAA7N+mxAAAAEHRFWHRUaXRsZQBCTSBUcmFkaW5nNMj/GwAAABVJREFUeJxjOCEnRzZiGNU8qpkQAgCWgMshkzL6ZQAAAABJRU5ErkJggg=="));
         try
         {
-            var r = await c.GetAsync($"/Pdf/GenerateInvoice?p_tr_id={sale}&comp_id=1&user_id=1&tr_type=1&bill_no2=1");
-            var f = Path.GetTempFileName();
-            File.WriteAllBytes(f, await r.Content.ReadAsByteArrayAsync());
-            var p = Process.Start(new ProcessStartInfo("pdfimages", $"-list {f}") { RedirectStandardOutput = true })!;
-            var list = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
+            var list = await Pdf($"/Pdf/GenerateInvoice?p_tr_id={sale}&comp_id=1&user_id=1&tr_type=1&bill_no2=1", "pdfimages", "-list {0}");
             Assert.Matches(@"image\s+20\s+10\s", list);
         }
         finally { Session.Sql("update companies set logo=null where id=1"); }
