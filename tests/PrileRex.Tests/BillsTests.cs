@@ -238,5 +238,12 @@ public class BillsTests(AppFixture app)
         Assert.Equal("0", await (await c.PostAsJsonAsync("/Bills3/finish_bill", Req(42, order))).Content.ReadAsStringAsync());
         Assert.Equal(2, Convert.ToInt32(Session.Sql("select status from bills3 where id=@p0", order)));
         Assert.Equal("-1", await (await c.PostAsJsonAsync("/Bills3/finish_bill", Req(42, order))).Content.ReadAsStringAsync());   // only a started order
+
+        // a stock-count posting of a branch whose stock the count matches: no adjustment is made, the answer says so, and the posting stays open
+        Session.Sql("insert into branches(id,name,comp_id,is_active) values(91,'فرع الجرد',1,1) on conflict do nothing");
+        var count = Convert.ToInt32(Session.Sql("insert into bills2(date_,tr_type,is_back,br_id,comp_id,user_id,r_user_id,bill_no2,tran_status) values(current_date,71,0,91,1,0,0,9904,0) returning id"));
+        var post = await c.PostAsJsonAsync("/Bills2/post_inv", new { tr_type = 71, tr_id = count, br_name = "فرع الجرد", date_ = DateTime.Today.ToString("yyyy-MM-dd"), br_id = 91, f_inv_no = 0, t_inv_no = 0 });
+        Assert.Equal(HttpStatusCode.InternalServerError, post.StatusCode);
+        Assert.Equal(0, Convert.ToInt32(Session.Sql("select tran_status from bills2 where id=@p0", count)));
     }
 }

@@ -352,6 +352,10 @@ namespace PrileRex.Controllers
             }
             if (reset_sessions_info())
             { return redirect_login(); }
+            if (bill.comp_id != ExternalService.get_user_info().comp_id)
+            {
+                return NotFound();
+            }
 
             int tr_type_ = (int)bill.tr_type;
             ExternalService.update_tr_type_permission(_permissionService, tr_type_);
@@ -430,6 +434,7 @@ namespace PrileRex.Controllers
                     return redirect_activate();
                 }
 
+                var user_ = ExternalService.get_user_info();
                 bills2 billEntity;
                 if (model.id == 0)
                 {
@@ -439,7 +444,7 @@ namespace PrileRex.Controllers
                 {
                     billEntity = await _context.bills2s
                                  .Include(b => b.bill_transactions2s)
-                                 .FirstOrDefaultAsync(b => b.id == model.id);
+                                 .FirstOrDefaultAsync(b => b.id == model.id && b.comp_id == user_.comp_id);
                     if (billEntity == null)
                     {
                         return NotFound();
@@ -470,7 +475,7 @@ namespace PrileRex.Controllers
 
                 billEntity.bill_no2 = model.bill_no2;
                 billEntity.tr_type = model.tr_type;
-                billEntity.comp_id = model.comp_id;
+                billEntity.comp_id = user_.comp_id;
                 billEntity.r_user_id = int.Parse(SessionHelper.GetSessionValue("user_id"));
                 billEntity.date_ = model.date_;
                 billEntity.amount = model.amount;
@@ -681,9 +686,10 @@ and session_id='{1}' and round(qty,{2})<0 ", user_.user_id, SessionHelper.GetSes
 
                 return redirect_forbid();
             }
+            var user_ = ExternalService.get_user_info();
             var bills_query = _context.bills2s
                 .OrderByDescending(r => r.id)
-                .Where(c => c.tr_type == 7);
+                .Where(c => c.tr_type == 7 && c.comp_id == user_.comp_id);
 
             var result = bills_query.Select(b => new
             {
@@ -841,7 +847,8 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
             
           
 
-            f.excute_query("update bills2 set tran_status=1 where tr_type=71 and id=" + tr_id);
+            if (adj_posted)
+                f.excute_query("update bills2 set tran_status=1 where tr_type=71 and id=" + tr_id);
             
            if (adj_posted==true)
             { return Json(new{ redirectUrl= Url.Action("load", _permissionService.GetResult().CanView==true?"bills":"bills2", new { t=_permissionService.GetResult().CanView==true? 4:71})}); }

@@ -77,7 +77,8 @@ namespace PrileRex.Controllers
                     return redirect_activate();
                 }
                 var billEntity = model.id == 0 ? new bill() : await _context.bills.FindAsync(model.id);
-                if (billEntity == null)
+                var user_ = ExternalService.get_user_info();
+                if (billEntity == null || (model.id != 0 && billEntity.comp_id != user_.comp_id))
                 {
                     return NotFound();
                 }
@@ -115,7 +116,7 @@ namespace PrileRex.Controllers
                 }
                 billEntity.bill_no2 = model.bill_no2;
                 billEntity.tr_type = model.tr_type;
-                billEntity.comp_id = model.comp_id;
+                billEntity.comp_id = user_.comp_id;
 
                 billEntity.r_user_id = int.Parse(SessionHelper.GetSessionValue("user_id"));
                 billEntity.date_ = model.date_;
