@@ -35,7 +35,7 @@ namespace PrileRex.Controllers
             int p_id = request.p_id;
             int bill_id = request.bill_id;
             int tr_type = request.tr_type;
-            int comp_id = request.comp_id;
+            int comp_id = ExternalService.get_user_info().comp_id;
             var transaction = await _context.transactions.Where(c => c.p_id == p_id && c.bill_id == bill_id && c.comp_id == comp_id && (c.tr_type == tr_type || c.tr_type == 0)).ToListAsync();
             if (transaction == null)
             {
