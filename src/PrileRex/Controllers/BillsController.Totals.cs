@@ -69,6 +69,11 @@ namespace PrileRex.Controllers
                 {
                     return redirect_login();
                 }
+                ExternalService.update_tr_type_permission(_permissionService, tr_type_, true);
+                if (!_permissionService.GetResult().CanView)
+                {
+                    return redirect_forbid();
+                }
                 Console.WriteLine($"UpdateItemsQty:{tr_id_}:{bill_date_}");
                 var db = this.define_db();
                 this.update_cnf_params();

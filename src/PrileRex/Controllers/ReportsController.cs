@@ -1324,6 +1324,11 @@ where f.id=b.acc_p_id and f.comp_id=b.comp_id
         {
             return redirect_login();
         }
+        Services.ExternalService.VerifyPermission(_permissionService, 0, 23);
+        if (!_permissionService.GetResult().CanEdit)
+        {
+            return redirect_forbid();
+        }
         var db_ = define_db();
         db_.read_TXT_resource("PrileRex.sql.fix_br_account.txt");
         db_.read_TXT_resource("PrileRex.sql.fix_br_account_adj2_11.txt");
