@@ -238,6 +238,8 @@ namespace PrileRex.Controllers
                     queries[1] = queries[0];
                 DB.fun f = define_db();
                 mod = f.ExecuteTransaction(queries);
+                if (mod == 0)
+                    return StatusCode(500, "ERROR: " + DB.fun.error);
             }
 
             return Ok();
