@@ -1,6 +1,7 @@
 using mohaseb;
 
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using PrileRex.Models;
@@ -59,7 +60,8 @@ public class HomeController : ControlBase
         bool x = _context.sys_confs.Any(x => x.id == 18 && x.value_ == "1");
         if (x)
         {
-            bool default_password = _context.users.Any(x => x.id.ToString() == SessionHelper.GetSessionValue("user_id") && x.pw == Encrypt.HashPassword_md5("admin"));
+            var user_ = _context.users.FirstOrDefault(x => x.id.ToString() == SessionHelper.GetSessionValue("user_id"));
+            bool default_password = user_ != null && new PasswordHasher<user>().VerifyHashedPassword(user_, user_.pw, "admin") != PasswordVerificationResult.Failed;
             if (default_password)
             {
                 System.Console.WriteLine($"user_id={default_password}");

@@ -2522,17 +2522,7 @@ and a.curr_id=c.id  and b.comp_id=" + comp_id + " and a.id =" + tr_id;
         }
         public string hash_pwd(string pwd_)
         {
-            string sha256Hash = string.Empty;
-            using (SHA256 sha256 = SHA256.Create())
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes(pwd_);
-                byte[] hash = sha256.ComputeHash(bytes);
-                foreach (byte b in hash)
-                {
-                    sha256Hash += b.ToString("x2");
-                }
-            }
-            return sha256Hash;
+            return new Microsoft.AspNetCore.Identity.PasswordHasher<object>().HashPassword(null, pwd_);
         }
 
     }

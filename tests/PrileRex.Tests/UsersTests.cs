@@ -78,6 +78,8 @@ public class UsersTests(AppFixture app)
     {
         var admin = await Admin();
         await AddUser(admin, "pw_user", "first1", 1);
+        // the grid stores the password salted, as the sign-in's hasher writes it, not as its plain MD5
+        Assert.NotEqual(Session.Sql("select md5('first1')"), Session.Sql("select pw from users where username='pw_user'"));
         var c = await Session.SignIn(app, "pw_user", "first1");
 
         async Task<string> Change(string current, string next)
@@ -94,6 +96,13 @@ public class UsersTests(AppFixture app)
 
         Assert.Contains("Invalid username or password", await (await Login(app.Client(), "pw_user", "first1")).Content.ReadAsStringAsync());
         Assert.Contains("last_spa", await (await Login(app.Client(), "pw_user", "second2")).Content.ReadAsStringAsync());
+
+        // with setting 18 on, a user whose password is still "admin" is sent back from the shell to sign in
+        await AddUser(admin, "pw_user", "admin", 1);
+        var d = await Session.SignIn(app, "pw_user", "admin");
+        Session.Sql("update sys_conf set value_='1' where id=18");
+        try { Assert.EndsWith("/Account/Login", (await d.GetAsync("/")).Headers.Location?.ToString()); }
+        finally { Session.Sql("update sys_conf set value_='0' where id=18"); }
         Session.Sql("delete from users where username='pw_user'");
     }
 

@@ -475,10 +475,7 @@ namespace PrileRex.Services
 
         public static string HashPassword(string password)
         {
-            using var md5 = MD5.Create();
-            var inputBytes = Encoding.UTF8.GetBytes(password);
-            var hashBytes = md5.ComputeHash(inputBytes);
-            return Convert.ToHexString(hashBytes).ToLower();
+            return new Microsoft.AspNetCore.Identity.PasswordHasher<user>().HashPassword(null, password);
 
         }
 
