@@ -232,8 +232,8 @@ namespace PrileRex.Models_web
             System.Data.DataTable _dt = SessionHelper.GetDataTableFromSession("item_balance");
 
             System.Data.DataRow[] _drr0 = null;
-            _drr0 = _dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
-            _drr0 = _dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            _drr0 = _dt?.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_)) ?? new System.Data.DataRow[0];
+            _drr0 = _dt?.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_)) ?? new System.Data.DataRow[0];
             foreach (System.Data.DataRow dr in _drr0)
             {
                 if (double.Parse(dr["item_qty"].ToString()) > 0)
@@ -247,7 +247,7 @@ namespace PrileRex.Models_web
                 }
             }
 
-            _drr0 = _dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            _drr0 = _dt?.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_)) ?? new System.Data.DataRow[0];
             foreach (System.Data.DataRow dr1 in _drr0)
             {
                 if (double.Parse(dr1["item_qty"].ToString()) != 0)
