@@ -847,11 +847,11 @@ from inv_check_v_{4} a where round(a.diff_qty::numeric,{1})<>0 and a.br_id={0}  
             
           
 
-            if (adj_posted)
-                f.excute_query("update bills2 set tran_status=1 where tr_type=71 and id=" + tr_id);
             
            if (adj_posted==true)
-            { return Json(new{ redirectUrl= Url.Action("load", _permissionService.GetResult().CanView==true?"bills":"bills2", new { t=_permissionService.GetResult().CanView==true? 4:71})}); }
+            {
+                f.excute_query("update bills2 set tran_status=1 where tr_type=71 and id=" + tr_id);
+                return Json(new{ redirectUrl= Url.Action("load", _permissionService.GetResult().CanView==true?"bills":"bills2", new { t=_permissionService.GetResult().CanView==true? 4:71})}); }
 
             return StatusCode(500, " 1-2*** فشلت العملية");
 
